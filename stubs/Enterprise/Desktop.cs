@@ -18,14 +18,15 @@ namespace CrystalDecisions.Enterprise.Desktop
 		}
 	}
 
-	public class Pdf : FileDocument { protected override string DefaultMimeType { get { return "application/pdf"; } } }
-	public class Excel : FileDocument { protected override string DefaultMimeType { get { return "application/vnd.ms-excel"; } } }
-	public class Word : FileDocument { protected override string DefaultMimeType { get { return "application/msword"; } } }
-	public class Rtf : FileDocument { protected override string DefaultMimeType { get { return "application/rtf"; } } }
-	public class Txt : FileDocument { protected override string DefaultMimeType { get { return "text/plain"; } } }
-	public class Powerpoint : FileDocument { protected override string DefaultMimeType { get { return "application/vnd.ms-powerpoint"; } } }
+	[Kind("Pdf")] public class Pdf : FileDocument { protected override string DefaultMimeType { get { return "application/pdf"; } } }
+	[Kind("Excel")] public class Excel : FileDocument { protected override string DefaultMimeType { get { return "application/vnd.ms-excel"; } } }
+	[Kind("Word")] public class Word : FileDocument { protected override string DefaultMimeType { get { return "application/msword"; } } }
+	[Kind("Rtf")] public class Rtf : FileDocument { protected override string DefaultMimeType { get { return "application/rtf"; } } }
+	[Kind("Txt")] public class Txt : FileDocument { protected override string DefaultMimeType { get { return "text/plain"; } } }
+	[Kind("Powerpoint")] public class Powerpoint : FileDocument { protected override string DefaultMimeType { get { return "application/vnd.ms-powerpoint"; } } }
 
 	/// <summary>A user; profile strings are kept in its SI_DATA bag.</summary>
+	[Kind("User")]
 	public class User : InfoObject
 	{
 		public string GetProfileString(string name)

@@ -28,7 +28,7 @@ namespace BusinessObjects.Enterprise.Infostore
 namespace BusinessObjects.Enterprise.Lib.Collections
 {
 	/// <summary>A set of values.</summary>
-	public class Set : IEnumerable
+	public partial class Set : IEnumerable
 	{
 		private readonly ArrayList items = new ArrayList();
 		public Set() { }
@@ -94,7 +94,8 @@ namespace BusinessObjects.Enterprise.Desktop
 	}
 
 	/// <summary>A Web Intelligence document or instance.</summary>
-	public class Webi : InfoObject, IContent
+	[Kind("Webi")]
+	public partial class Webi : InfoObject, IContent
 	{
 		private Properties PromptBag { get { return ProcessingInfo.Properties["SI_WEBI_PROMPTS"] == null ? ProcessingInfo.Properties.Add("SI_WEBI_PROMPTS", new Properties(), CePropFlags.cePropFlagBag).Properties : ProcessingInfo.Properties["SI_WEBI_PROMPTS"].Properties; } }
 		public bool HasPrompts { get { return new WebiPrompts(PromptBag).Count > 0; } }
@@ -103,7 +104,8 @@ namespace BusinessObjects.Enterprise.Desktop
 	}
 
 	/// <summary>A Desktop Intelligence (FullClient) document or instance.</summary>
-	public class FullClient : InfoObject, IContent
+	[Kind("FullClient")]
+	public partial class FullClient : InfoObject, IContent
 	{
 		private Properties PromptBag { get { return ProcessingInfo.Properties["SI_FULLCLIENT_PROMPTS"] == null ? ProcessingInfo.Properties.Add("SI_FULLCLIENT_PROMPTS", new Properties(), CePropFlags.cePropFlagBag).Properties : ProcessingInfo.Properties["SI_FULLCLIENT_PROMPTS"].Properties; } }
 		public bool HasPrompts { get { return new FullClientPrompts(PromptBag).Count > 0; } }
@@ -112,7 +114,8 @@ namespace BusinessObjects.Enterprise.Desktop
 	}
 
 	/// <summary>A universe; its id string names the universe for the report panels.</summary>
-	public class Universe : InfoObject
+	[Kind("Universe")]
+	public partial class Universe : InfoObject
 	{
 		public void BuildUniverseIdString(ref string connection) { connection = "UnivCUID=" + CUID + ";UnivName=" + Title + ";UnivID=" + ID; }
 	}

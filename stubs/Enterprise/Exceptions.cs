@@ -1,7 +1,7 @@
 // Stand-in for the BusinessObjects Enterprise platform: its exceptions.
 namespace BusinessObjects.Enterprise.Exception
 {
-	public class SDKException : System.Exception
+	public partial class SDKException : System.Exception
 	{
 		public SDKException() { }
 		public SDKException(string message) : base(message) { }

@@ -11,6 +11,14 @@ namespace CrystalDecisions.Enterprise
 	[Flags]
 	public enum CeScheduleFlags { ceScheduleFlagResume = 0, ceScheduleFlagPause = 1, ceScheduleFlagNone = 0 }
 
+	/// <summary>Names the repository kind (SI_KIND) whose objects a class stands for.</summary>
+	[AttributeUsage(AttributeTargets.Class)]
+	public class KindAttribute : Attribute
+	{
+		public readonly string Kind;
+		public KindAttribute(string kind) { Kind = kind; }
+	}
+
 	public interface IInfoObject
 	{
 		int ID { get; }
@@ -26,7 +34,7 @@ namespace CrystalDecisions.Enterprise
 	}
 
 	/// <summary>An object of the repository: a property bag with typed views.</summary>
-	public class InfoObject : IInfoObject
+	public partial class InfoObject : IInfoObject
 	{
 		private Properties props;
 		internal InfoStore store;
@@ -36,23 +44,14 @@ namespace CrystalDecisions.Enterprise
 
 		internal void Init(Properties p, InfoStore s, string t) { props = p; store = s; if (t != null) table = t; }
 
-		/// <summary>Kinds of object that have their own class; others are plain InfoObjects.</summary>
+		/// <summary>Kinds of object that have their own class (marked with KindAttribute); others are plain InfoObjects.</summary>
 		private static readonly Dictionary<string, Type> kinds = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
-
-		public static void RegisterKind(string kind, Type type) { kinds[kind] = type; }
 
 		static InfoObject()
 		{
-			RegisterKind("Pdf", typeof(Desktop.Pdf));
-			RegisterKind("Excel", typeof(Desktop.Excel));
-			RegisterKind("Word", typeof(Desktop.Word));
-			RegisterKind("Rtf", typeof(Desktop.Rtf));
-			RegisterKind("Txt", typeof(Desktop.Txt));
-			RegisterKind("Powerpoint", typeof(Desktop.Powerpoint));
-			RegisterKind("User", typeof(Desktop.User));
-			RegisterKind("Webi", typeof(BusinessObjects.Enterprise.Desktop.Webi));
-			RegisterKind("FullClient", typeof(BusinessObjects.Enterprise.Desktop.FullClient));
-			RegisterKind("Universe", typeof(BusinessObjects.Enterprise.Desktop.Universe));
+			foreach (Type t in typeof(InfoObject).Assembly.GetTypes())
+				foreach (KindAttribute k in t.GetCustomAttributes(typeof(KindAttribute), false))
+					kinds[k.Kind] = t;
 		}
 
 		/// <summary>A new object of the class of its kind over the given properties.</summary>
@@ -102,7 +101,7 @@ namespace CrystalDecisions.Enterprise
 	}
 
 	/// <summary>A collection of objects, numbered from 1.</summary>
-	public class InfoObjects : IEnumerable
+	public partial class InfoObjects : IEnumerable
 	{
 		private readonly List<InfoObject> items = new List<InfoObject>();
 		internal readonly List<InfoObject> deleted = new List<InfoObject>();
@@ -147,7 +146,7 @@ namespace CrystalDecisions.Enterprise
 	}
 
 	/// <summary>The schedule of an object (SI_SCHEDULEINFO).</summary>
-	public class SchedulingInfo
+	public partial class SchedulingInfo
 	{
 		private readonly Properties props;
 		public SchedulingInfo(Properties props) { this.props = props; }
@@ -156,7 +155,7 @@ namespace CrystalDecisions.Enterprise
 	}
 
 	/// <summary>The processing settings of an object (SI_PROCESSINFO).</summary>
-	public class ProcessingInfo
+	public partial class ProcessingInfo
 	{
 		private readonly Properties props;
 		public ProcessingInfo(Properties props) { this.props = props; }

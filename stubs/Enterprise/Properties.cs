@@ -85,7 +85,7 @@ namespace CrystalDecisions.Enterprise
 	}
 
 	/// <summary>Names of the numbered properties that callers pass as ids.</summary>
-	public class PropertyIds
+	public partial class PropertyIds
 	{
 		private static readonly Dictionary<int, string> names = new Dictionary<int, string>();
 

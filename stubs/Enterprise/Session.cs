@@ -38,7 +38,7 @@ namespace CrystalDecisions.Enterprise
 
 	/// <summary>The logged-on user's session.</summary>
 	[Serializable]
-	public class EnterpriseSession
+	public partial class EnterpriseSession
 	{
 		private readonly int userId;
 		private readonly string cms, auth;
@@ -93,7 +93,7 @@ namespace CrystalDecisions.Enterprise
 	}
 
 	/// <summary>The logged-on user.</summary>
-	public class UserInfo
+	public partial class UserInfo
 	{
 		private readonly EnterpriseSession session;
 		private readonly int id;
@@ -146,7 +146,7 @@ namespace CrystalDecisions.Enterprise
 	}
 
 	/// <summary>The repository service of a session.</summary>
-	public class InfoStore : EnterpriseService
+	public partial class InfoStore : EnterpriseService
 	{
 		internal readonly EnterpriseSession session;
 
@@ -154,7 +154,7 @@ namespace CrystalDecisions.Enterprise
 		internal InfoStore(EnterpriseSession session) : base() { this.session = session; }
 
 		/// <summary>Kinds of repository object.</summary>
-		public class CeKind
+		public partial class CeKind
 		{
 			public const string WEBI = "Webi";
 			public const string WEBINTELLIGENCE = "WebIntelligence";
@@ -206,7 +206,7 @@ namespace CrystalDecisions.Enterprise
 	}
 
 	/// <summary>A plug-in of the repository (objects of kind Plugin): its kind, progID, type and picture.</summary>
-	public class PluginInfo
+	public partial class PluginInfo
 	{
 		private readonly Properties props;
 		internal PluginInfo(Properties props) { this.props = props; }
@@ -244,7 +244,7 @@ namespace CrystalDecisions.Enterprise
 		public IEnumerator GetEnumerator() { return items.GetEnumerator(); }
 	}
 
-	public class PluginManager
+	public partial class PluginManager
 	{
 		private static List<PluginInfo> All()
 		{
@@ -270,7 +270,7 @@ namespace CrystalDecisions.Enterprise
 	}
 
 	/// <summary>Right ids.</summary>
-	public class SecurityIDs
+	public partial class SecurityIDs
 	{
 		public const int SEC_ID_WebIntelligence_UseInteractiveViewing = 1001, SEC_ID_WebIntelligence_UseWebIHTMLReportPanel = 1002,
 			SEC_ID_WebIntelligence_UseWebIJAVAReportPanel = 1003, SEC_ID_WebIntelligence_WorkInDrillMode = 1004,

@@ -7,13 +7,13 @@ namespace BusinessObjects.ReportEngine
 {
 	public enum ReportEngineType { WebIntelligence, DesktopIntelligence, FC_ReportEngine = DesktopIntelligence, WI_ReportEngine = WebIntelligence }
 
-	public interface IReportEngine
+	public partial interface IReportEngine
 	{
 		string Locale { get; set; }
 	}
 
 	/// <summary>A report engine of one kind of document.</summary>
-	public class ReportEngine : IReportEngine
+	public partial class ReportEngine : IReportEngine
 	{
 		internal readonly EnterpriseSession session;
 		internal readonly ReportEngineType type;
@@ -23,7 +23,7 @@ namespace BusinessObjects.ReportEngine
 	}
 
 	/// <summary>The report engines of a session (the "ReportEngines" service).</summary>
-	public class ReportEngines
+	public partial class ReportEngines
 	{
 		private readonly EnterpriseSession session;
 		private readonly Dictionary<ReportEngineType, ReportEngine> engines = new Dictionary<ReportEngineType, ReportEngine>();

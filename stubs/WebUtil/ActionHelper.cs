@@ -7,7 +7,7 @@ using CrystalDecisions.Enterprise;
 namespace BusinessObjects.Enterprise.WebUtil.clientaction
 {
 	/// <summary>Parameters that the host passes to a client action, and helpers over them.</summary>
-	public class ActionHelper
+	public partial class ActionHelper
 	{
 		public const string OBJID_PARAM = "objId", ACTION_ID_PARAM = "actId", CONTEXT_PARAM = "context", APP_KIND_PARAM = "appKind",
 			APP_SERVICE_URL_PARAM = "service", TEMPOBJID_PARAM = "tempObjId", CMD_PARAM = "cmd", TIMESTAMP_PARAM = "ts",
@@ -55,7 +55,7 @@ namespace BusinessObjects.Enterprise.WebUtil.components.clientaction
 	using BusinessObjects.Enterprise.WebUtil.clientaction;
 
 	/// <summary>A page that needs a logged-on user: without a session it sends the browser to the logon page.</summary>
-	public class CheckSessionAction : System.Web.UI.Page
+	public partial class CheckSessionAction : System.Web.UI.Page
 	{
 		protected override void OnInit(EventArgs e)
 		{

@@ -11,7 +11,7 @@ using CrystalDecisions.Enterprise;
 namespace BusinessObjects.Enterprise.WebUtil
 {
 	/// <summary>Names of repository properties.</summary>
-	public class WebutilConstants
+	public partial class WebutilConstants
 	{
 		public const string SI_FAIL_ON_A_COMPONENT = "SI_FAIL_ON_A_COMPONENT", SI_ON_READ_RECIPIENTS = "SI_ON_READ_RECIPIENTS",
 			SI_UPDATE_TS = "SI_UPDATE_TS", SI_CREATION_TIME = "SI_CREATION_TIME", SI_ENDTIME = "SI_ENDTIME", SI_MACHINE_USED = "SI_MACHINE_USED",
@@ -21,7 +21,7 @@ namespace BusinessObjects.Enterprise.WebUtil
 	}
 
 	/// <summary>Program ids of the plug-ins.</summary>
-	public class CeProgID
+	public partial class CeProgID
 	{
 		public const string MANAGED_DEST = "CrystalEnterprise.Managed", DISKUNMANAGED = "CrystalEnterprise.DiskUnmanaged", FTP = "CrystalEnterprise.Ftp",
 			SMTP = "CrystalEnterprise.Smtp", WEBI = "CrystalEnterprise.Webi", FullClient = "CrystalEnterprise.FullClient", USER = "CrystalEnterprise.User",
@@ -49,7 +49,7 @@ namespace BusinessObjects.Enterprise.WebUtil
 	}
 
 	/// <summary>Encodes strings for JavaScript, HTML and URLs.</summary>
-	public class Encoder
+	public partial class Encoder
 	{
 		public static string EncodeJS(string s)
 		{
@@ -78,7 +78,7 @@ namespace BusinessObjects.Enterprise.WebUtil
 	}
 
 	/// <summary>Helpers for building CMS queries.</summary>
-	public class LogicUtils
+	public partial class LogicUtils
 	{
 		/// <summary>Escapes a value for use inside quotes in a CMS query.</summary>
 		public static string QuoteObjectProp(string s) { return s == null ? "" : s.Replace("\\", "\\\\").Replace("'", "\\'"); }
@@ -96,7 +96,7 @@ namespace BusinessObjects.Enterprise.WebUtil
 	}
 
 	/// <summary>Helpers for objects with titles in several languages (SI_LOC_NAMES, SI_LOC_ORIGINAL_LOCALE, SI_LOC_CHILD).</summary>
-	public class LanguageUtils
+	public partial class LanguageUtils
 	{
 		public static bool IsLocalizedObject(InfoObject obj) { return obj.Properties["SI_LOC_NAMES"] != null; }
 		public static bool IsLocalizedChildObject(InfoObject obj) { object v = obj.Properties.GetValue("SI_LOC_CHILD"); return v != null && Convert.ToBoolean(v); }
