@@ -123,6 +123,7 @@ namespace CrystalDecisions.Enterprise
 		public InfoObject Add(PluginInfo plugin)
 		{
 			Properties p = new Properties();
+			p.Add("SI_ID", Repository.Current.NewId());
 			p.Add("SI_KIND", plugin.Kind);
 			p.Add("SI_PROGID", plugin.ProgID);
 			p.Add("SI_OWNERID", store == null || store.session == null ? 0 : store.session.UserInfo.UserId);

@@ -35,7 +35,7 @@ namespace CrystalDecisions.Enterprise
 	}
 
 	/// <summary>An ordered collection of properties, looked up by name or property id.</summary>
-	public class Properties : IEnumerable
+	public partial class Properties : IEnumerable
 	{
 		private readonly List<Property> items = new List<Property>();
 

@@ -163,6 +163,9 @@ namespace CrystalDecisions.Enterprise
 			}
 		}
 
+		/// <summary>An id for a new object.</summary>
+		public int NewId() { lock (records) return nextId++; }
+
 		/// <summary>Removes an object and the objects inside it.</summary>
 		public void Delete(int id)
 		{

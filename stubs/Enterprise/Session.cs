@@ -256,7 +256,8 @@ namespace CrystalDecisions.Enterprise
 
 		public PluginInfo GetPluginInfo(string progID)
 		{
-			foreach (PluginInfo p in All()) if (string.Equals(p.ProgID, progID, StringComparison.OrdinalIgnoreCase)) return p;
+			foreach (PluginInfo p in All())
+				if (string.Equals(p.ProgID, progID, StringComparison.OrdinalIgnoreCase) || string.Equals(p.Kind, progID, StringComparison.OrdinalIgnoreCase)) return p;
 			throw new BusinessObjects.Enterprise.Exception.SDKException("Plugin " + progID + " not found.");
 		}
 

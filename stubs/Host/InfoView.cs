@@ -66,7 +66,7 @@ namespace CrystalDecisions.Enterprise.Host
 		public override void ProcessRequest(HttpContext context)
 		{
 			string service = context.Request["service"];
-			if ("skin".Equals(service))
+			if ("skin".Equals(service) || "skinning".Equals(service))
 			{
 				context.Response.ContentType = "text/css";
 				context.Response.Write("body{font-family:Tahoma,Arial,sans-serif;font-size:12px} .error{color:#b00} table{border-collapse:collapse} td,th{border:1px solid #ccc;padding:2px 6px}");
@@ -111,6 +111,7 @@ namespace CrystalDecisions.Enterprise.Host
 			sb.Append("</ul>");
 
 			InfoObjects actions = store.Query("SELECT * FROM CI_APPOBJECTS WHERE SI_KIND='ClientAction' ORDER BY SI_NAME");
+			InfoObjects sequences = store.Query("SELECT * FROM CI_APPOBJECTS WHERE SI_KIND='ClientActionSequence' ORDER BY SI_NAME");
 			InfoObjects current = store.Query("SELECT * FROM CI_INFOOBJECTS WHERE SI_ID=" + folder);
 			sb.Append("<h2>" + H(current.Count > 0 ? current[1].Title : "") + "</h2><table><tr><th>Name</th><th>Kind</th><th>Actions</th></tr>");
 			foreach (InfoObject o in Objects(store, "SELECT * FROM CI_INFOOBJECTS WHERE SI_PARENTID=" + folder + " AND SI_KIND != 'Folder' AND SI_INSTANCE != true ORDER BY SI_NAME"))
@@ -118,7 +119,15 @@ namespace CrystalDecisions.Enterprise.Host
 				sb.Append("<tr><td>" + H(o.Title) + "</td><td>" + H(o.Kind) + "</td><td>");
 				foreach (InfoObject a in actions)
 					if (AppliesTo(a, o.Kind))
-						sb.Append("<a class=\"action\" href=\"" + H(ActionUrl(a, o, folder, service)) + "\">" + H(a.Title) + "</a> ");
+						sb.Append("<a class=\"action\" href=\"" + H(ActionUrl(a, o, folder, service, "")) + "\">" + H(a.Title) + "</a> ");
+				foreach (InfoObject seq in sequences)
+				{
+					string first = Convert.ToString(seq.Properties.GetValue("SI_ACTIONS") ?? "").Split(',')[0].Trim();
+					if (!AppliesTo(seq, o.Kind) || first.Length == 0) continue;
+					InfoObjects a = store.Query("SELECT * FROM CI_APPOBJECTS WHERE SI_KIND='ClientAction' AND SI_ID=" + first);
+					if (a.Count > 0)
+						sb.Append("<a class=\"sequence\" href=\"" + H(ActionUrl(a[1], o, folder, service, seq.Title)) + "\">" + H(Convert.ToString(seq.Properties.GetValue("SI_DISPLAY_NAME") ?? seq.Title)) + "</a> ");
+				}
 				sb.Append("</td></tr>");
 			}
 			sb.Append("</table>");
@@ -138,11 +147,13 @@ namespace CrystalDecisions.Enterprise.Host
 			return false;
 		}
 
-		/// <summary>The action's URL under its context path, with the parameters that the host passes.</summary>
-		public static string ActionUrl(InfoObject action, InfoObject obj, int container, string service)
+		/// <summary>The action's URL under its context path, with the parameters that the host passes: the object, the
+		/// action's id, the sequence's context and temporary object (none yet: 0), the folder, the application and its service.</summary>
+		public static string ActionUrl(InfoObject action, InfoObject obj, int container, string service, string context)
 		{
-			string url = Convert.ToString(action.Properties.GetValue("SI_CONTEXT_PATH")) + "/" + Convert.ToString(action.Properties.GetValue("SI_URL"));
-			return url + (url.IndexOf('?') >= 0 ? "&" : "?") + ActionHelper.OBJID_PARAM + "=" + obj.ID + "&id=" + obj.ID + "&" + ActionHelper.ACTION_ID_PARAM + "=" + HttpUtility.UrlEncode(action.CUID)
+			string url = Convert.ToString(action.Properties.GetValue("SI_CONTEXT_PATH")) + Convert.ToString(action.Properties.GetValue("SI_URL"));
+			return url + (url.IndexOf('?') >= 0 ? "&" : "?") + ActionHelper.OBJID_PARAM + "=" + obj.ID + "&id=" + obj.ID + "&" + ActionHelper.ACTION_ID_PARAM + "=" + action.ID
+				+ "&" + ActionHelper.CONTEXT_PARAM + "=" + HttpUtility.UrlEncode(context) + "&" + ActionHelper.TEMPOBJID_PARAM + "=0"
 				+ "&" + ActionHelper.CONTAINERID_PARAM + "=" + container + "&" + ActionHelper.APP_KIND_PARAM + "=InfoView&" + ActionHelper.APP_SERVICE_URL_PARAM + "=" + HttpUtility.UrlEncode(service);
 		}
 	}
