@@ -167,6 +167,9 @@ namespace CrystalDecisions.Enterprise
 	/// (R&lt;right id&gt;) with the user's id or a group of the user in its list.</summary>
 	public class SecurityInfo
 	{
+		/// <summary>The right to see an object: a query leaves out the objects the user may not view.</summary>
+		public const int VIEW_RIGHT = 3;
+
 		private readonly InfoObject obj;
 		public SecurityInfo(InfoObject obj) { this.obj = obj; }
 

@@ -184,7 +184,9 @@ namespace CrystalDecisions.Enterprise
 			foreach (Properties p in Repository.Current.Query(query, out count))
 			{
 				Repository.Record r = Repository.Current.Find(Convert.ToInt32(p.GetValue("SI_ID")));
-				result.Add(InfoObject.Create(p, this, r == null ? null : r.Table));
+				InfoObject o = InfoObject.Create(p, this, r == null ? null : r.Table);
+				if (o.SecurityInfo.CheckRight(SecurityInfo.VIEW_RIGHT)) result.Add(o);
+				else count--;
 			}
 			result.ResultCount = count;
 			return result;
