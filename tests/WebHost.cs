@@ -23,13 +23,13 @@ namespace AnalyticalReporting.Tests
 	{
 		public override object InitializeLifetimeService() { return null; }
 
-		public Reply Process(string pathAndQuery, string cookie, string postBody)
+		public Reply Process(string pathAndQuery, string cookie, string postBody, string referer)
 		{
 			Reply reply = new Reply();
 			int q = pathAndQuery.IndexOf('?');
 			string page = q < 0 ? pathAndQuery : pathAndQuery.Substring(0, q);
 			string query = q < 0 ? "" : pathAndQuery.Substring(q + 1);
-			HttpRuntime.ProcessRequest(new Request(page, query, cookie, postBody, reply));
+			HttpRuntime.ProcessRequest(new Request(page, query, cookie, postBody, reply) { Referer = referer });
 			return reply;
 		}
 
@@ -39,6 +39,7 @@ namespace AnalyticalReporting.Tests
 			private readonly Reply reply;
 			private readonly MemoryStream output = new MemoryStream();
 			private readonly string path;
+			public string Referer;
 
 			public Request(string page, string query, string cookie, string body, Reply reply) : base(page.TrimStart('/'), query, new StringWriter())
 			{
@@ -58,6 +59,7 @@ namespace AnalyticalReporting.Tests
 			public override string GetKnownRequestHeader(int index)
 			{
 				if (index == HeaderCookie) return cookie;
+				if (index == HeaderReferer) return Referer;
 				if (body != null && index == HeaderContentType) return "application/x-www-form-urlencoded";
 				if (body != null && index == HeaderContentLength) return Encoding.UTF8.GetByteCount(body).ToString();
 				return base.GetKnownRequestHeader(index);
@@ -73,11 +75,11 @@ namespace AnalyticalReporting.Tests
 		}
 	}
 
-	/// <summary>A browser on the web application: keeps the session cookie between requests.</summary>
+	/// <summary>A browser on the web application: keeps the session cookie between requests and sends the last page as referer.</summary>
 	public class Browser
 	{
 		private static PageHost host;
-		private string cookie;
+		private string cookie, referer;
 
 		public static string WebRoot
 		{
@@ -93,9 +95,12 @@ namespace AnalyticalReporting.Tests
 		{
 			get
 			{
-				if (host == null)
-					host = (PageHost)ApplicationHost.CreateApplicationHost(typeof(PageHost), "/AnalyticalReporting", WebRoot);
-				return host;
+				lock (typeof(Browser))
+				{
+					if (host == null)
+						host = (PageHost)ApplicationHost.CreateApplicationHost(typeof(PageHost), "/AnalyticalReporting", WebRoot);
+					return host;
+				}
 			}
 		}
 
@@ -104,7 +109,9 @@ namespace AnalyticalReporting.Tests
 
 		private Reply Send(string url, string form)
 		{
-			Reply r = Host.Process(url.StartsWith("/AnalyticalReporting/") ? url.Substring("/AnalyticalReporting/".Length) : url, cookie, form);
+			string path = url.StartsWith("/AnalyticalReporting/") ? url.Substring("/AnalyticalReporting/".Length) : url;
+			Reply r = Host.Process(path, cookie, form, referer);
+			referer = "http://localhost/AnalyticalReporting/" + path;
 			string set = r.Header("Set-Cookie");
 			if (set != null) cookie = set.Split(';')[0];
 			return r;

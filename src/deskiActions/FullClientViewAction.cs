@@ -33,7 +33,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions{
 			}
 
 			if(iObjs !=null && iObjs.Count > 0){
-				iObj = (InfoObject) iObjs[0];
+				iObj = (InfoObject) iObjs[1];
 				applyingDeskI = (DeltaStore) iObj;
 			}
 
@@ -195,6 +195,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions{
 
 				// Now we have everything to view this document using BusObjv.
 				Response.Redirect(WebUtil.clientaction.ActionHelper.GetContextPath(Request, Request.ApplicationPath) + "/PlatformActions/Deski_Common/LaunchDeskIApplication.aspx?" + queryParam, false);
+				return;
 			}
 			
 			// Full Client View Action
@@ -235,7 +236,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions{
 			this.Session["CE_ENTERPRISESESSION"] = entSession;
 
 			//set sessions associated with the modify link that will be rendered in calling program
-			ClientAction ca=(ClientAction)iStore.Query("select SI_APPLIED_PROPERTIES "+
+			WebUtil.clientaction.ClientAction ca=(WebUtil.clientaction.ClientAction)iStore.Query("select SI_APPLIED_PROPERTIES "+
 				" from CI_APPOBJECTS where SI_CUID='" + FULL_CLIENT_MODIFY_CUID + "'")[1];
 			System.Web.HttpContext.Current.Session.Add("modifyUrl", ca.ContextPath + ca.Url);
 			System.Web.HttpContext.Current.Session.Add("modifyId", ca.ID);

@@ -19,7 +19,7 @@ namespace BusinessObjects.Enterprise.Infostore
 		BusinessObjects.Enterprise.Lib.Collections.Set PersonalCategories { get; }
 	}
 
-	public class CePropertyID
+	public partial class CePropertyID
 	{
 		public const int SI_FOLDER_NAME0 = PropertyIds.SI_FOLDER_NAME0, SI_FOLDER_ID0 = PropertyIds.SI_FOLDER_ID0;
 	}

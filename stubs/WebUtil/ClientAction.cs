@@ -13,24 +13,20 @@ using CrystalDecisions.Enterprise;
 namespace BusinessObjects.Enterprise.WebUtil.clientaction
 {
 	/// <summary>A client action: a page of an application that applies to some kinds of object.</summary>
-	public class ClientAction
+	[Kind("ClientAction")]
+	public class ClientAction : InfoObject
 	{
-		private readonly InfoObject obj;
-		internal ClientAction(InfoObject obj) { this.obj = obj; }
-
-		public int ID { get { return obj.ID; } }
-		public string CUID { get { return obj.CUID; } }
-		public string DisplayName { get { return obj.Title; } }
-		public string ContextPath { get { return Convert.ToString(obj.Properties.GetValue("SI_CONTEXT_PATH")); } }
-		public string Url { get { return Convert.ToString(obj.Properties.GetValue("SI_URL")); } }
-		public string HelpUrl { get { return Convert.ToString(obj.Properties.GetValue("SI_HELP_URL") ?? ""); } }
-		public string Type { get { return Convert.ToString(obj.Properties.GetValue("SI_ACTION_TYPE") ?? ""); } }
+		public string DisplayName { get { return Title; } }
+		public string ContextPath { get { return Convert.ToString(Properties.GetValue("SI_CONTEXT_PATH")); } }
+		public string Url { get { return Convert.ToString(Properties.GetValue("SI_URL")); } }
+		public string HelpUrl { get { return Convert.ToString(Properties.GetValue("SI_HELP_URL") ?? ""); } }
+		public string Type { get { return Convert.ToString(Properties.GetValue("SI_ACTION_TYPE") ?? ""); } }
 
 		internal static ClientAction Find(InfoStore store, int id)
 		{
 			InfoObjects o = store.Query("SELECT * FROM CI_APPOBJECTS WHERE SI_KIND='ClientAction' AND SI_ID=" + id);
 			if (o.Count == 0) throw new ClientActionException("Client action " + id + " not found.");
-			return new ClientAction(o[1]);
+			return (ClientAction)o[1];
 		}
 	}
 
@@ -57,6 +53,8 @@ namespace BusinessObjects.Enterprise.WebUtil.clientaction
 				}
 			if (actions.Count == 0) actions.Add(actionId);
 		}
+
+		public ActionSequence(int actionId, string context, InfoStore store, int[] objIds, CultureInfo locale) : this(actionId, context, null, store, objIds, locale) { }
 
 		/// <summary>The sequence kept in the delta store by Store.</summary>
 		public ActionSequence(DeltaStore deltaStore, int actionId, string context)

@@ -57,8 +57,8 @@ namespace BusinessObjects.AnalyticalReporting.Shared
                     locale = new CultureInfo(strLanguage);
                 bundle = Utility.GetResourceSet(locale);
 
-                url = new StringBuilder(rpContextPath + Session["postBackUrl"]);
-                IEnumerator keys = Request.Params.GetEnumerator();
+                url = new StringBuilder(rpContextPath + Session["postBackUrl"] + "?");
+                IEnumerator keys = Request.Params.AllKeys.GetEnumerator();
 
                 while (keys.MoveNext())
                 {

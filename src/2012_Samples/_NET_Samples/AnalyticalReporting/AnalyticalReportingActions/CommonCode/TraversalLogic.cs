@@ -547,7 +547,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared
             InfoStore	iStore
         )
         {
-            if (currObj.Properties[WebutilConstants.SI_LAST_SUCCESSFUL_INSTANCE_ID].Value == null)
+            if (currObj.Properties[WebutilConstants.SI_LAST_SUCCESSFUL_INSTANCE_ID] == null || currObj.Properties[WebutilConstants.SI_LAST_SUCCESSFUL_INSTANCE_ID].Value == null)
                 return null;
 
             InfoObject lastJobInstance = null;
