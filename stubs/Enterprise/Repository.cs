@@ -9,7 +9,7 @@ using System.Xml;
 
 namespace CrystalDecisions.Enterprise
 {
-	/// <summary>The objects of the stand-in CMS.</summary>
+	/// <summary>The objects of the stand-in CMS. SI_UPDATE_TS, the time of an object's last change, is a long (ticks).</summary>
 	public class Repository
 	{
 		internal class Record
@@ -32,6 +32,7 @@ namespace CrystalDecisions.Enterprise
 			folder = Path.GetDirectoryName(Path.GetFullPath(path));
 			XmlDocument doc = new XmlDocument();
 			doc.Load(path);
+			long loaded = DateTime.UtcNow.Ticks;
 			foreach (XmlNode n in doc.DocumentElement.ChildNodes)
 			{
 				XmlElement e = n as XmlElement;
@@ -39,6 +40,7 @@ namespace CrystalDecisions.Enterprise
 				Record r = new Record();
 				r.Table = e.Name == "systemobject" ? "CI_SYSTEMOBJECTS" : e.Name == "appobject" ? "CI_APPOBJECTS" : "CI_INFOOBJECTS";
 				r.Props = ReadBag(e);
+				if (r.Props["SI_UPDATE_TS"] == null) r.Props.Add("SI_UPDATE_TS", loaded);
 				records.Add(r);
 				nextId = Math.Max(nextId, r.ID + 1);
 			}
@@ -157,7 +159,7 @@ namespace CrystalDecisions.Enterprise
 					records.Add(r);
 				}
 				props.Delete("SI_PATH");
-				props.Add("SI_UPDATE_TS", DateTime.UtcNow);
+				props.Add("SI_UPDATE_TS", Math.Max(DateTime.UtcNow.Ticks, Convert.ToInt64(r.Props == null ? 0 : r.Props.GetValue("SI_UPDATE_TS") ?? 0L) + 1));
 				r.Props = props.Clone();
 				return id;
 			}
