@@ -83,10 +83,6 @@ namespace CrystalDecisions.Enterprise
 
 		/// <summary>Deletes the object from the repository at once.</summary>
 		public void DeleteNow() { Repository.Current.Delete(ID); }
-
-		/// <summary>The object seen through another plug-in's interface: the object of that kind itself.</summary>
-		public InfoObject GetPluginInterface(string kind) { return this; }
-		public InfoObject PluginInterface { get { return this; } }
 	}
 
 	public partial class InfoStore

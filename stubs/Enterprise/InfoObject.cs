@@ -84,7 +84,7 @@ namespace CrystalDecisions.Enterprise
 			return p.Properties;
 		}
 
-		public SchedulingInfo SchedulingInfo { get { return new SchedulingInfo(Bag("SI_SCHEDULEINFO")); } }
+		public SchedulingInfo SchedulingInfo { get { return new SchedulingInfo(Bag("SI_SCHEDULEINFO")) { owner = props }; } }
 		public ProcessingInfo ProcessingInfo { get { return new ProcessingInfo(Bag("SI_PROCESSINFO")); } }
 		public SecurityInfo SecurityInfo { get { return new SecurityInfo(this); } }
 		public Files Files { get { return new Files(this); } }
@@ -188,6 +188,16 @@ namespace CrystalDecisions.Enterprise
 		}
 	}
 
+	/// <summary>A file stored with an object: its name relative to the repository's folder.</summary>
+	public class StoredFile
+	{
+		private readonly string name;
+		public StoredFile(string name) { this.name = name; }
+		public string Name { get { return name; } }
+		public static implicit operator string(StoredFile f) { return f == null ? null : f.name; }
+		public override string ToString() { return name; }
+	}
+
 	/// <summary>The files stored with an object (SI_FILES: SI_NUM_FILES, SI_FILE1...), in the repository's folder.</summary>
 	public class Files
 	{
@@ -195,7 +205,7 @@ namespace CrystalDecisions.Enterprise
 		public Files(InfoObject obj) { this.obj = obj; }
 		private Properties Bag { get { return obj.Bag("SI_FILES"); } }
 		public int Count { get { object v = Bag.GetValue("SI_NUM_FILES"); return v == null ? 0 : Convert.ToInt32(v); } }
-		public string this[int index] { get { return Convert.ToString(Bag.GetValue("SI_FILE" + index)); } }
+		public StoredFile this[int index] { get { return new StoredFile(Convert.ToString(Bag.GetValue("SI_FILE" + index))); } }
 
 		/// <summary>The full path of a stored file.</summary>
 		public string GetPath(int index) { return Path.Combine(Repository.Current.DataFolder, this[index]); }

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 namespace CrystalDecisions.Enterprise
 {
 	[Flags]
-	public enum CePropFlags { cePropFlagNone = 0, cePropFlagBag = 1 }
+	public enum CePropFlags { cePropFlagNone = 0, cePropFlagBag = 0x08000000, cePropFlagContainer = 0x20000000 }
 
 	/// <summary>A named value; a bag property holds nested properties.</summary>
 	public class Property
@@ -28,6 +28,9 @@ namespace CrystalDecisions.Enterprise
 		/// <summary>The nested properties; a scalar becomes a bag when properties are added to it.</summary>
 		public Properties Properties { get { if (bag == null) bag = new Properties(); return bag; } }
 		public bool IsBag { get { return bag != null; } }
+
+		/// <summary>cePropFlagBag for a bag; a value (a number, a text, a date...) carries cePropFlagContainer.</summary>
+		public CePropFlags Flags { get { return bag != null ? CePropFlags.cePropFlagBag : CePropFlags.cePropFlagContainer; } }
 
 		public override string ToString() { return val == null ? (bag == null ? "" : bag.ToString()) : Convert.ToString(val, System.Globalization.CultureInfo.InvariantCulture); }
 

@@ -81,10 +81,12 @@ namespace CrystalDecisions.Enterprise
 			{
 				XmlElement ce = c as XmlElement;
 				if (ce == null) continue;
+				// a numbered item ("1", "2"... in the platform's lists) is written _1, _2...
+				string name = ce.Name.Length > 1 && ce.Name[0] == '_' && char.IsDigit(ce.Name[1]) ? ce.Name.Substring(1) : ce.Name;
 				if (ce.HasAttributes || ce.HasChildNodes && ce.FirstChild is XmlElement || !ce.HasChildNodes)
-					props.Add(ce.Name, ReadBag(ce), CePropFlags.cePropFlagBag);
+					props.Add(name, ReadBag(ce), CePropFlags.cePropFlagBag);
 				else
-					props.Add(ce.Name, ce.GetAttribute("type") == "string" ? (object)ce.InnerText : ParseValue(ce.InnerText));
+					props.Add(name, ce.GetAttribute("type") == "string" ? (object)ce.InnerText : ParseValue(ce.InnerText));
 			}
 			return props;
 		}
