@@ -83,6 +83,49 @@ namespace CrystalDecisions.Enterprise.Host
 		}
 	}
 
+	/// <summary>InfoView/done.aspx: the end of a client action or sequence (result=done|cancel). When the schedule
+	/// sequence is done, the host schedules the object: a new pending instance of it, with its schedule and processing
+	/// settings, under the object.</summary>
+	public class DoneHandler : HostHandler
+	{
+		public const string SCHEDULE_CONTEXT = "schedule";
+
+		public override void ProcessRequest(HttpContext context)
+		{
+			EnterpriseSession es = context.Session[ActionHelper.SESSION_KEY] as EnterpriseSession;
+			string result = context.Request["result"];
+			string message = "cancel".Equals(result) ? "Cancelled." : "Done.";
+			int id;
+			if (es != null && "done".Equals(result) && SCHEDULE_CONTEXT.Equals(context.Request[ActionHelper.CONTEXT_PARAM]) && int.TryParse(context.Request[ActionHelper.OBJID_PARAM], out id))
+			{
+				InfoObjects objs = es.InfoStore.Query("SELECT * FROM CI_INFOOBJECTS WHERE SI_ID=" + id);
+				if (objs.Count > 0)
+					message = "Scheduled: " + H(objs[1].Title) + " (instance " + Schedule(es, objs[1]) + ").";
+			}
+			context.Response.ContentType = "text/html; charset=utf-8";
+			context.Response.Write("<html><head><script type=\"text/javascript\">if (parent && parent != window && parent.onClientActionDone) parent.onClientActionDone(\""
+				+ BusinessObjects.Enterprise.WebUtil.Encoder.EncodeJS(result) + "\");</script></head><body><p id=\"result\">" + message
+				+ "</p><p><a href=\"" + Url(START_PAGE) + "\">InfoView</a></p></body></html>");
+		}
+
+		/// <summary>A new pending instance of the object, owned by the user; returns its id.</summary>
+		public static int Schedule(EnterpriseSession es, InfoObject obj)
+		{
+			Properties p = Repository.Current.GetProperties(obj.ID);
+			p.Delete("SI_ID");
+			p.Delete("SI_CUID");
+			p.Delete("SI_CREATION_TIME");
+			p.Delete("SI_LAST_SUCCESSFUL_INSTANCE_ID");
+			p.Add("SI_PARENTID", obj.ID);
+			p.Add("SI_INSTANCE", true);
+			p.Add("SI_SCHEDULE_STATUS", 9);
+			p.Add("SI_OWNERID", es.UserInfo.UserId);
+			p.Add("SI_OWNER", es.UserInfo.UserName);
+			p.Add("SI_NEXTRUNTIME", DateTime.UtcNow);
+			return Repository.Current.Save(p, "CI_INFOOBJECTS");
+		}
+	}
+
 	/// <summary>InfoView/start.aspx: the folders, the objects of one folder (folder parameter, Public Folders by default)
 	/// and the client actions (CI_APPOBJECTS, kind ClientAction) that apply to each object's kind, and to the folder's.</summary>
 	public class StartHandler : HostHandler

@@ -111,15 +111,14 @@ namespace BusinessObjects.Enterprise.WebUtil.clientaction
 			return sb.ToString();
 		}
 
-		/// <summary>Ends a sequence: tells the host (the parent window, or the start page) that it is done or cancelled.</summary>
+		/// <summary>Ends a sequence: hands the result to the host's done page (InfoView/done.aspx), which schedules the
+		/// object when the sequence was the schedule dialog, then tells the parent window or goes back to the start page.</summary>
 		public static void OnDoneOrCancelCallback(HttpResponse response, string contextPath, string doneOrCancel, string actionId)
 		{
-			string start = VirtualPathUtility.ToAbsolute("~/InfoView/start.aspx");
-			response.Clear();
-			response.Write("<html><head><script type=\"text/javascript\">if (parent && parent != window && parent.onClientActionDone) parent.onClientActionDone(\""
-				+ Encoder.EncodeJS(doneOrCancel) + "\", \"" + Encoder.EncodeJS(actionId) + "\");</script></head><body><p id=\"result\">" + HttpUtility.HtmlEncode(doneOrCancel)
-				+ "</p><p><a href=\"" + start + "\">InfoView</a></p></body></html>");
-			response.End();
+			HttpRequest request = HttpContext.Current.Request;
+			string url = VirtualPathUtility.ToAbsolute("~/InfoView/done.aspx") + "?result=" + HttpUtility.UrlEncode(doneOrCancel) + "&" + ACTION_ID_PARAM + "=" + HttpUtility.UrlEncode(actionId)
+				+ "&" + OBJID_PARAM + "=" + HttpUtility.UrlEncode(request[OBJID_PARAM] ?? "") + "&" + CONTEXT_PARAM + "=" + HttpUtility.UrlEncode(request[CONTEXT_PARAM] ?? "");
+			response.Redirect(url, true);
 		}
 
 		/// <summary>Tells the parent page (a single-page sequence) to submit its next step.</summary>

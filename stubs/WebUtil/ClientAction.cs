@@ -45,11 +45,14 @@ namespace BusinessObjects.Enterprise.WebUtil.clientaction
 			this.current = actionId;
 			this.context = context ?? "";
 			this.store = store;
+			string kind = null;
+			if (objIds != null && objIds.Length > 0)
+				foreach (InfoObject o in store.Query("SELECT SI_KIND FROM CI_INFOOBJECTS, CI_APPOBJECTS, CI_SYSTEMOBJECTS WHERE SI_ID=" + objIds[0])) kind = o.Kind;
 			if (this.context.Length > 0)
 				foreach (InfoObject seq in store.Query("SELECT * FROM CI_APPOBJECTS WHERE SI_KIND='ClientActionSequence' AND SI_NAME='" + LogicUtils.QuoteObjectProp(this.context) + "'"))
 				{
 					List<int> ids = Ids(Convert.ToString(seq.Properties.GetValue(ACTIONS)));
-					if (ids.Contains(actionId)) { actions = ids; break; }
+					if (ids.Contains(actionId) && (kind == null || Array.IndexOf(Convert.ToString(seq.Properties.GetValue("SI_ACTION_KINDS") ?? kind).Split(','), kind) >= 0)) { actions = ids; break; }
 				}
 			if (actions.Count == 0) actions.Add(actionId);
 		}
