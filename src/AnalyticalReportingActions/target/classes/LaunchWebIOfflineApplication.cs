@@ -109,7 +109,7 @@ namespace AnalyticalReporting.PlatformActions.Webi_Common
                     return "";
 
                 string language  = locale.TwoLetterISOLanguageName;
-                string country = locale.NativeName;
+                string country = locale.IsNeutralCulture ? "" : new System.Globalization.RegionInfo(locale.Name).TwoLetterISORegionName;
                 
                 return language + (country.Equals("") ? "" : "_" + country);
             }

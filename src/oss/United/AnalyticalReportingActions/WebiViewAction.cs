@@ -45,7 +45,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
             DeltaStore deltaStore = null; //from Hob currently
             if (objs != null && objs.Count > 0)
             {
-                tmpObj = objs[0];
+                tmpObj = objs[1];
                 deltaStore = (DeltaStore)tmpObj;
             }
 

@@ -37,7 +37,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
         private void Page_Load(object sender, System.EventArgs e)
         {
            string strProductId = Request[ActionHelper.APP_KIND_PARAM];
-           string sEntry = Request["strEntry"];
+           string sEntry = Request["sEntry"];
            String objID = Request[ActionHelper.OBJID_PARAM];
 
            if (objID == null && sEntry == null)
@@ -118,6 +118,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
                     deltaStore.Save();
                 }
             }
+            else
+                actionSequence = new ActionSequence(deltaStore, int.Parse(ActionHelper.GetParameter(Request, infoTempObj, ActionHelper.ACTION_ID_PARAM)), ActionHelper.GetParameter(Request, infoTempObj, ActionHelper.CONTEXT_PARAM));
 
             /** Build the deltaStore and actionseqeunce info to query parameter */
 

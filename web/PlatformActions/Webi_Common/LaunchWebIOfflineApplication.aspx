@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="false" Inherits="AnalyticalReporting.PlatformActions.Webi_Common.LaunchWebIOfflineApplication" %>
