@@ -110,7 +110,8 @@ namespace BusinessObjects.Enterprise.Desktop
 			entry.Add("SI_PROCESSINFO", copy, CePropFlags.cePropFlagBag);
 		}
 
-		/// <summary>The documents of the publication that it processes (reports, not static documents), in its order.</summary>
+		/// <summary>The documents of the publication that it processes (reports, not static documents), in its order, each
+		/// with the processing settings that the publication keeps for it (when it keeps some).</summary>
 		private List<InfoObject> SchedulableDocuments
 		{
 			get
@@ -123,6 +124,11 @@ namespace BusinessObjects.Enterprise.Desktop
 				foreach (object id in Documents)
 					foreach (InfoObject o in found)
 						if (o.ID == (int)id && Array.IndexOf(schedulableKinds, o.Kind) >= 0) docs.Add(o);
+				foreach (InfoObject o in docs)
+				{
+					Properties kept = GetDocumentProcessingInfo(o.ID);
+					if (kept != null) o.Properties.Add("SI_PROCESSINFO", kept.Clone(), CePropFlags.cePropFlagBag);
+				}
 				return docs;
 			}
 		}

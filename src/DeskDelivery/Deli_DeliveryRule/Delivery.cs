@@ -5,7 +5,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using CrystalDecisions.Enterprise;
-using CrystalDecisions.Enterprise.InfoStore;
+using CeKind = CrystalDecisions.Enterprise.InfoStore.CeKind;
 using BusinessObjects.Enterprise.WebUtil;
 using BusinessObjects.Enterprise.WebUtil.components.model;
 using BusinessObjects.Enterprise.WebUtil.components.clientaction;
@@ -18,6 +18,7 @@ using BusinessObjects.AnalyticalReporting.Shared;
 
 namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_DeliveryRule
 {
+	using Publication = BusinessObjects.Enterprise.Desktop.Publication;
 	/// <summary>
 	/// Code-behind for the delivery rule page of a publication. It lets the user set a delivery
 	/// rule condition for each scheduled document and a global delivery rule for the publication.
@@ -161,6 +162,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_DeliveryRule
             ts.Value = GetLastUpdateTS();
             deltaId.Value = GetTempObjectID();
             reportName.Value = m_scheduledReportName;                
+            globalReportID.Value = this.deliveryBean.GlobalReportID;
         }
 
         protected void PopulateStaticItems()
@@ -173,13 +175,13 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_DeliveryRule
                 previousReportId = reportFormula.ReportId;
                 Response.Write("<tr>");
 
-                Response.Write("<td><asp:Label>" + this.rSet.GetString("deliveryrule.document.name.colon"));
-                Response.Write("</asp:Label></td>");
+                Response.Write("<td><span>" + this.rSet.GetString("deliveryrule.document.name.colon"));
+                Response.Write("</span></td>");
 
                 Response.Write("<td>");
                 Response.Write(Encoder.EncodeHTML(reportFormula.ReportName));
                 Response.Write("</td>");
-                Response.Write("<td><asp:label>" + this.rSet.GetString("deliveryrule.condition.colon") + " &nbsp;</asp:label></td>");
+                Response.Write("<td><span>" + this.rSet.GetString("deliveryrule.condition.colon") + " &nbsp;</span></td>");
                 Response.Write("<td><input type=\"text\" name='" + Server.HtmlEncode(reportFormula.ReportId.ToString()) + ":formula'" + " value='" + Encoder.EncodeHTML(reportFormula.Formula) + "'" + " size=\"40\"></td>"); 
                 Response.Write("</tr>");
             }
@@ -202,6 +204,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_DeliveryRule
             }
             else
             {
+                base.InitBean(request);
                 this.deliveryBean = (Delivery)this.Session["deliveryBean"];
 
                 this.deliveryBean.GlobalReportID = this.Request.Form["globalReportID"];
@@ -309,6 +312,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_DeliveryRule
 				for (int i = 0; i < pub.GetSchedulableDocumentsCount(); i++)
 				{
 					InfoObject report = pub.GetSchedulableDocumentsItem(i);					
+					if (!report.Kind.Equals(CrystalDecisions.Enterprise.InfoStore.CeKind.FullClient)) continue;
 					FullClient tempFullClient = (FullClient)report.GetPluginInterface(CrystalDecisions.Enterprise.InfoStore.CeKind.FullClient);
 					int reportId = tempFullClient.ID;
 					string reportName = tempFullClient.Title;

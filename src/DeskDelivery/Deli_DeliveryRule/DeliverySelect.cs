@@ -10,7 +10,7 @@ using System.Web.UI.HtmlControls;
 using System.IO;
 
 using CrystalDecisions.Enterprise;
-using CrystalDecisions.Enterprise.InfoStore;
+using CeKind = CrystalDecisions.Enterprise.InfoStore.CeKind;
 
 using BusinessObjects.AnalyticalReporting.Shared;
 
@@ -97,7 +97,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_DeliveryRule
 
             this.m_enterpriseSession = (EnterpriseSession)Session["es"];
 			
-            base.Init(Request);
+            this.InitBean(Request);
             this.PopulateUREControl();
                         
             deltaId.Value = base.GetTempObjectID();

@@ -2,7 +2,7 @@ using BusinessObjects.Components.Explorer.Model.Impl;
 using BusinessObjects.Components.Explorer.Util;
 using BusinessObjects.Components.Explorer.UI.Impl;
 using System.Globalization;
-using CrystalDecisions.Enterprise.InfoStore;
+using CeKind = CrystalDecisions.Enterprise.InfoStore.CeKind;
 using CrystalDecisions.Enterprise;
 using System.Collections;
 using System;
