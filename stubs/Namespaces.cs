@@ -14,3 +14,4 @@ namespace BusinessObjects.Components.Explorer.Model.Impl { internal class Namesp
 namespace BusinessObjects.Components.Explorer.Model.Sdk { internal class NamespaceMarker { } }
 namespace CrystalDecisions.Enterprise.Framework { internal class NamespaceMarker { } }
 namespace CrystalDecisions.Enterprise.Utils { internal class NamespaceMarker { } }
+namespace BusinessObjects.CELIB { internal class NamespaceMarker { } }

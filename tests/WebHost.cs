@@ -93,9 +93,12 @@ namespace AnalyticalReporting.Tests
 		{
 			get
 			{
-				if (host == null)
-					host = (PageHost)ApplicationHost.CreateApplicationHost(typeof(PageHost), "/AnalyticalReporting", WebRoot);
-				return host;
+				lock (typeof(Browser))
+				{
+					if (host == null)
+						host = (PageHost)ApplicationHost.CreateApplicationHost(typeof(PageHost), "/AnalyticalReporting", WebRoot);
+					return host;
+				}
 			}
 		}
 

@@ -6,7 +6,7 @@ using System.Web;
 using System.Web.UI.WebControls;
 using BusinessObjects.AnalyticalReporting.Shared;
 using BusinessObjects.Enterprise.Desktop;
-using BusinessObjects.Enterprise.Properties.Internal;
+using PropertyIds = CrystalDecisions.Enterprise.PropertyIds;
 using BusinessObjects.Enterprise.WebUtil;
 using BusinessObjects.Enterprise.WebUtil.clientaction;
 using BusinessObjects.CELIB;
@@ -64,8 +64,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 			
 			int tmpObjId = int.Parse(Request[ActionHelper.TEMPOBJID_PARAM]);
 			InfoObjects infoObjs = ti.GetInfoObjects(infoStore, new int[] {tmpObjId}, Utility.TEMPOBJ_PROPS);
-			InfoObject tmpInfoObj = (InfoObject)infoObjs[1];
-			if (infoObjs.Count == 0) throw new Exception();
+			InfoObject tmpInfoObj = infoObjs.Count > 0 ? (InfoObject)infoObjs[1] : null;
 			
 			int userId = 0;
 			String userIdStr = ActionHelper.GetParameter(Request, tmpInfoObj, ActionHelper.OBJID_PARAM);

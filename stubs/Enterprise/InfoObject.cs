@@ -42,7 +42,7 @@ namespace CrystalDecisions.Enterprise
 
 		public InfoObject() { props = new Properties(); }
 
-		internal void Init(Properties p, InfoStore s, string t) { props = p; store = s; if (t != null) table = t; }
+		internal void Init(Properties p, InfoStore s, string t) { props = p; store = s; if (t != null) table = t; loaded = p.Clone(); }
 
 		/// <summary>Kinds of object that have their own class (marked with KindAttribute); others are plain InfoObjects.</summary>
 		private static readonly Dictionary<string, Type> kinds = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);

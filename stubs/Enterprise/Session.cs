@@ -197,7 +197,7 @@ namespace CrystalDecisions.Enterprise
 			foreach (InfoObject o in objects)
 			{
 				o.store = this;
-				Repository.Current.Save(o.Properties, o.table);
+				o.WriteToRepository();
 			}
 		}
 

@@ -84,7 +84,7 @@ namespace CrystalDecisions.Enterprise.Host
 	}
 
 	/// <summary>InfoView/start.aspx: the folders, the objects of one folder (folder parameter, Public Folders by default)
-	/// and the client actions (CI_APPOBJECTS, kind ClientAction) that apply to each object's kind.</summary>
+	/// and the client actions (CI_APPOBJECTS, kind ClientAction) that apply to each object's kind, and to the user's own object.</summary>
 	public class StartHandler : HostHandler
 	{
 		public const int PUBLIC_FOLDERS = 23;
@@ -112,6 +112,12 @@ namespace CrystalDecisions.Enterprise.Host
 
 			InfoObjects actions = store.Query("SELECT * FROM CI_APPOBJECTS WHERE SI_KIND='ClientAction' ORDER BY SI_NAME");
 			InfoObjects sequences = store.Query("SELECT * FROM CI_APPOBJECTS WHERE SI_KIND='ClientActionSequence' ORDER BY SI_NAME");
+			InfoObjects user = store.Query("SELECT * FROM CI_SYSTEMOBJECTS WHERE SI_ID=" + es.UserInfo.UserId);
+			sb.Append("<p>Your settings: ");
+			foreach (InfoObject a in actions)
+				if (user.Count > 0 && AppliesTo(a, user[1].Kind))
+					sb.Append("<a class=\"action\" href=\"" + H(ActionUrl(a, user[1], folder, service, "")) + "\">" + H(a.Title) + "</a> ");
+			sb.Append("</p>");
 			InfoObjects current = store.Query("SELECT * FROM CI_INFOOBJECTS WHERE SI_ID=" + folder);
 			sb.Append("<h2>" + H(current.Count > 0 ? current[1].Title : "") + "</h2><table><tr><th>Name</th><th>Kind</th><th>Actions</th></tr>");
 			foreach (InfoObject o in Objects(store, "SELECT * FROM CI_INFOOBJECTS WHERE SI_PARENTID=" + folder + " AND SI_KIND != 'Folder' AND SI_INSTANCE != true ORDER BY SI_NAME"))

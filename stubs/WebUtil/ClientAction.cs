@@ -58,6 +58,9 @@ namespace BusinessObjects.Enterprise.WebUtil.clientaction
 			if (actions.Count == 0) actions.Add(actionId);
 		}
 
+		/// <summary>A new sequence, whatever the application.</summary>
+		public ActionSequence(int actionId, string context, InfoStore store, int[] objIds, CultureInfo locale) : this(actionId, context, null, store, objIds, locale) { }
+
 		/// <summary>The sequence kept in the delta store by Store.</summary>
 		public ActionSequence(DeltaStore deltaStore, int actionId, string context)
 		{

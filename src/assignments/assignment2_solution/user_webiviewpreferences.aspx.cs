@@ -13,7 +13,7 @@ using BusinessObjects.Enterprise.WebUtil;
 using BusinessObjects.Enterprise.Desktop;
 using BusinessObjects.Enterprise.WebUtil.clientaction;
 using BusinessObjects.Enterprise.WebUtil.components.clientaction;
-using BusinessObjects.Enterprise.Properties.Internal;
+using PropertyIds = CrystalDecisions.Enterprise.PropertyIds;
 using BusinessObjects.AnalyticalReporting.Shared;
 using User = CrystalDecisions.Enterprise.Desktop.User;
 
@@ -239,7 +239,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
             try
             {
                 wizProperty = session.UserInfo.GetProfileString(UserProfile_DESKTOP_SETTINGS); // SSO
-                wizProperty = wizProperty + "defaultuniv=" + prefForm.M_DefaultUnvConn;
+                wizProperty = wizProperty + "&defaultuniv=" + prefForm.M_DefaultUnvConn;
             }
             catch (BusinessObjects.Enterprise.Exception.SDKException)
             {

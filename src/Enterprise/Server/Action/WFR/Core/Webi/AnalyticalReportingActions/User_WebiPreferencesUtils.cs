@@ -229,7 +229,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
                 M_SaveAsXLSOptimized = viewMode;
 
             // [WebI] Use UCL
-            viewMode = request["UCL"];
+            viewMode = request["useUCL"];
             if ( viewMode != null && !"".Equals(viewMode))
                 M_UseUCL = viewMode;
 
