@@ -1,4 +1,3 @@
 // Stand-in for the BusinessObjects Enterprise platform: namespaces that the Desktop Intelligence open actions import
 // and whose types they do not call.
-namespace BusinessObjects.Publication.ReportManager { internal class DeskiNamespaceMarker { } }
 namespace BusinessObjects.Components.Explorer.UI { internal class DeskiNamespaceMarker { } }

@@ -13,7 +13,7 @@ using BusinessObjects.Enterprise.WebUtil.components.clientaction;
 using CrystalDecisions.Enterprise;
 using CeKind = CrystalDecisions.Enterprise.InfoStore.CeKind;
 using BusinessObjects.Enterprise.Exception;
-using BusinessObjects.Enterprise.Properties.Internal;
+using PropertyIds = CrystalDecisions.Enterprise.PropertyIds;
 using BusinessObjects.Enterprise.Desktop;
 using BusinessObjects.ReportEngine;
 using BusinessObjects.AnalyticalReporting.Shared;
@@ -149,7 +149,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_Format
 				//old style just bail early and redirect within my context
 				else
 				{
-					long updateTime = PropertyIds.SI_UPDATE_TS;
+					long updateTime = (long)iObject.Properties[PropertyIds.SI_UPDATE_TS].Value;
 					HttpContext.Current.Session[ActionHelper.TIMESTAMP_PARAM] = updateTime.ToString();
 				}
 			}
@@ -222,7 +222,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_Format
 							if(docPropCollection == null)
 							{
 								string propSet = Utility.DESKI_PROPS;
-								string query = "SELECT" + propSet + "FROM CI_APPOBJECTS, CI_SYSTEMOBJECTS, CI_INFOOBJECTS WHERE SI_ID=" + docID;
+								string query = "SELECT " + propSet + " FROM CI_APPOBJECTS, CI_SYSTEMOBJECTS, CI_INFOOBJECTS WHERE SI_ID=" + docID;
 								Query qry = new Query(query);
 								InfoObjects iObjs = traversalLogic.GetInfoObjects(GetInfoStore(Request, Response), qry);
 								InfoObject iOb = null;
@@ -259,6 +259,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_Format
 						docs.Add(docWrap);
 					}
 				}
+				iObject = infoObjs[1];
 				bean.CurrentFormat = CeKind.FullClient;
 				bean.Documents = docs;
 			}
@@ -280,7 +281,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_Format
 				if(tempObj == null)
 				{
 					//check to make sure objects didnt change on us
-					long currentTS = PropertyIds.SI_UPDATE_TS;
+					long currentTS = (long)iObject.Properties[PropertyIds.SI_UPDATE_TS].Value;
 					long requestTS = long.Parse(Request[ActionHelper.TIMESTAMP_PARAM]);
 					if(currentTS != requestTS)
 					{

@@ -12,7 +12,6 @@ using BusinessObjects.Enterprise.WebUtil;
 using BusinessObjects.Enterprise.WebUtil.clientaction;
 using BusinessObjects.Enterprise.Desktop;
 using BusinessObjects.AnalyticalReporting.Shared;
-using BusinessObjects.Publication.ReportManager;
 using BusinessObjects.Enterprise.WebUtil.components.clientaction;
 using BusinessObjects.Components.Explorer.UI;
 
