@@ -48,14 +48,14 @@ namespace BusinessObjects.Enterprise.Desktop
 	using BusinessObjects.Enterprise.Infostore;
 
 	/// <summary>Values of a prompt: the SI_VALUES bag of the prompt.</summary>
-	public class PromptValues : IEnumerable
+	public partial class PromptValues : IEnumerable
 	{
 		protected readonly Properties bag;
 		public PromptValues(Properties bag) { this.bag = bag; }
-		public int Count { get { return bag.Count; } }
+		public int Count { get { int n = 0; foreach (Property p in bag) if (p.Name != "SI_TOTAL") n++; return n; } }
 		public void Clear() { bag.Clear(); }
 		public void Add(object value) { bag.Add("V" + (bag.Count + 1), value); }
-		public IEnumerator GetEnumerator() { ArrayList l = new ArrayList(); foreach (Property p in bag) l.Add(p.Value); return l.GetEnumerator(); }
+		public IEnumerator GetEnumerator() { ArrayList l = new ArrayList(); foreach (Property p in bag) if (p.Name != "SI_TOTAL") l.Add(p.Value); return l.GetEnumerator(); }
 	}
 
 	public class FullClientPromptValues : PromptValues { public FullClientPromptValues(Properties bag) : base(bag) { } }
@@ -78,7 +78,7 @@ namespace BusinessObjects.Enterprise.Desktop
 	}
 
 	/// <summary>The prompts of a document: one nested bag per prompt in the processing info.</summary>
-	public class WebiPrompts : IEnumerable
+	public partial class WebiPrompts : IEnumerable
 	{
 		protected readonly Properties bag;
 		public WebiPrompts(Properties bag) { this.bag = bag; }
@@ -87,7 +87,7 @@ namespace BusinessObjects.Enterprise.Desktop
 		public IEnumerator GetEnumerator() { ArrayList l = new ArrayList(); foreach (Property p in bag) if (p.IsBag) l.Add(Make(p.Properties)); return l.GetEnumerator(); }
 	}
 
-	public class FullClientPrompts : WebiPrompts
+	public partial class FullClientPrompts : WebiPrompts
 	{
 		public FullClientPrompts(Properties bag) : base(bag) { }
 		protected override object Make(Properties p) { return new FullClientPrompt(p); }

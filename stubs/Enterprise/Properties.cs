@@ -23,7 +23,15 @@ namespace CrystalDecisions.Enterprise
 
 		public string Name { get { return name; } }
 		public int ID { get { return PropertyIds.IdOf(name); } }
-		public object Value { get { return bag != null ? bag : val; } set { if (value is Properties) bag = (Properties)value; else { val = value; bag = null; } } }
+		public object Value { get { return bag != null ? bag : val; } set { if (value is Properties) bag = (Properties)value; else { val = KeepType(value); bag = null; } } }
+
+		/// <summary>Text set on a number, a flag or a date keeps the property's type when it reads as one.</summary>
+		private object KeepType(object value)
+		{
+			if (!(value is string) || val == null || val is string || !(val is IConvertible)) return value;
+			try { return Convert.ChangeType(value, val.GetType(), System.Globalization.CultureInfo.InvariantCulture); }
+			catch (Exception) { return value; }
+		}
 
 		/// <summary>The nested properties; a scalar becomes a bag when properties are added to it.</summary>
 		public Properties Properties { get { if (bag == null) bag = new Properties(); return bag; } }

@@ -302,7 +302,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
             try
             {
                 preCacheOutputsProp = 
-                    infoObject.ProcessingInfo.Properties["SI_PRECACHE_OUTPUTS"];
+                    infoObject.ProcessingInfo.Properties["SI_PRECACHE_OUTPUTS"] ?? infoObject.ProcessingInfo.Properties.Add("SI_PRECACHE_OUTPUTS", "", CePropFlags.cePropFlagBag);
             }
             catch (Exception e)
             {

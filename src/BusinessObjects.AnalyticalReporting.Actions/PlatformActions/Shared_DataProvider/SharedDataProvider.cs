@@ -810,7 +810,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
 
                 newObjKind = CrystalDecisions.Enterprise.InfoStore.CeKind.Publication;
 
-                infoObjects = GetNewInfoObjectsFromDelta((DeltaStore)deltaStore, newObjKind);
+                infoObjects = this.GetNewInfoObjectsFromDelta((DeltaStore)deltaStore, newObjKind);
                 infoObject = infoObjects[1];
             }
             else
@@ -1099,7 +1099,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
                     String oId = Request.Params.Get(ActionHelper.OBJID_PARAM);
                     if (oId == null || oId.Equals(""))
                     {
-                        SetNewInfoObjectsToDelta(infoObject, deltaStore);
+                        this.SetNewInfoObjectsToDelta(infoObject, deltaStore);
                         deltaStore.Save();
                     }
                     else
@@ -1542,33 +1542,6 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
             {
                 return contextPath;
             }
-        }
-
-        private InfoObjects GetNewInfoObjectsFromDelta(DeltaStore deltaStore, String kind)
-        {
-            PluginInfo pluginInfo;
-
-            // Create a collection
-            pluginInfo = ClientUtils.GetInfoStore(session).PluginManager.GetPluginInfo(kind);
-            InfoObjects infoObjects = ClientUtils.GetInfoStore(session).NewInfoObjectCollection();
-            InfoObject infoObject = infoObjects.Add(pluginInfo);
-
-            infoObject.Properties.Add(WebutilConstants.SI_UPDATE_TS, new DateTime());
-
-            if (deltaStore != null)
-            {
-                deltaStore.SetupProperties();
-                String delta = deltaStore.GetStoredDelta(ActionHelper.NEWINFOOBJECT_DELTA_PARAM);
-                infoObject.ApplyDelta(delta);
-            }
-
-            return infoObjects;
-        }
-
-        private void SetNewInfoObjectsToDelta(InfoObject infoObject, DeltaStore deltaStore)
-        {
-            infoObject.Properties.Add(WebutilConstants.SI_UPDATE_TS, new DateTime());
-            deltaStore.SetDeltaParams(ActionHelper.NEWINFOOBJECT_DELTA_PARAM, infoObject.Delta);
         }
 
         private static void CallParentSubmit(HttpResponse response, String tempDeltaId)

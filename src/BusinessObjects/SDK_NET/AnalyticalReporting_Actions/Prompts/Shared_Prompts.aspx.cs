@@ -19,6 +19,8 @@ using BusinessObjects.Enterprise.WebUtil.clientaction;
 
 namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 {
+	using Publication = BusinessObjects.Enterprise.Desktop.Publication;
+
 	public partial class Shared_Prompts : BusinessObjects.Enterprise.WebUtil.components.clientaction.CheckSessionAction {
 		public ActionResourceSet rSet = null;
 		protected Hashtable hiddenParams = new Hashtable();
@@ -73,7 +75,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 					string promptName = prompt.PromptName;
 					string promptValues = prompt.PromptValues;
 
-					Response.Write(Server.HtmlEncode(promptName) + "<tr><td width='10'>&nbsp;</td><td valign='top' width='700'><span title='<%=rSet.GetString(\"promt.promptValuesTooltip\")%>'>" + Server.HtmlEncode(promptValues) + "</span>");					
+					Response.Write(Server.HtmlEncode(promptName) + "<tr><td width='10'>&nbsp;</td><td valign='top' width='700'><span title='" + Server.HtmlEncode(rSet.GetString("promt.promptValuesTooltip")) + "'>" + Server.HtmlEncode(promptValues) + "</span>");					
 					Response.Write("<tr><td width='10'>&nbsp;</td><td valign='top' width='700'>");
 
 					bool isValuesSizeOverflow = prompt.IsValuesSizeOverflow;
@@ -385,7 +387,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 			{
 				// new lob case, create the new lob
 				isNewObject = true;
-				newObjects = GetNewInfoObjectsFromDelta(tempDeltaStore, InfoStore.CeKind.PUBLICATION);
+				newObjects = this.GetNewInfoObjectsFromDelta(tempDeltaStore, InfoStore.CeKind.PUBLICATION);
 				infoObject = newObjects[1];
 				id = infoObject.ID;
 			}
@@ -828,7 +830,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 			// new lob, save the delta
 			if (isNewObject)
 			{
-				SetNewInfoObjectsToDelta(infoObject, deltaStore);
+				this.SetNewInfoObjectsToDelta(infoObject, deltaStore);
 			}
 			// existing lob, update the delta
 			else
