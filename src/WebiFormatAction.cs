@@ -100,7 +100,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Webi_Format
             if (objId == null || objId.Equals(""))
             {
                 isNewPub = true;
-                objs = GetNewInfoObjectsFromDelta(dstor, InfoStore.CeKind.PUBLICATION);
+                objs = this.GetNewInfoObjectsFromDelta(dstor, InfoStore.CeKind.PUBLICATION);
                 infoObj = objs[1];
             }
             else
@@ -568,7 +568,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Webi_Format
                 //if the objects is new, do not store the delta
                 if (isNewObject)
                 {
-                    SetNewInfoObjectsToDelta(infoObject, deltaStore);
+                    this.SetNewInfoObjectsToDelta(infoObject, deltaStore);
                     return;
                 }
 

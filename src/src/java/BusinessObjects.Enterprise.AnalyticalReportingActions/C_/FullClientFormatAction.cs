@@ -94,7 +94,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_Format
 			if(instanceId == null || instanceId.Equals(""))
 			{
 				isNew = true;
-				infoObjs = GetNewInfoObjectsFromDelta((DeltaStore)deltaObj, CeKind.PUBLICATION);
+				infoObjs = this.GetNewInfoObjectsFromDelta((DeltaStore)deltaObj, CeKind.PUBLICATION);
 				iObject = infoObjs[1];
 			}
 			else
@@ -640,7 +640,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_Format
 			try
 			{
 				if (isNewObject)
-					SetNewInfoObjectsToDelta(infoObject, deltaStore);
+					this.SetNewInfoObjectsToDelta(infoObject, deltaStore);
 				else
 				{
 					string delta = infoObject.Delta;
