@@ -11,7 +11,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared
     /// <summary>
     /// This class is used to implement the Admin tasks all together with the JavaBeans.
     /// </summary>
-    public class AdministrationLogic
+    public class AdministrationLogic : IAdministrationLogic
     {
         /// <summary>
         /// Interface for class that acts as a callback from upload command.

@@ -2,7 +2,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination
 {
     using CrystalDecisions.Enterprise.Desktop;
     using CrystalDecisions.Enterprise;
-    using CrystalDecisions.Enterprise.InfoStore;
+    using CeKind = CrystalDecisions.Enterprise.InfoStore.CeKind;
     using System;
     using System.Web;
     using System.Collections;
@@ -10,7 +10,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination
     using BusinessObjects.Enterprise.WebUtil.components.clientaction;
     using BusinessObjects.Enterprise.WebUtil.clientaction;
     using BusinessObjects.Enterprise.Desktop;
-    using BusinessObjects.Enterprise.Exception.SDKException;
+    using InvalidObjectIDException = BusinessObjects.Enterprise.Exception.SDKException.InvalidObjectIDException;
     using BusinessObjects.Enterprise.Dest;
     using System.Text;
     using CrystalDecisions.Enterprise.Dest;
@@ -250,7 +250,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination
                 SetFormatInProcessingInfo(bean, infoObject);
                 if (deltaInfo == null)
                 {
-                    long origTime = ((DateTime)infoObject.Properties[Utility.SI_UPDATE_TS].Value).Millisecond;
+                    long origTime = (long)infoObject.Properties[Utility.SI_UPDATE_TS].Value;
                     long currentTime = long.Parse(Request.Params.Get(ActionHelper.TIMESTAMP_PARAM));
                     if (origTime != currentTime)
                     {

@@ -273,7 +273,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.DeskI_Destination 
                     if(tempObj == null)
                     {
 
-                        long infoObjectTimestamp = ((DateTime) objInfo.Properties["SI_UPDATE_TS"].Value).Millisecond;
+                        long infoObjectTimestamp = (long) objInfo.Properties["SI_UPDATE_TS"].Value;
                         long httpParamTimestamp = Int64.Parse( Request.Params.Get( ActionHelper.TIMESTAMP_PARAM ) );
 
                         if( infoObjectTimestamp != httpParamTimestamp )
@@ -809,7 +809,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.DeskI_Destination 
 
 	    protected void RemovePasswords ( string[] pluginsToLoad, CrystalDecisions.Enterprise.InfoObjects plugins, bool useDefaults, string selectedDestPlugin ) {
 	        for ( int pluginIdx = 0; pluginIdx < pluginsToLoad.Length && pluginIdx < plugins.Count; pluginIdx++ ) {
-	              CrystalDecisions.Enterprise.InfoObject myPlugin = plugins[pluginIdx];
+	              CrystalDecisions.Enterprise.InfoObject myPlugin = plugins[pluginIdx + 1];
 	              string name = myPlugin.Title;
 	              CrystalDecisions.Enterprise.DestinationPlugin plugin = (CrystalDecisions.Enterprise.DestinationPlugin) myPlugin;
 
