@@ -66,7 +66,7 @@ namespace AnalyticalReporting.Tests
 		[Fact]
 		public void DeskiPreferencesStoreTheViewMode()
 		{
-			Browser b = new Browser().LogOn("jsmith", "jsmith1");
+			Browser b = new Browser().LogOn("Administrator", "Admin123");
 			string page = Open(b, "Desktop Intelligence Preferences");
 			Assert.True(Checked(page, "viewmode", "H"));
 			Assert.Contains("done", Submit(b, page, "cmd=ok&viewmode=B"));

@@ -1,4 +1,4 @@
-// Stand-in for the BusinessObjects Enterprise platform: the exceptions that the format steps throw.
+// Stand-in for the BusinessObjects Enterprise platform: the exception for an object id that names no object.
 namespace BusinessObjects.Enterprise.Exception
 {
 	public partial class SDKException
@@ -8,11 +8,5 @@ namespace BusinessObjects.Enterprise.Exception
 		{
 			public InvalidObjectIDException(string id) : base("Invalid object id: " + id + ".") { }
 		}
-	}
-
-	/// <summary>The object changed in the repository while it was being edited.</summary>
-	public class OriginalObjectChangedException : SDKException
-	{
-		public OriginalObjectChangedException() : base("The object has been changed by another user.") { }
 	}
 }
