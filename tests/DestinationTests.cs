@@ -31,7 +31,11 @@ namespace AnalyticalReporting.Tests
 		/// <summary>Chooses the format, then the destination alone, then finishes with its options; returns the host's done page.</summary>
 		private static string Schedule(Browser b, string page, int objId, int actId, string format, string dest, params string[] options)
 		{
-			Reply shown = Open(b, page, objId, actId);
+			return Schedule(b, page, Open(b, page, objId, actId), format, dest, options);
+		}
+
+		internal static string Schedule(Browser b, string page, Reply shown, string format, string dest, params string[] options)
+		{
 			string[] formats = Regex.Matches(shown.Text, "name=\"selectedFormat\" value=\"([^\"]*)\"").Cast<Match>().Select(m => m.Groups[1].Value + (m.Groups[1].Value == format ? "=true" : "=false")).ToArray();
 			shown = Post(b, page, shown, formats.Concat(new[] { "selectedFormat=" + format, "cmdMultiFormat=chgDoc" }).ToArray());
 			shown = Post(b, page, shown, Dests.Select(d => d + "=" + (d == dest ? "on" : "")).Concat(new[] { "cmdMultiFormat=chgDest" }).ToArray());

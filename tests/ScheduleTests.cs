@@ -70,6 +70,13 @@ namespace AnalyticalReporting.Tests
 			Assert.Matches("<input[^>]*id=\"pdfBox\"[^>]*checked", again);
 			Assert.DoesNotMatch("<input[^>]*id=\"xlsBox\"[^>]*checked", again);
 			Assert.Matches("id=\"selectedLocalesListBox\"[^>]*>\\s*<option value=\"1036\">", again);
+
+			// the last step finishes the sequence: the host schedules a pending instance carrying the steps' settings
+			string dest = Next(done);
+			string scheduled = DestinationTests.Schedule(b, dest.Split('?')[0], b.Get(dest), "Pdf", "CrystalEnterprise.DiskUnmanaged", "diskDir=/tmp");
+			string instance = Regex.Match(scheduled, @"Scheduled: Sales Summary \(instance (\d+)\)").Groups[1].Value;
+			Assert.NotEqual("", instance);
+			Assert.Matches("<input[^>]*id=\"pdfBox\"[^>]*checked", b.Get(Regex.Replace(caching, "objId=1001&id=1001", "objId=" + instance + "&id=" + instance).Replace("tempObjId=" + temp, "tempObjId=0")).Text);
 		}
 
 		[Fact]
