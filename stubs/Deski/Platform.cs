@@ -35,7 +35,7 @@ namespace CrystalDecisions.Enterprise
 		}
 
 		/// <summary>Ids of the rights that SecurityInfo.CheckRight checks.</summary>
-		public class CeSecurityID
+		public partial class CeSecurityID
 		{
 			public class Right
 			{

@@ -103,11 +103,12 @@ namespace CrystalDecisions.Enterprise
 			return s;
 		}
 
-		internal IEnumerable<Record> Records { get { return records.ToArray(); } }
+		internal IEnumerable<Record> Records { get { lock (records) return records.ToArray(); } }
 
 		internal Record Find(int id)
 		{
-			foreach (Record r in records) if (r.ID == id) return r;
+			lock (records)
+				foreach (Record r in records) if (r.ID == id) return r;
 			return null;
 		}
 

@@ -1,5 +1,4 @@
 using BusinessObjects.AnalyticalReporting.DynamicRecipients.REDataProvider;
-using BusinessObjects.AnalyticalReporting.PlatformActions.PerDocMapping;
 using BusinessObjects.AnalyticalReporting.Shared;
 using BusinessObjects.Components.Explorer.Attributes;
 using BusinessObjects.Components.Explorer.Model;
@@ -47,6 +46,8 @@ using Encoder = BusinessObjects.Enterprise.WebUtil.Encoder;
 
 namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvider
 {
+    using Publication = BusinessObjects.Enterprise.Desktop.Publication;
+
     [Serializable]
     public class SharedDataProvider : ClientActionPage
     {
@@ -781,7 +782,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
             }
 
             InfoStore Istore = ClientUtils.GetInfoStore(session);
-            TraversalLogic traversalLogic = TraversalLogic.GetInstance();
+            ITraversalLogic traversalLogic = TraversalLogic.GetInstance();
             InfoObjects infoObjects = (deltaStoreID == null) ?
             Istore.NewInfoObjectCollection() :
             traversalLogic.GetInfoObjects(Istore, deltaStoreID, ActionHelper.TEMPOBJ_PROPS);
@@ -798,7 +799,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
 
         private InfoObject GetInfoObject(HttpRequest request, InfoObject deltaStore)
         {
-            TraversalLogic traversalLogic = TraversalLogic.GetInstance();
+            ITraversalLogic traversalLogic = TraversalLogic.GetInstance();
             InfoObject infoObject = null;
             InfoObjects infoObjects = null;
 
@@ -1942,7 +1943,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
                         else
                         {
                             rowText.Add(columns[0], dataRow.ToString());
-                            selectedRecipients.Add(columns[0], dataRow.ToString());
+                            selectedRecipients[columns[0]] = dataRow.ToString();
                         }
                     }
                     else
@@ -2015,7 +2016,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
                         else
                         {
                             rowText.Add(columns[0], dataRow.ToString());
-                            excludedRecipients.Add(columns[0], dataRow.ToString());
+                            excludedRecipients[columns[0]] = dataRow.ToString();
                         }
                     }
                     else

@@ -1,0 +1,57 @@
+// Stand-in for the BusinessObjects Enterprise platform: the members that the dynamic recipients page of a publication
+// calls: the event on which a publication reads its recipients, the root folder's id, the error of an object id that
+// does not exist, the data providers of a desktop document, and the namespaces it imports without calling their types.
+
+namespace CrystalDecisions.Enterprise
+{
+	public partial class InfoStore
+	{
+		public partial class CeSecurityID
+		{
+			/// <summary>Ids of the top folders.</summary>
+			public class Folder
+			{
+				/// <summary>Public Folders.</summary>
+				public const int ROOT = 23;
+			}
+		}
+	}
+}
+
+namespace BusinessObjects.Enterprise.WebUtil
+{
+	public partial class WebutilConstants
+	{
+		/// <summary>The event on which a publication reads its dynamic recipients: the SI_EVENT_ID of its handlers in
+		/// SI_PUBLICATION_EVENT_HANDLERS, written as text (the page converts it to a whole number).</summary>
+		public const string SI_ON_READ_RECIPIENTS = "1";
+	}
+}
+
+namespace BusinessObjects.Enterprise.Exception
+{
+	public partial class SDKException
+	{
+		/// <summary>No object of the repository has that id.</summary>
+		public class InvalidObjectIDException : SDKException
+		{
+			public InvalidObjectIDException(string id) : base("The object " + id + " does not exist.") { }
+		}
+	}
+}
+
+namespace BusinessObjects.Enterprise.Desktop
+{
+	/// <summary>A data provider of a desktop document, by name.</summary>
+	public class DataProvider
+	{
+		private readonly string name;
+		internal DataProvider(string name) { this.name = name; }
+		public string Name { get { return name; } }
+	}
+}
+
+namespace BusinessObjects.Enterprise.Webutil.util { internal class RecipientsNamespaceMarker { } }
+namespace BusinessObjects.Enterprise.WebUtil.Application.DAO.Context { internal class RecipientsNamespaceMarker { } }
+namespace BusinessObjects.Enterprise.WebUtil.components.model { internal class RecipientsNamespaceMarker { } }
+namespace BusinessObjects.Enterprise.WebUtil.Webutil.components.clientaction.plugin { internal class RecipientsNamespaceMarker { } }
