@@ -70,7 +70,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 				{
 					continue;
 				}
-				if (key.Equals (ActionHelper.OBJID_PARAM)) urlAppend.Append (key + "=" + id + "&");
+				if (key.Equals (ActionHelper.OBJID_PARAM) || key.Equals ("id")) urlAppend.Append (key + "=" + id + "&");
 				else if (key.Equals (ActionHelper.ACTION_ID_PARAM)) urlAppend.Append (key + "=" + actionID + "&");
 				else urlAppend.Append (Encoder.EncodeURL(key) + "=" + Encoder.EncodeURL(request[key]) + "&");
 				}
