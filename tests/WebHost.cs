@@ -5,6 +5,9 @@ using System.Text;
 using System.Web;
 using System.Web.Hosting;
 
+// the tests share one web application and its in-memory repository: they run one after the other
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace AnalyticalReporting.Tests
 {
 	/// <summary>The response of one request to the web application.</summary>
