@@ -33,7 +33,7 @@ namespace BusinessObjects.Enterprise.Lib.Collections
 		private readonly ArrayList items = new ArrayList();
 		public Set() { }
 		public Set(ICollection values) { AddAll(values); }
-		public bool Add(object o) { if (items.Contains(o)) return false; items.Add(o); return true; }
+		public int Add(object o) { if (items.Contains(o)) return -1; return items.Add(o); }
 		public void AddAll(IEnumerable values) { foreach (object o in values) Add(o); }
 		public bool Contains(object o) { return items.Contains(o); }
 		public bool Remove(object o) { bool had = items.Contains(o); items.Remove(o); return had; }

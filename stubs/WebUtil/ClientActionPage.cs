@@ -56,7 +56,17 @@ namespace BusinessObjects.Enterprise.WebUtil.components.clientaction
 		protected virtual bool IsBulkAction { get { return false; } }
 
 		/// <summary>Loads the temporary object and the sequence, then the object (objId) with the changes kept for it.</summary>
-		protected virtual void InitBean(HttpRequest request)
+		protected virtual void InitBean(HttpRequest request) { LoadBean(request); }
+
+		/// <summary>The object, loaded when the page has not loaded it (a page whose InitBean reads its state from
+		/// the session on a post).</summary>
+		public override InfoObject GetInfoObject()
+		{
+			if (objects == null) LoadBean(Request);
+			return infoObject;
+		}
+
+		private void LoadBean(HttpRequest request)
 		{
 			InfoStore store = getInfoStore(request);
 			int tempId;
@@ -102,6 +112,7 @@ namespace BusinessObjects.Enterprise.WebUtil.components.clientaction
 		protected void Update()
 		{
 			if (infoObject == null) InitBean(Request);
+			if (objects == null) LoadBean(Request);
 			SetObjectProperties();
 			InfoStore store = getInfoStore(Request);
 			ClientAction next = sequence.NextAction();
@@ -130,6 +141,7 @@ namespace BusinessObjects.Enterprise.WebUtil.components.clientaction
 		}
 
 		public EnterpriseSession GetEnterpriseSession() { return ActionHelper.GetEnterpriseSession(Request); }
+		public EnterpriseSession GetEnterpriseSession(HttpRequest request) { return ActionHelper.GetEnterpriseSession(request); }
 		public InfoStore getInfoStore(HttpRequest request) { EnterpriseSession es = ActionHelper.GetEnterpriseSession(request); return es == null ? null : es.InfoStore; }
 		public CultureInfo GetProductLocale(HttpRequest request) { return ActionHelper.GetLocale(request, ActionHelper.GetEnterpriseSession(request)); }
 		public CultureInfo GetPreferredViewingLocale(HttpRequest request) { return ActionHelper.GetPreferredViewingLocale(request, ActionHelper.GetEnterpriseSession(request)); }

@@ -18,7 +18,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 	using BusinessObjects.ReportEngine;
 	using BusinessObjects.Enterprise.Desktop;
 	using CrystalDecisions.Enterprise;
-	using CrystalDecisions.Enterprise.InfoStore;
+	using CeKind = CrystalDecisions.Enterprise.InfoStore.CeKind;
 	using InfoObjects=CrystalDecisions.Enterprise.InfoObjects;
 	using BusinessObjects.Enterprise.WebUtil.clientaction.ajax.components;
 	using BusinessObjects.Enterprise.WebUtil.RepositoryDataProvider;

@@ -1,0 +1,5 @@
+// Stand-in for the BusinessObjects Enterprise platform: namespaces that the personalization pages import and whose
+// types they do not call.
+namespace BOsE.JSP.Localization { internal class NamespaceMarker { } }
+namespace BusinessObjects.Enterprise.WebUtil.clientaction.ajax.components { internal class NamespaceMarker { } }
+namespace BusinessObjects.Enterprise.WebUtil.RepositoryDataProvider { internal class NamespaceMarker { } }
