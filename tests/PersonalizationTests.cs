@@ -62,5 +62,24 @@ namespace AnalyticalReporting.Tests
 			b = new Browser().LogOn("jsmith", "jsmith1");
 			Assert.Contains("You do not have the right to view one or more of the profiles", b.Get(Link(b, "personalizationshared.aspx")).Text);
 		}
+
+		[Fact]
+		public void DeskiTargetsAndFieldMappingsStayOnThePublication()
+		{
+			Browser b = new Browser().LogOn("Administrator", "Admin123");
+			string url = Link(b, "personalization.aspx"), page = b.Get(url).Text;
+			Assert.Contains("Headcount", page);
+			Assert.Equal("Region", Options(page, "EntRecMapComboTfR1010F0")[0]);
+			page = Post(b, url, page, "Parameter_Recipient_Mapping_URE$cmd", "refresh", "addGlobalTargetDocId", "1012", "addGlobalTargetNewName", "Country").Text;
+			page = Post(b, url, page, "Filter_Recipient_Mapping_URE$cmd", "refresh", "addFilterFieldDocId", "1012", "addFilterFieldNewFieldName", "foo").Text;
+			page = Post(b, url, page, "Filter_Recipient_Mapping_URE$cmd", "refresh", "EntRecMapComboTfR1012F0", "Region",
+				"changeFilterFieldDocId", "1012", "changeFilterFieldOldFieldName", "", "changeFilterFieldNewFieldName", "Store name").Text;
+			Assert.Contains("InfoView/done.aspx?result=done", Post(b, url, page, "hiddenSubmit", "OK").Header("Location"));
+
+			page = b.Get(url).Text;
+			Assert.Equal("Country", Options(page, "changeGlobalTargetComboBoxR1012FCountry")[0]);
+			Assert.Contains("id=\"changeFilterFieldComboBoxR1012FStore name\" value=\"Store name\"", page);
+			Assert.Equal("Region", Options(page, "EntRecMapComboTfR1012F0")[0]);
+		}
 	}
 }

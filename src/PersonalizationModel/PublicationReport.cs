@@ -31,7 +31,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 
         public Hashtable ReportFieldsMap {
             get {
-                if (reportFieldsMap == null) {
+                if (reportFieldsMap == null || reportFields != null && reportFieldsMap.Count != reportFields.Count) {
                     reportFieldsMap = CreateReportFieldsMap();
                 }
                 return reportFieldsMap;
@@ -50,7 +50,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
             IEnumerator e = ReportFields.GetEnumerator();
             while(e.MoveNext()) {
                 ReportField reportField = (ReportField) e.Current;
-                fieldsMap.Add(reportField.Name, reportField);
+                fieldsMap[reportField.Name] = reportField;
             }
             return fieldsMap;
         }

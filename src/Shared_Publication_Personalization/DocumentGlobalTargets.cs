@@ -57,5 +57,10 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 		{
 			return new ArrayList ( unselectedTargets );
 		}
+
+		public bool IsSelectedAlready ( string profileName )
+		{
+			return selectedTargets.Contains ( profileName );
+		}
 	}
 }

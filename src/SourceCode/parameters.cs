@@ -24,7 +24,8 @@ using BusinessObjects.Enterprise.Exception;
 using BusinessObjects.Enterprise.LanguageTools;
 using BusinessObjects.Enterprise.LanguageTools.Locales;
 using CrystalDecisions.Enterprise;
-using CrystalDecisions.Enterprise.InfoStore;
+using CeKind = CrystalDecisions.Enterprise.InfoStore.CeKind;
+using BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication_Personalization;
 
 namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personalization
 {

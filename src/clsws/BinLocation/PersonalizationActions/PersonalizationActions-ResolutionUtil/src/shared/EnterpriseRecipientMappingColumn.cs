@@ -7,6 +7,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 	using BusinessObjects.Components.Explorer.UI;
 	using System.Web;
 	using BusinessObjects.Components.Explorer.Model;
+	using BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication_Personalization;
 
 
     /// <summary>

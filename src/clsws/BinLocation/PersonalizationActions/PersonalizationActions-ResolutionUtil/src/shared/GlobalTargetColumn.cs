@@ -9,6 +9,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 	using BusinessObjects.Components.Explorer.Model;
 	using Components.Explorer;
 	using CrystalDecisions.Enterprise;
+	using BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication_Personalization;
 
 	/// <summary>
 	/// This class will be used to create the global target column.

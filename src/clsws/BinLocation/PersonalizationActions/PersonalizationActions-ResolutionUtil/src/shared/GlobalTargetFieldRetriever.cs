@@ -1,6 +1,7 @@
 using System.Collections;
 using BusinessObjects.Enterprise.Lib;
-using BusinessObjects.Enterprise.Lib.SupportClassCELIB;
+using SupportClassCELIB = BusinessObjects.Enterprise.Lib.SupportClassCELIB;
+using BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication_Personalization;
 
 namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personalization
 {

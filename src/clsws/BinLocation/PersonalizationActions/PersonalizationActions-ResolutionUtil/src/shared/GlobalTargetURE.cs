@@ -9,6 +9,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 	using CrystalDecisions.Enterprise;
 	using BusinessObjects.Enterprise.WebUtil.clientaction;
     using System.Globalization;
+	using BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication_Personalization;
 
 
 	/// <summary>

@@ -9,6 +9,7 @@ using BusinessObjects.Components.Explorer.Model.Impl;
 using BusinessObjects.Components.Explorer.UI.Impl;
 using BusinessObjects.AnalyticalReporting.Shared;
 using CrystalDecisions.Enterprise;
+using BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication_Personalization;
 
 namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personalization {
 	public class ReportFieldNameColumn : BasePublicationReportColumn { 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication_Personalization;
 
 namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personalization{
 	public class ReportFieldRetriever : FieldRetriever { 
