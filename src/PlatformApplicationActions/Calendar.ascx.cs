@@ -6,8 +6,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Controls
     using System.Web.UI;
     using System.Web.UI.WebControls;
     using System.Web.UI.HtmlControls;
-    using BusinessObjects.ClientAction.Utils;
-    using BusinessObjects.ClientAction.Utils.Enums;    
+    using Utilities = BusinessObjects.Enterprise.WebUtil.clientaction.Utilities;
+    using InfoViewPage = BusinessObjects.Enterprise.WebUtil.clientaction.InfoViewPage;
     using System.Resources;
     using System.Reflection;
     using System.Globalization;

@@ -152,7 +152,7 @@ namespace CrystalDecisions.Enterprise
 		private readonly Properties props;
 		public SchedulingInfo(Properties props) { this.props = props; }
 		public Properties Properties { get { return props; } }
-		public CeScheduleFlags Flags { get { object v = props.GetValue("SI_SCHEDULE_FLAGS"); return v == null ? 0 : (CeScheduleFlags)Convert.ToInt32(v); } set { props.Add("SI_SCHEDULE_FLAGS", (int)value); } }
+		public CeScheduleFlags Flags { get { object v = props.GetValue("SI_SCHEDULE_FLAGS"); return v == null ? 0 : (CeScheduleFlags)Convert.ToInt32(v); } set { props.Add("SI_SCHEDULE_FLAGS", (int)value); PauseOrResume(value); } }
 	}
 
 	/// <summary>The processing settings of an object (SI_PROCESSINFO).</summary>

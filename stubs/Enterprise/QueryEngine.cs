@@ -233,6 +233,9 @@ namespace CrystalDecisions.Enterprise
 		{
 			if (a == null || b == null) return a == null ? (b == null ? 0 : -1) : 1;
 			double da, db;
+			// a long is the ticks of a time (SI_UPDATE_TS) when the other side is a date
+			if (a is long && !ToNumber(b, out db)) a = new DateTime((long)a, DateTimeKind.Utc);
+			if (b is long && !ToNumber(a, out da)) b = new DateTime((long)b, DateTimeKind.Utc);
 			if (ToNumber(a, out da) && ToNumber(b, out db)) return da.CompareTo(db);
 			DateTime ta, tb;
 			if ((a is DateTime || b is DateTime) && ToDate(a, out ta) && ToDate(b, out tb)) return ta.CompareTo(tb);

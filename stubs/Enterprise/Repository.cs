@@ -9,7 +9,8 @@ using System.Xml;
 
 namespace CrystalDecisions.Enterprise
 {
-	/// <summary>The objects of the stand-in CMS. SI_UPDATE_TS, the time of an object's last change, is a long (ticks).</summary>
+	/// <summary>The objects of the stand-in CMS. SI_UPDATE_TS, the time of an object's last change, is a long (ticks; the
+	/// repository file may write it as an ISO date).</summary>
 	public class Repository
 	{
 		internal class Record
@@ -40,7 +41,8 @@ namespace CrystalDecisions.Enterprise
 				Record r = new Record();
 				r.Table = e.Name == "systemobject" ? "CI_SYSTEMOBJECTS" : e.Name == "appobject" ? "CI_APPOBJECTS" : "CI_INFOOBJECTS";
 				r.Props = ReadBag(e);
-				if (r.Props["SI_UPDATE_TS"] == null) r.Props.Add("SI_UPDATE_TS", loaded);
+				object ts = r.Props.GetValue("SI_UPDATE_TS");
+				r.Props.Add("SI_UPDATE_TS", ts is DateTime ? ((DateTime)ts).Ticks : ts ?? loaded);
 				records.Add(r);
 				nextId = Math.Max(nextId, r.ID + 1);
 			}

@@ -132,11 +132,11 @@ namespace BusinessObjects.Components.Explorer.Model.Impl
 		/// <summary>The column holds the rows' selection boxes.</summary>
 		internal virtual bool IsCheckbox { get { return false; } }
 
-		/// <summary>A value as text: dates in the preferred viewing locale.</summary>
+		/// <summary>A value as text: dates in local time, in the preferred viewing locale.</summary>
 		internal static string Format(object value)
 		{
 			if (value is DateTime)
-				return ((DateTime)value).ToString("g", Localizable.ViewingLocale);
+				return (((DateTime)value).Kind == DateTimeKind.Utc ? ((DateTime)value).ToLocalTime() : (DateTime)value).ToString("g", Localizable.ViewingLocale);
 			return value == null ? "" : Convert.ToString(value, Localizable.ViewingLocale);
 		}
 	}
@@ -203,6 +203,9 @@ namespace BusinessObjects.Components.Explorer.UI.Impl
 			{
 				case ColumnDefinition.Show.Checkbox:
 					return null;
+				case ColumnDefinition.Show.Date:
+					// SI_UPDATE_TS is kept as the ticks of a UTC time
+					return new CellValue(CellValue.ValueType.TEXT, HttpUtility.HtmlEncode(Format(value is long ? new DateTime((long)value, DateTimeKind.Utc) : value)));
 				case ColumnDefinition.Show.Status:
 					return new CellValue(CellValue.ValueType.TEXT, HttpUtility.HtmlEncode(StatusName(value)));
 				case ColumnDefinition.Show.StatusIcon:

@@ -1,6 +1,5 @@
 using BusinessObjects.AnalyticalReporting.PlatformActions.Controls;
 using BusinessObjects.AnalyticalReporting.Shared;
-using BusinessObjects.ClientAction.Shared;
 using BusinessObjects.Components.Explorer.Model.Actions;
 using BusinessObjects.Components.Explorer.UI;
 using BusinessObjects.Components.Explorer.UI.Impl;
@@ -256,10 +255,10 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
       {
       }
       RootNode root = new RootNode(((BasicPage) this).GetInfoObject().ID, ((BasicPage) this).GetInfoObject().Title, ((BasicPage) this).GetInfoObject().Kind, new RootNodeIcon("ObjectPackage"));
-      if (this.Request["timeFilterDateStart:dateDisplayTextBox"] != null && this.filterByTimeCheck.Checked)
+      if (this.Request["timeFilterDateStart$dateDisplayTextBox"] != null && this.filterByTimeCheck.Checked)
       {
-        this.m_startDate = Convert.ToDateTime(this.Request["timeFilterDateStart:dateDisplayTextBox"] + " " + this.Request["timeFilterDateStart:hoursDropDownList"] + ":" + this.Request["timeFilterDateStart:minutesDropDownList"] + " " + this.Request["timeFilterDateStart:ampmDropDownList"]);
-        this.m_endDate = Convert.ToDateTime(this.Request["timeFilterDateEnd:dateDisplayTextBox"] + " " + this.Request["timeFilterDateEnd:hoursDropDownList"] + ":" + this.Request["timeFilterDateEnd:minutesDropDownList"] + " " + this.Request["timeFilterDateEnd:ampmDropDownList"]);
+        this.m_startDate = Convert.ToDateTime(this.Request["timeFilterDateStart$dateDisplayTextBox"] + " " + this.Request["timeFilterDateStart$hoursDropDownList"] + ":" + this.Request["timeFilterDateStart$minutesDropDownList"] + " " + this.Request["timeFilterDateStart$ampmDropDownList"]);
+        this.m_endDate = Convert.ToDateTime(this.Request["timeFilterDateEnd$dateDisplayTextBox"] + " " + this.Request["timeFilterDateEnd$hoursDropDownList"] + ":" + this.Request["timeFilterDateEnd$minutesDropDownList"] + " " + this.Request["timeFilterDateEnd$ampmDropDownList"]);
         this.bds.FilterDates(this.m_startDate, this.m_endDate);
       }
       else

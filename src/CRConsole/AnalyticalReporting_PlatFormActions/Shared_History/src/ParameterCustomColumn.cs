@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using CrystalDecisions.Enterprise;
-using CrystalDecisions.Enterprise.InfoStore;
+using CeKind = CrystalDecisions.Enterprise.InfoStore.CeKind;
 using CrystalDecisions.Enterprise.Localization;
 using BusinessObjects.AnalyticalReporting.Shared;
 using BusinessObjects.Components.Explorer.Model.Impl;

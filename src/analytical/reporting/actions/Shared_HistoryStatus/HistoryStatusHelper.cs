@@ -13,7 +13,7 @@ using BusinessObjects.Enterprise.WebUtil.clientaction;
 using BusinessObjects.CELIB.Conversion;
 
 using BusinessObjects.Enterprise.Exception;
-using BusinessObjects.CELIB.Conversion;
+using Set = BusinessObjects.Enterprise.Lib.Collections.Set;
 using CrystalDecisions.Enterprise;
 using CrystalDecisions.Enterprise.Dest;
 
@@ -146,7 +146,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_HistoryStat
 		public void AddExpiry(ArrayList result, InfoObject iObj)
 		{
 			DateTime propValue = iObj.SchedulingInfo.EndDate;
-			if (!propValue.Equals(null))
+			if (!propValue.Equals(DateTime.MinValue))
 				result.Add(new LabelValuePair("history.status.expiry", propValue, LabelValuePair.DATE));
 		}
 
@@ -513,9 +513,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_HistoryStat
 			try
 			{
 				IList[] ret = traversal.GetFolderPath(infoStore, iObj);
-				for (int i = 0; i < ret.Length; i++)
+				for (int i = 0; i < ret[0].Count; i++)
 				{
-					if (ret[i].Count == 0) // no folders to get path from
+					if (ret[0][i] == null) // no folders to get path from
 					{
 						continue;
 					}
