@@ -1,8 +1,7 @@
 // Stand-in for the BusinessObjects Enterprise platform: what the personalization pages need of the CE library's
-// collections and locales (a set copied into a list, the shared empty list, the English locale).
+// collections (a set copied into a list, the shared empty list).
 using System;
 using System.Collections;
-using System.Globalization;
 
 namespace BusinessObjects.Enterprise.Lib.Collections
 {
@@ -24,13 +23,5 @@ namespace BusinessObjects.Enterprise.Lib
 			/// <summary>An empty list that cannot be changed.</summary>
 			public static readonly IList EMPTY_LIST = ArrayList.ReadOnly(new ArrayList());
 		}
-	}
-}
-
-namespace BusinessObjects.CELIB.Conversion
-{
-	public class LocaleConversion
-	{
-		public static readonly CultureInfo ENGLISH = CultureInfo.GetCultureInfo("en");
 	}
 }
