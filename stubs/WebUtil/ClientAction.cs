@@ -187,3 +187,12 @@ namespace BusinessObjects.Enterprise.WebUtil
 		}
 	}
 }
+
+namespace BusinessObjects.Enterprise.WebUtil.clientaction
+{
+	/// <summary>How a column's client action is found: by the kind of the row's object.</summary>
+	public class ClientActionKind
+	{
+		public const string ACTIONTYPE_KIND = "kind";
+	}
+}

@@ -144,6 +144,7 @@ namespace BusinessObjects.Enterprise.WebUtil.components.clientaction
 		public EnterpriseSession GetEnterpriseSession(HttpRequest request) { return ActionHelper.GetEnterpriseSession(request); }
 		public InfoStore getInfoStore(HttpRequest request) { EnterpriseSession es = ActionHelper.GetEnterpriseSession(request); return es == null ? null : es.InfoStore; }
 		public CultureInfo GetProductLocale(HttpRequest request) { return ActionHelper.GetLocale(request, ActionHelper.GetEnterpriseSession(request)); }
+		public CultureInfo GetPreferredViewingLocale() { return GetPreferredViewingLocale(Request); }
 		public CultureInfo GetPreferredViewingLocale(HttpRequest request) { return ActionHelper.GetPreferredViewingLocale(request, ActionHelper.GetEnterpriseSession(request)); }
 
 		/// <summary>The path of the application of the current action.</summary>

@@ -17,6 +17,7 @@ using RootNodeIcon = BusinessObjects.Components.Explorer.UI.Impl.RootNodeIcon;
 using ToolbarRightAligner = BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarRightAligner;
 using ToolbarSeparator = BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarSeparator;
 using ToolbarSpacer = BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarSpacer;
+using ClientActionKind = BusinessObjects.Components.Explorer.Model.Actions.ClientActionKind;
 using System;
 using System.Collections;
 using System.Globalization;
