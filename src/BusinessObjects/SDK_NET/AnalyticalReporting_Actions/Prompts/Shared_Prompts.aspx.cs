@@ -621,6 +621,8 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 						reportEngine = Utility.getReportEngine(request, reportEngines,
 							InfoStore.CeKind.WEBI.Equals(i_CeKind)?BusinessObjects.Enterprise.WebUtil.CeProgID.WEBI:BusinessObjects.Enterprise.WebUtil.CeProgID.FullClient);
 					}
+					else if (!i_CeKind.Equals(documentProcessingInfo["SI_SOURCE_DOC_KIND"].Value))
+						continue;
 
 					int id = docId;
 					IDocumentInstance documentInstance = null;
