@@ -5,7 +5,7 @@ using Xunit;
 
 namespace AnalyticalReporting.Tests
 {
-	/// <summary>The Schedule sequence from the host's start page: the prompts step and the caching steps.</summary>
+	/// <summary>The Schedule sequence from the host's start page: the prompts step, the caching steps, and the pending instance at its end.</summary>
 	public class ScheduleTests
 	{
 		private const string Prompts = "PlatformActions/Shared_Prompts/Shared_Prompts.aspx";
@@ -91,6 +91,14 @@ namespace AnalyticalReporting.Tests
 			Assert.Matches("<input[^>]*id=\"xlsBox\"[^>]*checked", b.Get(caching).Text);
 			Assert.DoesNotMatch("<input[^>]*id=\"pdfBox\"[^>]*checked", b.Get(caching).Text);
 			Assert.Contains("West", b.Get(caching.Replace("FullClient_Caching/FullClientCaching.aspx?actId=5003", "Shared_Prompts/Shared_Prompts.aspx?actId=5001")).Text);
+
+			string dest = Next(done);
+			string scheduled = DestinationTests.Schedule(b, dest.Split('?')[0], b.Get(dest), "Excel", "CrystalEnterprise.DiskUnmanaged", "diskDirectory=/reports");
+			string instance = Regex.Match(scheduled, @"Scheduled: Revenue by Region \(instance (\d+)\)").Groups[1].Value;
+			Assert.NotEqual("", instance);
+			string instanceCaching = Regex.Replace(caching, "objId=1010&id=1010", "objId=" + instance + "&id=" + instance).Replace("tempObjId=" + Regex.Match(caching, "tempObjId=(\\d+)").Groups[1].Value, "tempObjId=0");
+			Assert.Matches("<input[^>]*id=\"xlsBox\"[^>]*checked", b.Get(instanceCaching).Text);
+			Assert.Contains("West", b.Get(instanceCaching.Replace("FullClient_Caching/FullClientCaching.aspx?actId=5003", "Shared_Prompts/Shared_Prompts.aspx?actId=5001")).Text);
 		}
 	}
 }
