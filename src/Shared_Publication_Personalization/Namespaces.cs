@@ -1,9 +1,0 @@
-namespace BusinessObjects.AnalyticalReporting.DynamicRecipients
-{
-	/// <summary>
-	/// Marks the namespace of the dynamic recipients, which the personalization page imports.
-	/// </summary>
-	internal class PersonalizationNamespaceMarker
-	{
-	}
-}
