@@ -1,6 +1,6 @@
 // Stand-in for the BusinessObjects Enterprise platform: the members that the dynamic recipients page of a publication
-// calls: the event on which a publication reads its recipients, the root folder's id, the data providers of a desktop
-// document, and the namespaces it imports without calling their types.
+// calls: the event on which a publication reads its recipients, the root folder's id and the data providers of a desktop
+// document.
 
 namespace CrystalDecisions.Enterprise
 {
@@ -38,8 +38,3 @@ namespace BusinessObjects.Enterprise.Desktop
 		public string Name { get { return name; } }
 	}
 }
-
-namespace BusinessObjects.Enterprise.Webutil.util { internal class RecipientsNamespaceMarker { } }
-namespace BusinessObjects.Enterprise.WebUtil.Application.DAO.Context { internal class RecipientsNamespaceMarker { } }
-namespace BusinessObjects.Enterprise.WebUtil.components.model { internal class RecipientsNamespaceMarker { } }
-namespace BusinessObjects.Enterprise.WebUtil.Webutil.components.clientaction.plugin { internal class RecipientsNamespaceMarker { } }

@@ -1,5 +1,5 @@
-// Stand-in for the BusinessObjects Enterprise platform: the events of the Explorer control, its built-in toolbar
-// actions, and the namespaces of the Explorer that the code imports without calling their types.
+// Stand-in for the BusinessObjects Enterprise platform: the events of the Explorer control and its built-in toolbar
+// actions.
 using System;
 using BusinessObjects.Components.Explorer.UI;
 
@@ -98,16 +98,3 @@ namespace BusinessObjects.Ajax.Util
 		NavigationOnly
 	}
 }
-
-namespace BusinessObjects.Components.Explorer.Attributes { internal class NamespaceMarker { } }
-namespace BusinessObjects.Components.Explorer.Database.Query { internal class NamespaceMarker { } }
-namespace BusinessObjects.Components.Explorer.Model.Impl.KindConfigMap { internal class NamespaceMarker { } }
-namespace BusinessObjects.Components.Explorer.Util { internal class NamespaceMarker { } }
-namespace BusinessObjects.Components.Explorer.Utils { internal class NamespaceMarker { } }
-namespace BusinessObjects.Components.Explorer.ViewModel { internal class NamespaceMarker { } }
-namespace BusinessObjects.WebControls.Explorer.Attributes { internal class NamespaceMarker { } }
-namespace BusinessObjects.WebControls.Explorer.Converters { internal class NamespaceMarker { } }
-namespace BusinessObjects.WebControls.Explorer.Model.Events { internal class NamespaceMarker { } }
-namespace BusinessObjects.WebControls.Explorer.Util { internal class NamespaceMarker { } }
-namespace BusinessObjects.Webcontrols.Explorer.UI { internal class NamespaceMarker { } }
-namespace BusinessObjects.Explorer.ListFormat { internal class NamespaceMarker { } }

@@ -119,7 +119,3 @@ namespace BusinessObjects.ReportEngine
 	}
 }
 
-namespace BusinessObjects.ReportEngine.Report
-{
-	internal class NamespaceMarker { }
-}

@@ -41,7 +41,3 @@ namespace CrystalDecisions.Enterprise.Desktop
 	public class UserGroup : InfoObject { }
 }
 
-namespace CrystalDecisions.Enterprise.Utils.UtcConverter
-{
-	internal class ScheduleTimesMarker { }
-}
