@@ -10,5 +10,11 @@ namespace BusinessObjects.Enterprise.Exception
 		{
 			public InvalidArgumentException() : base("Invalid argument.") { }
 		}
+
+		/// <summary>An object id that names no object.</summary>
+		public class InvalidObjectIDException : SDKException
+		{
+			public InvalidObjectIDException(string id) : base("Invalid object id: " + id + ".") { }
+		}
 	}
 }
