@@ -28,6 +28,39 @@ namespace BusinessObjects.Components.Explorer.Model.Impl
 		bool MoveToPage(int pageNumber);
 	}
 
+	/// <summary>The page arithmetic of a paging result over a number of items, pageSize at a time (all at once when 0).</summary>
+	public abstract class PagedResult : IPagingResult
+	{
+		protected readonly int pageSize;
+		protected int page;
+
+		protected PagedResult(int pageSize) { this.pageSize = pageSize; }
+
+		/// <summary>How many items there are to page over.</summary>
+		protected abstract int ItemCount { get; }
+
+		public abstract IList CurrentPage { get; }
+
+		public int CurrentPageNumber { get { return page; } }
+
+		public int PageCount { get { int n = ItemCount; return pageSize <= 0 || n == 0 ? 1 : (n + pageSize - 1) / pageSize; } }
+
+		public bool MoveToPage(int pageNumber)
+		{
+			if (pageNumber < 0 || pageNumber >= PageCount)
+				return false;
+			page = pageNumber;
+			return true;
+		}
+
+		/// <summary>The first item of the current page and how many items it holds, out of n.</summary>
+		protected void PageRange(int n, out int first, out int count)
+		{
+			first = pageSize <= 0 ? 0 : page * pageSize;
+			count = pageSize <= 0 ? n : Math.Min(pageSize, n - first);
+		}
+	}
+
 	/// <summary>Lists the children of a node from the InfoStore: the objects whose SI_PARENTID is the node's id, of the
 	/// kinds that the root node includes. Subclasses add to the WHERE clause (GetSQLWhereClause) and make the data
 	/// source of the nodes below (CreateBranchDataSource).</summary>
@@ -101,38 +134,25 @@ namespace BusinessObjects.Components.Explorer.Model.Impl
 	}
 
 	/// <summary>Pages over queried objects: a page's nodes are filled by the columns when the page is read.</summary>
-	internal class ObjectPagingResult : IPagingResult
+	internal class ObjectPagingResult : PagedResult
 	{
 		private readonly List<InfoObject> objects;
-		private readonly int pageSize;
 		private readonly IList columns;
-		private int page;
 
-		public ObjectPagingResult(List<InfoObject> objects, int pageSize, IList columns)
+		public ObjectPagingResult(List<InfoObject> objects, int pageSize, IList columns) : base(pageSize)
 		{
 			this.objects = objects;
-			this.pageSize = pageSize;
 			this.columns = columns;
 		}
 
-		public int CurrentPageNumber { get { return page; } }
+		protected override int ItemCount { get { return objects.Count; } }
 
-		public int PageCount { get { return pageSize <= 0 || objects.Count == 0 ? 1 : (objects.Count + pageSize - 1) / pageSize; } }
-
-		public bool MoveToPage(int pageNumber)
-		{
-			if (pageNumber < 0 || pageNumber >= PageCount)
-				return false;
-			page = pageNumber;
-			return true;
-		}
-
-		public IList CurrentPage
+		public override IList CurrentPage
 		{
 			get
 			{
-				int first = pageSize <= 0 ? 0 : page * pageSize;
-				int count = pageSize <= 0 ? objects.Count : Math.Min(pageSize, objects.Count - first);
+				int first, count;
+				PageRange(objects.Count, out first, out count);
 				Hashtable byId = new Hashtable();
 				for (int i = first; i < first + count; i++)
 					byId[objects[i].ID] = objects[i];
@@ -155,7 +175,7 @@ namespace BusinessObjects.Explorer.DataBase
 	/// <summary>Pages over the rows of a data reader (System.Data.IDataReader). A row's node has a property per column;
 	/// its selection value is the values of the named columns joined by the separator. The rows are read once per
 	/// reader, so a reader kept in the HTTP session gives the same rows on every request.</summary>
-	public class DataBasePagingResult : IPagingResult
+	public class DataBasePagingResult : PagedResult
 	{
 		private class Rows
 		{
@@ -166,16 +186,13 @@ namespace BusinessObjects.Explorer.DataBase
 		private static readonly ConditionalWeakTable<IDataReader, Rows> read = new ConditionalWeakTable<IDataReader, Rows>();
 
 		private Rows rows;
-		private readonly int pageSize;
 		private readonly string filterColumn, filterText, separator;
 		private readonly IList columnNames;
-		private int page;
 
 		/// <summary>Rows of the reader, a page of pageSize at a time; with a filter column and text, only the rows whose
 		/// value in that column holds the text.</summary>
-		public DataBasePagingResult(IDataReader resultSet, int pageSize, string filterColumn, string filterText, IList columnNames, string separator)
+		public DataBasePagingResult(IDataReader resultSet, int pageSize, string filterColumn, string filterText, IList columnNames, string separator) : base(pageSize)
 		{
-			this.pageSize = pageSize;
 			this.filterColumn = filterColumn;
 			this.filterText = filterText;
 			this.columnNames = columnNames ?? new ArrayList();
@@ -184,9 +201,8 @@ namespace BusinessObjects.Explorer.DataBase
 		}
 
 		/// <summary>A copy of the result over the same rows.</summary>
-		public DataBasePagingResult(DataBasePagingResult other)
+		public DataBasePagingResult(DataBasePagingResult other) : base(other.pageSize)
 		{
-			pageSize = other.pageSize;
 			filterColumn = other.filterColumn;
 			filterText = other.filterText;
 			columnNames = other.columnNames;
@@ -228,25 +244,15 @@ namespace BusinessObjects.Explorer.DataBase
 			}
 		}
 
-		public int CurrentPageNumber { get { return page; } }
+		protected override int ItemCount { get { return Matching.Count; } }
 
-		public int PageCount { get { int n = Matching.Count; return pageSize <= 0 || n == 0 ? 1 : (n + pageSize - 1) / pageSize; } }
-
-		public bool MoveToPage(int pageNumber)
-		{
-			if (pageNumber < 0 || pageNumber >= PageCount)
-				return false;
-			page = pageNumber;
-			return true;
-		}
-
-		public IList CurrentPage
+		public override IList CurrentPage
 		{
 			get
 			{
 				List<object[]> values = Matching;
-				int first = pageSize <= 0 ? 0 : page * pageSize;
-				int count = pageSize <= 0 ? values.Count : Math.Min(pageSize, values.Count - first);
+				int first, count;
+				PageRange(values.Count, out first, out count);
 				ArrayList nodes = new ArrayList();
 				for (int i = first; i < first + count; i++)
 				{
