@@ -71,6 +71,9 @@ namespace CrystalDecisions.Enterprise
 			}
 		}
 
+		/// <summary>The entries, each seen through the class that wraps it.</summary>
+		public IEnumerator Wrap<T>(Func<Properties, T> wrap) { return Items.ConvertAll(e => (object)wrap(e)).GetEnumerator(); }
+
 		/// <summary>A new empty entry at the end.</summary>
 		public Properties Add()
 		{

@@ -49,9 +49,7 @@ namespace CrystalDecisions.Enterprise
 
 		public IEnumerator GetEnumerator()
 		{
-			ArrayList l = new ArrayList();
-			foreach (Properties c in list.Items) l.Add(new DynamicRecipientProviderColumn(c));
-			return l.GetEnumerator();
+			return list.Wrap(e => new DynamicRecipientProviderColumn(e));
 		}
 	}
 
@@ -114,9 +112,7 @@ namespace CrystalDecisions.Enterprise
 
 		public IEnumerator GetEnumerator()
 		{
-			ArrayList l = new ArrayList();
-			foreach (Properties m in list.Items) l.Add(new DynamicRecipientProfileValueMapping(m));
-			return l.GetEnumerator();
+			return list.Wrap(e => new DynamicRecipientProfileValueMapping(e));
 		}
 	}
 

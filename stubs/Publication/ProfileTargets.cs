@@ -30,9 +30,7 @@ namespace CrystalDecisions.Enterprise
 
 		public IEnumerator GetEnumerator()
 		{
-			ArrayList l = new ArrayList();
-			foreach (Properties m in list.Items) l.Add(new PubDocumentVariableMapping(m));
-			return l.GetEnumerator();
+			return list.Wrap(e => new PubDocumentVariableMapping(e));
 		}
 	}
 
