@@ -34,8 +34,6 @@ http {
     root $run;
     location = / { return 302 /AnalyticalReporting/InfoView/start.aspx; }
     location /AnalyticalReporting/ {
-      index Default.aspx;
-      fastcgi_index Default.aspx;
       fastcgi_pass 127.0.0.1:$fcgi_port;
       include /etc/nginx/fastcgi_params;
       fastcgi_param PATH_INFO "";

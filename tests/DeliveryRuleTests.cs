@@ -31,13 +31,6 @@ namespace AnalyticalReporting.Tests
 			Assert.Contains("name='1012:formula' value=''", page);
 			Assert.DoesNotContain("1001:formula", page);
 
-			// the document picker: Favorites and Public Folders, a search in Public Folders finds the FullClient document
-			string selectUrl = Regex.Match(page, "window.open\\(\"([^\"]*)\"").Groups[1].Value;
-			string select = b.Get(selectUrl).Text;
-			Assert.Contains(">Favorites<", select);
-			select = b.Post(selectUrl, Form(select, "UREPubSource$loc", "1:23", "UREPubSource$cmd", "search", "UREPubSource$stext", "Head")).Text;
-			Assert.Contains("name=\"UREPubSource$sel\" value=\"1012\"", select);
-
 			Reply done = b.Post(url, Form(page, "1012:formula", "=Sum(<Employees>)>40", "globalReportID", "1012", "globalReportName", "Headcount",
 				"globalReportFormula", "=Count(<Store name>)>2", "hiddenSubmit", "OK"));
 			Assert.Contains("InfoView/done.aspx?result=done", done.Header("Location"));

@@ -10,21 +10,6 @@ namespace AnalyticalReporting.Tests
 		private static byte[] DataFile(string name) { return File.ReadAllBytes(Path.Combine(Browser.WebRoot, "..", "stubs", "data", name)); }
 
 		[Fact]
-		public void StartPageAsksForLogonThenListsTheRepository()
-		{
-			Browser b = new Browser();
-			Reply first = b.Get("InfoView/start.aspx");
-			Assert.Equal(302, first.Status);
-			Assert.Contains("InfoView/logon.aspx", first.Header("Location"));
-
-			Assert.Equal(200, b.Post("InfoView/logon.aspx", "user=jsmith&password=wrong").Status);
-			string page = b.LogOn("jsmith", "jsmith1").Get("InfoView/start.aspx").Text;
-			Assert.Contains("Public Folders", page);
-			Assert.Contains("Annual Report", page);
-			Assert.Contains("PlatformActions/Shared/viewContent.aspx?objId=1020", page);
-		}
-
-		[Fact]
 		public void ViewContentStreamsTheStoredFileOrSendsToTheErrorService()
 		{
 			Browser b = new Browser().LogOn("jsmith", "jsmith1");

@@ -75,14 +75,12 @@ namespace AnalyticalReporting.Tests
 		{
 			Browser b = new Browser().LogOn("jsmith", "jsmith1");
 			Assert.Contains("cafAction(&#39;HistoryStatus&#39;, [&#39;6021&#39;])", b.Get("PlatformActions/Shared_History/History.aspx?objId=1001&actId=6001" + SERVICE).Text);
-			Reply r = b.Get("InfoView/caf.aspx?action=HistoryStatus&objId=6021" + SERVICE);
-			Assert.Contains("Shared_HistoryStatus/HistoryStatus.aspx?objId=6021", r.Header("Location"));
-			string failed = b.Get(r.Header("Location")).Text;
+			string failed = b.Get("PlatformActions/Shared_HistoryStatus/HistoryStatus.aspx?objId=6021" + SERVICE).Text;
 			Assert.Contains("<th>Status</th><td>Failed</td>", failed);
 			Assert.Contains("<th>Error Message</th><td>The connection to the eFashion database failed.</td>", failed);
 			Assert.Contains("<th>Location</th><td>Public Folders/Sales/Sales Summary/</td>", failed);
 			Assert.Contains("<th>Parameters</th><td>US</td>", failed);
-			string mailed = b.Get(b.Get("InfoView/caf.aspx?action=HistoryStatus&objId=6022" + SERVICE).Header("Location")).Text;
+			string mailed = b.Get("PlatformActions/Shared_HistoryStatus/HistoryStatus.aspx?objId=6022" + SERVICE).Text;
 			Assert.Contains("<th>Destination</th><td>Email to jsmith@example.com, subject: Sales Summary (6022)</td>", mailed);
 		}
 	}

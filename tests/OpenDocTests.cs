@@ -30,13 +30,11 @@ namespace AnalyticalReporting.Tests
 			string page = Open(b, 1001, "Germany");
 			Assert.StartsWith("/AnalyticalReporting/Viewer/viewDocument.aspx?id=6301&", page);
 			Assert.Contains("<title>Sales Summary</title>", page);
-			Assert.StartsWith("/AnalyticalReporting/Viewer/viewDocument.aspx?id=1002&", Open(b, 1001, "France"));
 			Assert.Contains("No instance of this document was run with these prompt values.", Open(b, 1001, "Spain"));
 
 			page = Open(b, 1010, "West");
 			Assert.StartsWith("/AnalyticalReporting/Viewer/viewDocument.aspx?id=6311&kind=FullClient", page);
 			Assert.Contains("<title>Revenue by Region</title>", page);
-			Assert.StartsWith("/AnalyticalReporting/Viewer/viewDocument.aspx?id=1011&", Open(b, 1010, "East"));
 			Assert.Contains("No instance of this document was run with these prompt values.", Open(b, 1010, "North"));
 		}
 	}

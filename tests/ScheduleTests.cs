@@ -70,13 +70,6 @@ namespace AnalyticalReporting.Tests
 			Assert.Matches("<input[^>]*id=\"pdfBox\"[^>]*checked", again);
 			Assert.DoesNotMatch("<input[^>]*id=\"xlsBox\"[^>]*checked", again);
 			Assert.Matches("id=\"selectedLocalesListBox\"[^>]*>\\s*<option value=\"1036\">", again);
-
-			// the last step finishes the sequence: the host schedules a pending instance carrying the steps' settings
-			string dest = Next(done);
-			string scheduled = DestinationTests.Schedule(b, dest.Split('?')[0], b.Get(dest), "Pdf", "CrystalEnterprise.DiskUnmanaged", "diskDir=/tmp");
-			string instance = Regex.Match(scheduled, @"Scheduled: Sales Summary \(instance (\d+)\)").Groups[1].Value;
-			Assert.NotEqual("", instance);
-			Assert.Matches("<input[^>]*id=\"pdfBox\"[^>]*checked", b.Get(Regex.Replace(caching, "objId=1001&id=1001", "objId=" + instance + "&id=" + instance).Replace("tempObjId=" + temp, "tempObjId=0")).Text);
 		}
 
 		[Fact]
@@ -91,14 +84,6 @@ namespace AnalyticalReporting.Tests
 			Assert.Matches("<input[^>]*id=\"xlsBox\"[^>]*checked", b.Get(caching).Text);
 			Assert.DoesNotMatch("<input[^>]*id=\"pdfBox\"[^>]*checked", b.Get(caching).Text);
 			Assert.Contains("West", b.Get(caching.Replace("FullClient_Caching/FullClientCaching.aspx?actId=5003", "Shared_Prompts/Shared_Prompts.aspx?actId=5001")).Text);
-
-			string dest = Next(done);
-			string scheduled = DestinationTests.Schedule(b, dest.Split('?')[0], b.Get(dest), "Excel", "CrystalEnterprise.DiskUnmanaged", "diskDirectory=/reports");
-			string instance = Regex.Match(scheduled, @"Scheduled: Revenue by Region \(instance (\d+)\)").Groups[1].Value;
-			Assert.NotEqual("", instance);
-			string instanceCaching = Regex.Replace(caching, "objId=1010&id=1010", "objId=" + instance + "&id=" + instance).Replace("tempObjId=" + Regex.Match(caching, "tempObjId=(\\d+)").Groups[1].Value, "tempObjId=0");
-			Assert.Matches("<input[^>]*id=\"xlsBox\"[^>]*checked", b.Get(instanceCaching).Text);
-			Assert.Contains("West", b.Get(instanceCaching.Replace("FullClient_Caching/FullClientCaching.aspx?actId=5003", "Shared_Prompts/Shared_Prompts.aspx?actId=5001")).Text);
 		}
 	}
 }

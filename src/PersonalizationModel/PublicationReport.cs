@@ -3,6 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 
 namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication_Personalization {
+    /// <summary>
+    /// Represents everything known about a report within a publication from the point
+    /// of view of personalization (a report might have enterprise/dynamic recipient mappings
+    /// that the user can configure, for example)
+    /// </summary>
     [Serializable()]
     public class PublicationReport {
         private int id;
@@ -31,9 +36,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 
         public Hashtable ReportFieldsMap {
             get {
-                if (reportFieldsMap == null || reportFields != null && reportFieldsMap.Count != reportFields.Count) {
-                    reportFieldsMap = CreateReportFieldsMap();
-                }
+                reportFieldsMap = CreateReportFieldsMap();
                 return reportFieldsMap;
             }
         }
@@ -50,7 +53,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
             IEnumerator e = ReportFields.GetEnumerator();
             while(e.MoveNext()) {
                 ReportField reportField = (ReportField) e.Current;
-                fieldsMap[reportField.Name] = reportField;
+                if (!fieldsMap.ContainsKey(reportField.Name))
+                    fieldsMap.Add(reportField.Name, reportField);
             }
             return fieldsMap;
         }

@@ -56,20 +56,27 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
     		}
     	}
     	
+		// returns null if no choices available (such as if the domain doesn't have a corresponding filter)
     	public IList GetEnterpriseRecipientMappingChoices() {
     		return enterpriseRecipientMappingChoices;
     	}
 
+		// returns null if no choices available
 		public IList GetDynamicRecipientMappingChoices()
 		{
 			return dynamicRecipientMappingChoices;
 		}
 
+		// returns null if no choice made (no enterprise domains present)
 		public String GetCurrentEnterpriseRecipientMapping()
 		{
 			return currentEnterpriseRecipientMapping;
 		}
 
+		/// <summary>
+		/// Only to be used internally
+		/// </summary>
+		/// <param name="enterpriseRecipientMapping"></param>
 		public void SetCurrentEnterpriseRecipientMapping(String enterpriseRecipientMapping)
     	{
     	    if (enterpriseRecipientMapping == null && enterpriseRecipientMappingChoices != null && enterpriseRecipientMappingChoices.Count > 0)
@@ -83,11 +90,16 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
             }
     	}
     	
+		// returns null if no dynamic recipients found
 		public String GetCurrentDynamicRecipientMapping()
 		{
 			return currentDynamicRecipientMapping;
 		}
 
+		/// <summary>
+		/// Only to be used internally
+		/// </summary>
+		/// <param name="dynamicRecipientMapping"></param>
     	public void SetCurrentDynamicRecipientMapping(String dynamicRecipientMapping)
     	{
     	    if (dynamicRecipientMapping == null && dynamicRecipientMappingChoices != null && dynamicRecipientMappingChoices.Count > 0)

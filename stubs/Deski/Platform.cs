@@ -39,7 +39,7 @@ namespace CrystalDecisions.Enterprise
 		{
 			public class Right
 			{
-				public const int VIEW = 3, EDIT = 6;
+				public const int EDIT = 6;
 			}
 		}
 	}

@@ -74,7 +74,6 @@ namespace CrystalDecisions.Enterprise
 		public string ProgID { get { return Convert.ToString(props.GetValue("SI_PROGID")); } }
 		public int ParentID { get { object v = props.GetValue("SI_PARENTID"); return v == null ? 0 : Convert.ToInt32(v); } set { props.Add("SI_PARENTID", value); } }
 		public bool Instance { get { object v = props.GetValue("SI_INSTANCE"); return v != null && Convert.ToBoolean(v); } }
-		public int OwnerID { get { object v = props.GetValue("SI_OWNERID"); return v == null ? 0 : Convert.ToInt32(v); } }
 
 		/// <summary>The nested bag of that name, made when it is missing.</summary>
 		protected internal Properties Bag(string name)

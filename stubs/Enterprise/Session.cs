@@ -88,8 +88,6 @@ namespace CrystalDecisions.Enterprise
 				return o.Count == 0 ? new Properties() : o[1].Properties;
 			}
 		}
-
-		public void Logoff() { }
 	}
 
 	/// <summary>The logged-on user.</summary>
@@ -163,8 +161,6 @@ namespace CrystalDecisions.Enterprise
 			public const string PDF = "Pdf";
 			public const string RTF = "Rtf";
 			public const string TEXT = "Txt";
-			public const string WORD = "Word";
-			public const string POWERPOINT = "Powerpoint";
 			public const string PUBLICATION = "Publication";
 			public const string FOLDER = "Folder";
 			public const string FAVORITESF = "FavoritesFolder";

@@ -154,9 +154,25 @@ namespace BusinessObjects.AnalyticalReporting.Shared
 		/// <summary>
 		/// Names of the repository properties that the destination actions read and write
 		/// </summary>
-		public const string SI_DEFAULT_DESTINATION_PLUGIN_FORMATS = "SI_DEFAULT_DESTINATION_PLUGIN_FORMATS", SI_LOC_NAMES = "SI_LOC_NAMES",
-			SI_LOC_ORIGINAL_LOCALE = "SI_LOC_ORIGINAL_LOCALE", SI_COMPONENT = "SI_COMPONENT", SI_UPDATE_TS = "SI_UPDATE_TS", SI_FORMAT_INFO = "SI_FORMAT_INFO",
-			SI_FORMAT = "SI_FORMAT", SI_DESTINATIONS = "SI_DESTINATIONS", SI_DEST_SCHEDULEOPTIONS = "SI_DEST_SCHEDULEOPTIONS", SI_OUTPUT_FILES = "SI_OUTPUT_FILES";
+		public const string SI_DEFAULT_DESTINATION_PLUGIN_FORMATS = "SI_DEFAULT_DESTINATION_PLUGIN_FORMATS";
+
+		public const string SI_LOC_NAMES = "SI_LOC_NAMES";
+
+		public const string SI_LOC_ORIGINAL_LOCALE = "SI_LOC_ORIGINAL_LOCALE";
+
+		public const string SI_COMPONENT = "SI_COMPONENT";
+
+		public const string SI_UPDATE_TS = "SI_UPDATE_TS";
+
+		public const string SI_FORMAT_INFO = "SI_FORMAT_INFO";
+
+		public const string SI_FORMAT = "SI_FORMAT";
+
+		public const string SI_DESTINATIONS = "SI_DESTINATIONS";
+
+		public const string SI_DEST_SCHEDULEOPTIONS = "SI_DEST_SCHEDULEOPTIONS";
+
+		public const string SI_OUTPUT_FILES = "SI_OUTPUT_FILES";
 
 		static Utility()
 		{
