@@ -74,12 +74,16 @@ namespace AnalyticalReporting.Tests
 			page = Post(b, url, page, "Filter_Recipient_Mapping_URE$cmd", "refresh", "addFilterFieldDocId", "1012", "addFilterFieldNewFieldName", "foo").Text;
 			page = Post(b, url, page, "Filter_Recipient_Mapping_URE$cmd", "refresh", "EntRecMapComboTfR1012F0", "Region",
 				"changeFilterFieldDocId", "1012", "changeFilterFieldOldFieldName", "", "changeFilterFieldNewFieldName", "Store name").Text;
-			Assert.Contains("InfoView/done.aspx?result=done", Post(b, url, page, "hiddenSubmit", "OK").Header("Location"));
+			page = Post(b, url, page, "Filter_Recipient_Mapping_URE$cmd", "refresh", "addFilterFieldDocId", "1012", "addFilterFieldNewFieldName", "foo",
+				"changeFilterFieldDocId", "1012", "changeFilterFieldOldFieldName", "", "changeFilterFieldNewFieldName", "Department").Text;
+			Assert.Contains("InfoView/done.aspx?result=done", Post(b, url, page, "DynRecMapComboTfR1012F1", "Country", "hiddenSubmit", "OK").Header("Location"));
 
 			page = b.Get(url).Text;
 			Assert.Equal("Country", Options(page, "changeGlobalTargetComboBoxR1012FCountry")[0]);
 			Assert.Contains("id=\"changeFilterFieldComboBoxR1012FStore name\" value=\"Store name\"", page);
 			Assert.Equal("Region", Options(page, "EntRecMapComboTfR1012F0")[0]);
+			Assert.Equal("Country", Options(page, "DynRecMapComboTfR1012F1")[0]);
+			Assert.Equal("Not specified", Options(page, "EntRecMapComboTfR1012F1")[0]);
 		}
 	}
 }

@@ -35,8 +35,18 @@ namespace AnalyticalReporting.Tests
 		public void MapsAndChoosesRecipientsThenTheDialogSavesThemOnThePublication()
 		{
 			Browser b = new Browser().LogOn("Administrator", "Admin123");
+			// an opening left unsaved, then one that adds to the publication's recipients and keeps its exclusion
+			Post(b, Open(b)[1], "command", "addToExclude", "availableSelection", "C005;Jones;jones@example.com", "URE_Excluded$cmd", "refresh");
 			string[] opened = Open(b);
-			string page = Post(b, Post(b, opened[1], "refresh", "browse", "showURE", "true"), "UREPubSource$cmd", "open:1:23");
+			string page = Post(b, opened[1], "command", "addToSelected", "availableSelection", "C004;Gentil;gentil@example.com\tC005;Jones;jones@example.com", "URE_Selected$cmd", "refresh");
+			b.Post(opened[0], "tempObjId=" + Find(Post(b, page, "hiddenSubmit", "OK"), "parent.dataProviderSubmit\\('(\\d+)'\\)"));
+			page = Open(b)[1];
+			string selected = Find(page, "(<div id=\"URE_Selected\"[\\s\\S]*?</div>)"), excluded = Find(page, "(<div id=\"URE_Excluded\"[\\s\\S]*?</div>)");
+			Assert.Equal(new[] { "C001", "C002", "C004", "C005" }, Regex.Matches(selected, "value=\"(C\\d+)\"").Cast<Match>().Select(m => m.Groups[1].Value).OrderBy(v => v));
+			Assert.Equal(new[] { "C003" }, Regex.Matches(excluded, "value=\"(C\\d+)\"").Cast<Match>().Select(m => m.Groups[1].Value));
+
+			opened = Open(b);
+			page = Post(b, Post(b, opened[1], "refresh", "browse", "showURE", "true"), "UREPubSource$cmd", "open:1:23");
 			Assert.Contains("Customer List", page);
 			Assert.Contains("Headcount", page);
 
@@ -56,7 +66,8 @@ namespace AnalyticalReporting.Tests
 			page = Open(b)[1];
 			Assert.Contains("<option value=\"Customer Name\" selected = \"selected\">", page);
 			Assert.Contains("<option value=\"Email\" selected = \"selected\">", page);
-			string selected = Find(page, "(<div id=\"URE_Selected\"[\\s\\S]*?</div>)"), excluded = Find(page, "(<div id=\"URE_Excluded\"[\\s\\S]*?</div>)");
+			selected = Find(page, "(<div id=\"URE_Selected\"[\\s\\S]*?</div>)");
+			excluded = Find(page, "(<div id=\"URE_Excluded\"[\\s\\S]*?</div>)");
 			Assert.Contains("value=\"C004\"", selected);
 			Assert.Contains("value=\"C005\"", selected);
 			Assert.DoesNotContain("C002", selected);

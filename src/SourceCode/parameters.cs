@@ -856,7 +856,6 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 				{
 					string currentDynFieldMapping = GetCurrentDynamicRecipientMapping(reportID, varName);
 					ReportField fe =   new ReportField(varName, null, null, null, entMappingChoicesForFilter, "", dynMappingChoices, currentDynFieldMapping);
-					fe.SetCurrentEnterpriseRecipientMapping(currentDynFieldMapping);
 					fields.Add(fe);
 				}
 			}

@@ -199,6 +199,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
                 selectedRecipients = new Hashtable();
             if (excludedRecipients == null)
                 excludedRecipients = new Hashtable();
+            Session["selectedRecipients"] = selectedRecipients;
+            Session["excludedRecipients"] = excludedRecipients;
 
             //list of ProviderNames
             reportDPNames = new System.Collections.ArrayList();
@@ -248,6 +250,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
                 Session.Remove("reportName");
                 Session.Remove("reportDPName");
                 Session.Remove("reportKind");
+                selectedRecipients.Clear();
+                excludedRecipients.Clear();
                 InitChooseReportURE();
             }
 
