@@ -156,7 +156,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Webi_Format
                 }
                 else
                 {
-                    long ts = (long)infoObj.Properties["SI_UPDATE_TS"].Value;
+                    long ts = (long)infoObj.Properties[BusinessObjects.Enterprise.Properties.Internal.PropertyIds.SI_UPDATE_TS].Value;
                     HttpContext.Current.Session[ActionHelper.TIMESTAMP_PARAM] = ts.ToString();
                 }
             }
@@ -225,7 +225,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Webi_Format
                             if (pubProcProps == null)
                             {
                                 // get the processing info from the infostore
-                                string strProcQuery = "SELECT " + Shared.Utility.WEBI_PROPS + " FROM CI_APPOBJECTS, CI_SYSTEMOBJECTS, CI_INFOOBJECTS" +
+                                string strProcQuery = "SELECT " + Shared.Utility.DESKI_PROPS + " FROM CI_APPOBJECTS, CI_SYSTEMOBJECTS, CI_INFOOBJECTS" +
                                    " WHERE SI_ID=" + docID;
                                 Query procQry = new Query(strProcQuery);
                                 InfoObjects procObjs = trv.GetInfoObjects(GetInfoStore(Request, Response), procQry);
@@ -276,7 +276,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Webi_Format
                 if (tempObj == null)
                 {
                     // If tempObj is required by a following action, there is no need to check timestamp.
-                    long ts = (long)infoObj.Properties["SI_UPDATE_TS"].Value;
+                    long ts = (long)infoObj.Properties[BusinessObjects.Enterprise.Properties.Internal.PropertyIds.SI_UPDATE_TS].Value;
                     long ts1 = long.Parse(Request[ActionHelper.TIMESTAMP_PARAM]);
                     if (ts != ts1)
                         throw new Exception();

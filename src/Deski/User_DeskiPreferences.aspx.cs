@@ -6,7 +6,7 @@ using System.Web;
 using System.Web.UI.WebControls;
 using BusinessObjects.AnalyticalReporting.Shared;
 using BusinessObjects.Enterprise.Desktop;
-using PropertyIds = CrystalDecisions.Enterprise.PropertyIds;
+using BusinessObjects.Enterprise.Properties.Internal;
 using BusinessObjects.Enterprise.WebUtil;
 using BusinessObjects.Enterprise.WebUtil.clientaction;
 using BusinessObjects.CELIB;

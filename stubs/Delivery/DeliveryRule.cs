@@ -27,7 +27,7 @@ namespace BusinessObjects.Enterprise.Desktop
 
 namespace CrystalDecisions.Enterprise
 {
-	public partial class PropertyIds
+	internal partial class PropertyIds
 	{
 		/// <summary>When the object (or instance) was made.</summary>
 		public const int SI_CREATION_TIME = 100;

@@ -94,6 +94,7 @@ namespace CrystalDecisions.Enterprise
 
 namespace BusinessObjects.Enterprise.Desktop
 {
+	using Properties = CrystalDecisions.Enterprise.Properties;
 	/// <summary>The temporary object of a client-action sequence: the changes of each object by CUID (SI_CUID2DELTA_MAP)
 	/// and the parameters of the sequence (SI_ACTION_SEQUENCE_PARAMETERS).</summary>
 	[Kind("DeltaStore")]

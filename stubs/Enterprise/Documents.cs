@@ -46,6 +46,7 @@ namespace BusinessObjects.Enterprise.Lib.Collections
 namespace BusinessObjects.Enterprise.Desktop
 {
 	using BusinessObjects.Enterprise.Infostore;
+	using Properties = CrystalDecisions.Enterprise.Properties;
 
 	/// <summary>Values of a prompt: the SI_VALUES bag of the prompt.</summary>
 	public partial class PromptValues : IEnumerable

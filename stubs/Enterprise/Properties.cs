@@ -96,7 +96,7 @@ namespace CrystalDecisions.Enterprise
 	}
 
 	/// <summary>Names of the numbered properties that callers pass as ids.</summary>
-	public partial class PropertyIds
+	internal partial class PropertyIds
 	{
 		private static readonly Dictionary<int, string> names = new Dictionary<int, string>();
 
@@ -123,5 +123,14 @@ namespace CrystalDecisions.Enterprise
 			foreach (KeyValuePair<int, string> kv in names) if (kv.Value == name) return kv.Key;
 			return 0;
 		}
+	}
+}
+
+namespace BusinessObjects.Enterprise.Properties.Internal
+{
+	/// <summary>The ids of the properties, as the platform's internal list names them.</summary>
+	public class PropertyIds
+	{
+		public const int SI_UPDATE_TS = CrystalDecisions.Enterprise.PropertyIds.SI_UPDATE_TS;
 	}
 }

@@ -27,6 +27,7 @@ namespace CrystalDecisions.Enterprise
 
 namespace BusinessObjects.Enterprise.Desktop
 {
+	using Properties = CrystalDecisions.Enterprise.Properties;
 	/// <summary>A publication: documents sent to recipients, personalized by profiles or by the columns of a
 	/// dynamic recipients source. Its bags:
 	/// SI_PUBLICATION_DOCUMENTS and SI_PUBLICATION_PROFILES (ids, one value each);

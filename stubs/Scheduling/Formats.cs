@@ -124,6 +124,7 @@ namespace CrystalDecisions.Enterprise
 
 namespace BusinessObjects.Enterprise.Desktop
 {
+	using Properties = CrystalDecisions.Enterprise.Properties;
 	/// <summary>The format of a scheduled Web Intelligence instance.</summary>
 	public class WebiFormatOptions
 	{

@@ -12,6 +12,7 @@ using CrystalDecisions.Enterprise;
 
 namespace BusinessObjects.Enterprise.WebUtil.clientaction
 {
+	using Properties = CrystalDecisions.Enterprise.Properties;
 	/// <summary>A client action: a page of an application that applies to some kinds of object.</summary>
 	[Kind("ClientAction")]
 	public class ClientAction : InfoObject

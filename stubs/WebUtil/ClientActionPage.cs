@@ -58,6 +58,9 @@ namespace BusinessObjects.Enterprise.WebUtil.components.clientaction
 		/// <summary>Loads the temporary object and the sequence, then the object (objId) with the changes kept for it.</summary>
 		protected virtual void InitBean(HttpRequest request) { LoadBean(request); }
 
+		/// <summary>Initializes the page's bean: the page's InitBean.</summary>
+		public new void Init(HttpRequest request) { InitBean(request); }
+
 		/// <summary>The object, loaded when the page has not loaded it (a page whose InitBean reads its state from
 		/// the session on a post).</summary>
 		public override InfoObject GetInfoObject()

@@ -5,6 +5,7 @@ using CrystalDecisions.Enterprise;
 
 namespace BusinessObjects.Enterprise.Desktop
 {
+	using Properties = CrystalDecisions.Enterprise.Properties;
 	public partial class Webi
 	{
 		/// <summary>The ids of the universes the document is built on: its SI_UNIVERSE bag, else the universes that

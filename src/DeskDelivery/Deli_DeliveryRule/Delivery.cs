@@ -18,7 +18,6 @@ using BusinessObjects.AnalyticalReporting.Shared;
 
 namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_DeliveryRule
 {
-	using Publication = BusinessObjects.Enterprise.Desktop.Publication;
 	/// <summary>
 	/// Code-behind for the delivery rule page of a publication. It lets the user set a delivery
 	/// rule condition for each scheduled document and a global delivery rule for the publication.
@@ -175,13 +174,13 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_DeliveryRule
                 previousReportId = reportFormula.ReportId;
                 Response.Write("<tr>");
 
-                Response.Write("<td><span>" + this.rSet.GetString("deliveryrule.document.name.colon"));
-                Response.Write("</span></td>");
+                Response.Write("<td><asp:Label>" + this.rSet.GetString("deliveryrule.document.name.colon"));
+                Response.Write("</asp:Label></td>");
 
                 Response.Write("<td>");
                 Response.Write(Encoder.EncodeHTML(reportFormula.ReportName));
                 Response.Write("</td>");
-                Response.Write("<td><span>" + this.rSet.GetString("deliveryrule.condition.colon") + " &nbsp;</span></td>");
+                Response.Write("<td><asp:label>" + this.rSet.GetString("deliveryrule.condition.colon") + " &nbsp;</asp:label></td>");
                 Response.Write("<td><input type=\"text\" name='" + Server.HtmlEncode(reportFormula.ReportId.ToString()) + ":formula'" + " value='" + Encoder.EncodeHTML(reportFormula.Formula) + "'" + " size=\"40\"></td>"); 
                 Response.Write("</tr>");
             }
@@ -204,7 +203,6 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_DeliveryRule
             }
             else
             {
-                base.InitBean(request);
                 this.deliveryBean = (Delivery)this.Session["deliveryBean"];
 
                 this.deliveryBean.GlobalReportID = this.Request.Form["globalReportID"];

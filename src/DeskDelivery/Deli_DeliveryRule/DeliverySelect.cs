@@ -97,7 +97,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_DeliveryRule
 
             this.m_enterpriseSession = (EnterpriseSession)Session["es"];
 			
-            this.InitBean(Request);
+            base.Init(Request);
             this.PopulateUREControl();
                         
             deltaId.Value = base.GetTempObjectID();

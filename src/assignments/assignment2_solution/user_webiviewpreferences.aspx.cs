@@ -13,7 +13,7 @@ using BusinessObjects.Enterprise.WebUtil;
 using BusinessObjects.Enterprise.Desktop;
 using BusinessObjects.Enterprise.WebUtil.clientaction;
 using BusinessObjects.Enterprise.WebUtil.components.clientaction;
-using PropertyIds = CrystalDecisions.Enterprise.PropertyIds;
+using BusinessObjects.Enterprise.Properties.Internal;
 using BusinessObjects.AnalyticalReporting.Shared;
 using User = CrystalDecisions.Enterprise.Desktop.User;
 

@@ -46,8 +46,6 @@ using Encoder = BusinessObjects.Enterprise.WebUtil.Encoder;
 
 namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvider
 {
-    using Publication = BusinessObjects.Enterprise.Desktop.Publication;
-
     [Serializable]
     public class SharedDataProvider : ClientActionPage
     {

@@ -19,8 +19,6 @@ using BusinessObjects.Enterprise.WebUtil.clientaction;
 
 namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 {
-	using Publication = BusinessObjects.Enterprise.Desktop.Publication;
-
 	public partial class Shared_Prompts : BusinessObjects.Enterprise.WebUtil.components.clientaction.CheckSessionAction {
 		public ActionResourceSet rSet = null;
 		protected Hashtable hiddenParams = new Hashtable();

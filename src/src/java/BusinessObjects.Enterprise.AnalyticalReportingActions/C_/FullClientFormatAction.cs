@@ -13,7 +13,7 @@ using BusinessObjects.Enterprise.WebUtil.components.clientaction;
 using CrystalDecisions.Enterprise;
 using CeKind = CrystalDecisions.Enterprise.InfoStore.CeKind;
 using BusinessObjects.Enterprise.Exception;
-using PropertyIds = CrystalDecisions.Enterprise.PropertyIds;
+using BusinessObjects.Enterprise.Properties.Internal;
 using BusinessObjects.Enterprise.Desktop;
 using BusinessObjects.ReportEngine;
 using BusinessObjects.AnalyticalReporting.Shared;
