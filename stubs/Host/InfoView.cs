@@ -148,8 +148,8 @@ namespace CrystalDecisions.Enterprise.Host
 			sb.Append("<p>Logged on as " + H(es.UserInfo.UserName) + " | <a href=\"" + Url("~/PlatformApplicationActions/Cleanup.aspx") + "?appKind=InfoView\">Log off</a></p>");
 
 			sb.Append("<h2>Folders</h2><ul>");
-			int favorites = es.UserInfo.GetPersonalObjectId("FavoritesFolder");
-			foreach (InfoObject f in Objects(store, "SELECT * FROM CI_INFOOBJECTS WHERE (SI_KIND='Folder' AND (SI_PARENTID=0 OR SI_PARENTID=" + folder + ")) OR SI_ID=" + favorites + " ORDER BY SI_NAME"))
+			int favorites = es.UserInfo.GetPersonalObjectId("FavoritesFolder"), inbox = es.UserInfo.GetPersonalObjectId("Inbox");
+			foreach (InfoObject f in Objects(store, "SELECT * FROM CI_INFOOBJECTS WHERE (SI_KIND='Folder' AND (SI_PARENTID=0 OR SI_PARENTID=" + folder + ")) OR SI_ID IN (" + favorites + ", " + inbox + ") ORDER BY SI_NAME"))
 				sb.Append("<li><a href=\"?folder=" + f.ID + "\">" + H(f.Title) + "</a></li>");
 			sb.Append("</ul>");
 
