@@ -54,7 +54,8 @@ namespace AnalyticalReporting.Tests
 			Listed(page, "1002,6020,6021,6022,6023,6024", "1011");
 			Assert.Contains("<td class=\"cell\">jsmith</td><td class=\"cell\">Germany</td><td class=\"cell\">Web Intelligence</td>", page);
 			Assert.Contains("<td class=\"cell\">Sales Summary</td><td class=\"cell\">Administrator</td><td class=\"cell\">US</td>", page);
-			Assert.Contains("Adobe Acrobat", page);
+			Assert.Contains("<td class=\"cell\">jsmith</td><td class=\"cell\">France</td><td class=\"cell\">Adobe Acrobat</td>", page);
+			Assert.Contains("[&#39;6301&#39;]); return false;\">2/1/2007 8:01 AM</a>", page);
 
 			Listed(b.Post(url, Form(page, "rbdList", "completed")).Text, "1002,6020,6021,6022", "6023,6024");
 			Listed(b.Post(url, Form(page, "filterByOwnerCheck", "on")).Text, "6020,6022,6023", "1002,6021,6024");
@@ -84,6 +85,7 @@ namespace AnalyticalReporting.Tests
 			Assert.Contains("<th>Parameters</th><td>US</td>", failed);
 			string mailed = b.Get(b.Get("InfoView/caf.aspx?action=HistoryStatus&objId=6022" + SERVICE).Header("Location")).Text;
 			Assert.Contains("<th>Destination</th><td>Email to jsmith@example.com, subject: Sales Summary (6022)</td>", mailed);
+			Assert.Contains("<th>Parameters</th><td>France</td>", mailed);
 		}
 	}
 }

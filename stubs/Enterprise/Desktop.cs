@@ -5,8 +5,11 @@ using System.IO;
 namespace CrystalDecisions.Enterprise.Desktop
 {
 	/// <summary>An object whose content is its first stored file.</summary>
-	public abstract class FileDocument : InfoObject
+	public abstract class FileDocument : InfoObject, BusinessObjects.Enterprise.Infostore.IContent
 	{
+		/// <summary>The processing settings (prompts, format) through the interface of the plug-in of that kind: those of the Webi or FullClient run that made a Pdf or Excel instance.</summary>
+		public object getPluginProcessingInterface(string kind) { return BusinessObjects.Enterprise.Desktop.ProcessingInterface.Of(this, kind); }
+
 		protected abstract string DefaultMimeType { get; }
 		public string MimeType { get { return Convert.ToString(Properties.GetValue("SI_MIME_TYPE") ?? DefaultMimeType); } }
 

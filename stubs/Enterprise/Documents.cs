@@ -93,6 +93,21 @@ namespace BusinessObjects.Enterprise.Desktop
 		protected override object Make(Properties p) { return new FullClientPrompt(p); }
 	}
 
+	/// <summary>The processing interface of a plug-in kind (Webi, FullClient): the object itself when it is of that kind,
+	/// else an object of that kind over the object's own properties.</summary>
+	internal static class ProcessingInterface
+	{
+		internal static object Of(InfoObject obj, string kind)
+		{
+			if (string.Equals(obj.Kind, kind, StringComparison.OrdinalIgnoreCase)) return obj;
+			InfoObject o = string.Equals(kind, InfoStore.CeKind.WEBI, StringComparison.OrdinalIgnoreCase) ? new Webi()
+				: string.Equals(kind, InfoStore.CeKind.FullClient, StringComparison.OrdinalIgnoreCase) ? (InfoObject)new FullClient() : null;
+			if (o == null) throw new BusinessObjects.Enterprise.Exception.SDKException("No processing interface of kind " + kind + ".");
+			o.Init(obj.Properties, obj.store, obj.table);
+			return o;
+		}
+	}
+
 	/// <summary>A Web Intelligence document or instance.</summary>
 	[Kind("Webi")]
 	public partial class Webi : InfoObject, IContent
@@ -100,7 +115,7 @@ namespace BusinessObjects.Enterprise.Desktop
 		private Properties PromptBag { get { return ProcessingInfo.Properties["SI_WEBI_PROMPTS"] == null ? ProcessingInfo.Properties.Add("SI_WEBI_PROMPTS", new Properties(), CePropFlags.cePropFlagBag).Properties : ProcessingInfo.Properties["SI_WEBI_PROMPTS"].Properties; } }
 		public bool HasPrompts { get { return new WebiPrompts(PromptBag).Count > 0; } }
 		public WebiPrompts Prompts { get { return new WebiPrompts(PromptBag); } }
-		public object getPluginProcessingInterface(string kind) { return this; }
+		public object getPluginProcessingInterface(string kind) { return ProcessingInterface.Of(this, kind); }
 	}
 
 	/// <summary>A Desktop Intelligence (FullClient) document or instance.</summary>
@@ -110,7 +125,7 @@ namespace BusinessObjects.Enterprise.Desktop
 		private Properties PromptBag { get { return ProcessingInfo.Properties["SI_FULLCLIENT_PROMPTS"] == null ? ProcessingInfo.Properties.Add("SI_FULLCLIENT_PROMPTS", new Properties(), CePropFlags.cePropFlagBag).Properties : ProcessingInfo.Properties["SI_FULLCLIENT_PROMPTS"].Properties; } }
 		public bool HasPrompts { get { return new FullClientPrompts(PromptBag).Count > 0; } }
 		public FullClientPrompts FullClientPrompts { get { return new FullClientPrompts(PromptBag); } }
-		public object getPluginProcessingInterface(string kind) { return this; }
+		public object getPluginProcessingInterface(string kind) { return ProcessingInterface.Of(this, kind); }
 	}
 
 	/// <summary>A universe; its id string names the universe for the report panels.</summary>
