@@ -164,7 +164,6 @@ namespace BusinessObjects.Enterprise.WebUtil.components.clientaction
 			{
 				Response.Redirect(VirtualPathUtility.ToAbsolute(ActionHelper.LOGON_PAGE) + "?return=" + HttpUtility.UrlEncode(Request.RawUrl), false);
 				Context.ApplicationInstance.CompleteRequest();
-				Response.SuppressContent = true;
 				Response.End();
 				return;
 			}
