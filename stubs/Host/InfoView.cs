@@ -60,12 +60,19 @@ namespace CrystalDecisions.Enterprise.Host
 	}
 
 	/// <summary>InfoView/service.aspx: the application service that client actions get as their service parameter:
-	/// service=error shows a message, service=skin gives the stylesheet.</summary>
+	/// service=error shows a message, service=skin gives the stylesheet, and its images.</summary>
 	public class ServiceHandler : HostHandler
 	{
 		public override void ProcessRequest(HttpContext context)
 		{
 			string service = context.Request["service"];
+			if ("skinning".Equals(service) && "img".Equals(context.Request["resource"]))
+			{
+				// every image of the skin is a blank one-pixel picture
+				context.Response.ContentType = "image/gif";
+				context.Response.BinaryWrite(Convert.FromBase64String("R0lGODlhAQABAIAAAAAAAP///yH5BAEAAAAALAAAAAABAAEAAAIBRAA7"));
+				return;
+			}
 			if ("skin".Equals(service) || "skinning".Equals(service))
 			{
 				context.Response.ContentType = "text/css";
