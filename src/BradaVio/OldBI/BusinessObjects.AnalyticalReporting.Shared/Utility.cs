@@ -931,11 +931,13 @@ namespace BusinessObjects.AnalyticalReporting.Shared
                 InfoObject lastUniverse = universes[ universes.Count ];
                 Properties property = lastUniverse.Properties;
                 // get value of orderb by field and query where the value is "above"
-                // the value in the last item in this iteration
-                String value = quote( ( String )
-                    property[ sortby ].Value  ); 
+                // (or "below" in descending order) the value in the last item in this iteration
+                Property sortProperty = property[ sortby ];
+                String value = quote( sortProperty == null ? "" :
+                    Convert.ToString( sortProperty.Value ) ); 
+                String comparison = sortOrder.Equals( "DESC" ) ? "<" : ">";
                 where = 
-                    string.Format( "AND {0}>{1} OR ({0}={1} AND SI_ID>{2})" , sortby , value , lastUniverse.ID.ToString() );
+                    string.Format( "AND IsAllowed({3},{4}) AND ({0}{5}{1} OR ({0}={1} AND SI_ID{5}{2}))" , sortby , value , lastUniverse.ID.ToString() , userId , pluginId , comparison );
                 // Keep track of how many universes are retrieved
                 total += universes.Count;
                 // If the loop ends on its own because nothing is returned, it could be a bug in the query.
