@@ -1072,7 +1072,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared
             response.Write( "</script></head>" );
             response.Write( "<body></body>" );
             response.Write( "</html>" );
-            response.Clear();
+            response.Flush();
         }
 
         /// <summary>
@@ -1082,7 +1082,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared
         /// <param name="url">url.</param>
         public static void redirectToUrl( HttpResponse response, String url )
         {
-            StreamWriter pw = ( StreamWriter )response.Output;
+            TextWriter pw = response.Output;
             pw.WriteLine( "<html>\n" );
             pw.WriteLine( "<head>\n" );
             pw.WriteLine( "<script type=\"text/javascript\">\n" );
@@ -1650,7 +1650,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared
 
         public static Boolean ScriptTagsDetected(String query)
 		{
-			if(query != null && ((query.IndexOf("</script>") >= 0) || (query.IndexOf("<script>") >= 0)))
+			if(query != null && ((query.IndexOf("</script", StringComparison.OrdinalIgnoreCase) >= 0) || (query.IndexOf("<script", StringComparison.OrdinalIgnoreCase) >= 0)))
 				return true;
 
 			return false;
