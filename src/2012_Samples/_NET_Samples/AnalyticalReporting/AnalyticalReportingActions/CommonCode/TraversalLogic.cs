@@ -100,10 +100,10 @@ namespace BusinessObjects.AnalyticalReporting.Shared
 				if (pageEnd >= tmpObjs.Count)
 					pageEnd = pageStart + (tmpObjs.Count % objsPerPage) - 1;
 
-				InfoObject firstObj = tmpObjs[pageStart];
+				InfoObject firstObj = tmpObjs[pageStart + 1];
 				PopulateOrderByValues(firstObj, query.OrderByInfos, min);
 
-				InfoObject lastObj = tmpObjs[pageEnd];
+				InfoObject lastObj = tmpObjs[pageEnd + 1];
                 string[] max = new string[query.OrderByInfos.Length];
 				PopulateOrderByValues(lastObj, query.OrderByInfos, max);
 
@@ -332,12 +332,10 @@ namespace BusinessObjects.AnalyticalReporting.Shared
 						if (i == query.OrderByInfos.Length - 1)
 						{
 							if (i != 0)
-							{
 								sq += " AND ";
-								sq += query.OrderByInfos[i].PropertyName + " " 
-									+ query.OrderByInfos[i].CompOn + " " 
-									+ lastObj.Properties[query.OrderByInfos[i].PropertyName].Value;
-							}
+							sq += query.OrderByInfos[i].PropertyName + " " 
+								+ query.OrderByInfos[i].CompOn + " '" 
+								+ LogicUtils.QuoteObjectProp(orderByValues[i]) + "'";
 						}
 						else
 						{
@@ -404,6 +402,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared
 				if (orderByInfos[i].isByDate)
 				{                    
 					System.DateTime dt = (System.DateTime) iObj.Properties[propName].Value;
+					orderByValues[i] = dt.ToString("yyyy.MM.dd.HH.mm.ss", System.Globalization.CultureInfo.InvariantCulture);
 				}
 				else
 				{
