@@ -50,6 +50,8 @@ namespace AnalyticalReporting.Tests
 			Assert.Contains("Customer List", page);
 			Assert.Contains("Headcount", page);
 
+			// a document without data providers is refused with the reason, then another is chosen
+			Assert.Contains("The document 4913 has no data provider", Post(b, page, "refresh", "changeReport", "reportId", "4913", "reportName", ""));
 			page = Post(b, page, "refresh", "changeReport", "reportId", "1003", "reportName", "");
 			Assert.Contains("<option value=\"Customers\" selected = \"selected\">", page);
 			page = Post(b, page, "refresh", "changeColumn", "recipientIdColumn", "Customer Id", "recipientFullNameColumn", "Customer Name",

@@ -323,13 +323,22 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
                     ReportDPName = existingDPName;
 
                 //work around to get the first name in the list from the DP
-                if (ReportDPName == null)
+                if (ReportDPName == null && reportDPNames.Count > 0)
                     ReportDPName = ((DPNameWrapper)reportDPNames[0]).Name;
 
                 if (reportDPName == null && Session["reportDPName"] != null)
                     reportDPName = Session["reportDPName"].ToString();
 
-                resultSet = GetRecipientResultSet(ReportDPName, ReportId, dp, "", "", this.EnterpriseSession, this.ProductLocale);
+                try
+                {
+                    resultSet = GetRecipientResultSet(ReportDPName, ReportId, dp, "", "", this.EnterpriseSession, this.ProductLocale);
+                }
+                catch (Exception exception)
+                {
+                    // the report has no such data provider: show why, as for its provider names
+                    ReportError = exception.Message;
+                    resultSet = null;
+                }
                 Session["ResultSet"] = resultSet;
 
                 if (resultSet != null)
