@@ -286,7 +286,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
             if (reportName == null && Session["reportName"] != null)
             {
                 reportName = Session["reportName"].ToString();
-                currentReportKind = Session["reportKind"].ToString();
+                currentReportKind = Convert.ToString(Session["reportKind"]);
             }
 
             if (initDP || "changeReport".Equals(Request.Params.Get(REFRESH)))
@@ -1116,7 +1116,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
                     }
                     else
                     {
-                        infoObject.Properties.Add(WebutilConstants.SI_UPDATE_TS, new DateTime());
+                        infoObject.Properties.Add(WebutilConstants.SI_UPDATE_TS, DateTime.Now);
                         string delta = infoObject.Delta;
                         deltaStore.SetDeltaParams(infoObject.CUID, delta);
                         deltaStore.Save();
@@ -1477,7 +1477,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
 
         public void SetShowReportURE(bool show)
         {
-            showReportURE = true;
+            showReportURE = show;
         }
 
         public bool IsShowlistDPName

@@ -37,7 +37,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
 
         public bool MoveToNextPage()
         {
-            if (currentPage < GetNumPages())
+            if (currentPage < GetNumPages() - 1)
             {
                 currentPage++;
                 return true;
@@ -139,7 +139,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
 
         public bool HasNextPage()
         {
-            return (currentPage < GetNumPages());
+            return (currentPage < GetNumPages() - 1);
         }
 
         public bool MoveToFirstPage()
