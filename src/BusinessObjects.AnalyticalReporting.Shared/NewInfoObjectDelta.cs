@@ -27,7 +27,7 @@ namespace BusinessObjects.AnalyticalReporting
 			InfoObjects infoObjects = infoStore.NewInfoObjectCollection();
 			InfoObject infoObject = infoObjects.Add(pluginInfo);
 
-			infoObject.Properties.Add(WebutilConstants.SI_UPDATE_TS, new DateTime());
+			infoObject.Properties.Add(WebutilConstants.SI_UPDATE_TS, DateTime.Now);
 
 			if (deltaStore != null)
 			{
@@ -44,7 +44,7 @@ namespace BusinessObjects.AnalyticalReporting
 		/// </summary>
 		public static void SetNewInfoObjectsToDelta(this Page page, InfoObject infoObject, DeltaStore deltaStore)
 		{
-			infoObject.Properties.Add(WebutilConstants.SI_UPDATE_TS, new DateTime());
+			infoObject.Properties.Add(WebutilConstants.SI_UPDATE_TS, DateTime.Now);
 			deltaStore.SetDeltaParams(ActionHelper.NEWINFOOBJECT_DELTA_PARAM, infoObject.Delta);
 		}
 	}
