@@ -251,6 +251,7 @@ userObj.Save();
                                      "CDZ_VIEW_showDesc=true, CDZ_VIEW_dispMenuHeaders=true, CADENZA_ResultSnapToGrid=true, " +
                                      "CDZ_VIEW_ctxMenu=rclick, CADENZA_MeasurementUnit=true, CDZ_VIEW_appFmt=true, " +
                                      "CDZ_VIEW_leftPaneW=200, CDZ_VIEW_formatPal=1}");  
+          userObj.Save();
         }
       }
     }
