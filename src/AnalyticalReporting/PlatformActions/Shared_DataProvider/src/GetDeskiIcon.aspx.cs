@@ -40,6 +40,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
 					break;
 				}
 			}
+			if (pic == null)
+				return;
 			System.Array arr = (System.Array) pic;
 			response.Clear();
 			response.ContentType = "image/jpeg";
