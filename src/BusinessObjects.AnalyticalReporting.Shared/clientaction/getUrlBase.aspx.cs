@@ -63,7 +63,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared
                 while (keys.MoveNext())
                 {
                     String key = (String)keys.Current;
-                    if (parameters.IndexOf(key) >= 0)
+                    if (key != null && parameters.IndexOf(key) >= 0)
                         url.Append("&" + HttpUtility.UrlEncode(key) + "=" + HttpUtility.UrlEncode(Request.Params[key]));
                 }
 
