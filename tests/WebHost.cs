@@ -107,6 +107,9 @@ namespace AnalyticalReporting.Tests
 			}
 		}
 
+		/// <summary>The referer of the next request (a page of another site, or null for none): the last page otherwise.</summary>
+		public string Referer { set { referer = value; } }
+
 		public Reply Get(string url) { return Send(url, null); }
 		public Reply Post(string url, string form) { return Send(url, form); }
 

@@ -198,7 +198,7 @@ namespace AnalyticalReporting.PlatformActions.FullClient_Common
 		}
 		private String getUrlBase(HttpRequest request)
 		{
-			String reqURL = request.UrlReferrer.AbsoluteUri;
+			String reqURL = request.Url.AbsoluteUri;
 			int pos = reqURL.IndexOf("/AnalyticalReporting");
 			if(pos == -1)
 				pos = reqURL.IndexOf("/InfoViewApp");

@@ -257,7 +257,7 @@ namespace AnalyticalReporting.PlatformActions.Webi_Common
 
         private string getUrlBase(HttpRequest request)
         {
-            string url = request.UrlReferrer.AbsoluteUri;
+            string url = request.Url.AbsoluteUri;
             int index = url.IndexOf("/AnalyticalReporting");
             if (index == -1)
                 index = url.IndexOf("/InfoViewApp");
