@@ -152,7 +152,7 @@ namespace AnalyticalReporting.PlatformActions.FullClient_Common
 		}
 		private String getAuthTypeToken(HttpRequest request)
 		{
-			String val = getHeader(request, "AUTH_TYPE");
+			String val = checkValue(request.ServerVariables["AUTH_TYPE"]);
 			if(val != null && val.Length > 0) {
 				val = val.ToUpper();
 				int idx = val.IndexOf(' ');
@@ -165,7 +165,7 @@ namespace AnalyticalReporting.PlatformActions.FullClient_Common
 		}
 		private String getRemoteUserToken(HttpRequest request)
 		{
-			String val = getHeader(request, "REMOTE_USER");
+			String val = checkValue(request.ServerVariables["REMOTE_USER"]);
 			if(val != null && !(val.Equals("")))
 				val = val.Substring(val.IndexOf('\\') + 1, val.Length - (val.IndexOf('\\') + 1));
 			else

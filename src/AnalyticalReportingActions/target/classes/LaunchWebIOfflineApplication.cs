@@ -186,7 +186,7 @@ namespace AnalyticalReporting.PlatformActions.Webi_Common
 
         private string getAuthTypeToken(HttpRequest request)
         {
-            string authHeader = getHeader(request, "AUTH_TYPE");
+            string authHeader = checkValue(request.ServerVariables["AUTH_TYPE"]);
 
             if (authHeader !=null && authHeader.Length > 0)
             {
@@ -207,7 +207,7 @@ namespace AnalyticalReporting.PlatformActions.Webi_Common
         private string getRemoteUserToken(HttpRequest request)
         {
         
-            string authToken = getHeader(request, "REMOTE_USER");
+            string authToken = checkValue(request.ServerVariables["REMOTE_USER"]);
 
             if (authToken != null && !authToken.Equals(""))
             {
