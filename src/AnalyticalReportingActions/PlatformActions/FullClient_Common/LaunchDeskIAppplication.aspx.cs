@@ -128,7 +128,7 @@ namespace AnalyticalReporting.PlatformActions.FullClient_Common
 		}
 		private String checkValue(String val)
 		{
-			return val == null ? "" : val;
+			return val == null || val.IndexOfAny(new char[] { '\r', '\n' }) >= 0 ? "" : val;
 		}
 		private String getParam(HttpRequest request, String name)
 		{

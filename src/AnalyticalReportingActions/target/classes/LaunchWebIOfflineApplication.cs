@@ -36,7 +36,7 @@ namespace AnalyticalReporting.PlatformActions.Webi_Common
 
             Response.ContentType = "application/zabo_wi";
 
-            string openMode = Request["sOpenMode"];
+            string openMode = checkValue(Request["sOpenMode"]);
             if (openMode == null || openMode.Equals(""))
             {
                 openMode = "";
@@ -59,7 +59,7 @@ namespace AnalyticalReporting.PlatformActions.Webi_Common
             data += "RepositoryPath=<@deprecated>" + crlf;
             data += "DocumentId=" + getParam(Request, "nDocId") + crlf;
 
-            data += "DocumentName=ZHVtbXlOYW1l" +  getParam(Request, "sDocName") + crlf;
+            data += "DocumentName=" + docName + crlf;
             data += "DocumentExt=" + getParam(Request, "sDocExt") + crlf;
             data += "OpeningMode=" + openMode + crlf;
 
@@ -165,7 +165,7 @@ namespace AnalyticalReporting.PlatformActions.Webi_Common
 
         private string checkValue(string val)
         {
-            return (val == null ? "" : val);
+            return (val == null || val.IndexOfAny(new char[] { '\r', '\n' }) >= 0 ? "" : val);
         }
 
         private string getParam( HttpRequest request, string name )
