@@ -58,7 +58,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
             ReportEngines res = objUtils.GetReportEngines(Request, HttpContext.Current.Session, boSession);
             string sWI = null;
             IReportEngine reService = res.getService(ReportEngineType.WI_REPORT_ENGINE);
-            docID = ((AppletItem)HttpContext.Current.Session[Utility.APPLET_PARAMS]).DocID;
+            AppletItem appletParams = (AppletItem)HttpContext.Current.Session[Utility.APPLET_PARAMS];
+            docID = appletParams == null ? null : appletParams.DocID;
             if (docID == null)
                 docID = "";
             strEntry = Request["sEntry"];
