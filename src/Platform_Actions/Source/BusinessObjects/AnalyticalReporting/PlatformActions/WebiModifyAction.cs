@@ -85,7 +85,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
                     InfoObject infoObj = infoObjs[1];
                     headerTitle = infoObj.Title;
                 }
-                else if ("".Equals(sEntry))
+                else if (sEntry == null || "".Equals(sEntry))
                     throw new Exception("Invalid Object ID");
             }
             HttpContext.Current.Session.Add("headerTitle", headerTitle);
@@ -268,7 +268,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
                 /**
                  * create the cdz server
                  */
-                serverInstance = documentEngine.CreateServerInstance(int.Parse(objID));
+                serverInstance = (objID == null || "null".Equals(objID)) ? documentEngine.CreateServerInstance() : documentEngine.CreateServerInstance(int.Parse(objID));
             }
 
 
@@ -289,7 +289,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
             
             /* Get the actual WebI report for modify */
             InfoObject infoRepObj = null;
-            if (int.Parse(objID) > 0)
+            if (objID != null && !"null".Equals(objID) && int.Parse(objID) > 0)
             {
                 try
                 {
