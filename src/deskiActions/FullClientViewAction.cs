@@ -217,7 +217,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions{
 			// We might have parameters as well. Add those to the URL
 			string queryString = request.QueryString.ToString();
 			if (queryString != null){
-				int idParamStart = queryString.IndexOf ("id=");
+				int idParamStart = ("&" + queryString).IndexOf ("&id=");
 				if (idParamStart > -1) {
 					int idParamEnd = queryString.IndexOf ("&", idParamStart + 3);
 					if (idParamEnd == -1) {
