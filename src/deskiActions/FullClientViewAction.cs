@@ -205,7 +205,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions{
 			// Make sure the language is supported at servlet
 			string lang = Utility.getSupportedLanguage(ProductLocale, 1);
 			if (lang.Equals("zh")){
-				lang = lang + "_" + ProductLocale.NativeName;
+				lang = lang + "_" + new System.Globalization.RegionInfo(ProductLocale.LCID).TwoLetterISORegionName;
 			}
 
 			if(objIdStr != null)
