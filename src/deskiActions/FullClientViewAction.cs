@@ -205,7 +205,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions{
 			// Make sure the language is supported at servlet
 			string lang = Utility.getSupportedLanguage(ProductLocale, 1);
 			if (lang.Equals("zh")){
-				lang = lang + "_" + ProductLocale.NativeName;
+				lang = lang + "_" + new System.Globalization.RegionInfo(ProductLocale.LCID).TwoLetterISORegionName;
 			}
 
 			if(objIdStr != null)
@@ -217,7 +217,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions{
 			// We might have parameters as well. Add those to the URL
 			string queryString = request.QueryString.ToString();
 			if (queryString != null){
-				int idParamStart = queryString.IndexOf ("id=");
+				int idParamStart = ("&" + queryString).IndexOf ("&id=");
 				if (idParamStart > -1) {
 					int idParamEnd = queryString.IndexOf ("&", idParamStart + 3);
 					if (idParamEnd == -1) {

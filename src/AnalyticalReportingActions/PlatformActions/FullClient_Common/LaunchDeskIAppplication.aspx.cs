@@ -128,7 +128,7 @@ namespace AnalyticalReporting.PlatformActions.FullClient_Common
 		}
 		private String checkValue(String val)
 		{
-			return val == null ? "" : val;
+			return val == null || val.IndexOfAny(new char[] { '\r', '\n' }) >= 0 ? "" : val;
 		}
 		private String getParam(HttpRequest request, String name)
 		{
@@ -152,7 +152,7 @@ namespace AnalyticalReporting.PlatformActions.FullClient_Common
 		}
 		private String getAuthTypeToken(HttpRequest request)
 		{
-			String val = getHeader(request, "AUTH_TYPE");
+			String val = checkValue(request.ServerVariables["AUTH_TYPE"]);
 			if(val != null && val.Length > 0) {
 				val = val.ToUpper();
 				int idx = val.IndexOf(' ');
@@ -165,7 +165,7 @@ namespace AnalyticalReporting.PlatformActions.FullClient_Common
 		}
 		private String getRemoteUserToken(HttpRequest request)
 		{
-			String val = getHeader(request, "REMOTE_USER");
+			String val = checkValue(request.ServerVariables["REMOTE_USER"]);
 			if(val != null && !(val.Equals("")))
 				val = val.Substring(val.IndexOf('\\') + 1, val.Length - (val.IndexOf('\\') + 1));
 			else
@@ -198,7 +198,7 @@ namespace AnalyticalReporting.PlatformActions.FullClient_Common
 		}
 		private String getUrlBase(HttpRequest request)
 		{
-			String reqURL = request.UrlReferrer.AbsoluteUri;
+			String reqURL = request.Url.AbsoluteUri;
 			int pos = reqURL.IndexOf("/AnalyticalReporting");
 			if(pos == -1)
 				pos = reqURL.IndexOf("/InfoViewApp");
