@@ -72,6 +72,20 @@ namespace AnalyticalReporting.Tests
 		}
 
 		[Fact]
+		public void UsersFilteringAtTheSameTimeKeepTheirOwnFilters()
+		{
+			string url = "PlatformActions/Shared_History/History.aspx?objId=1001&actId=6001" + SERVICE;
+			Browser a = new Browser().LogOn("jsmith", "jsmith1"), b = new Browser().LogOn("Administrator", "Admin123");
+			string byOwnerAndTime = Form(a.Get(url).Text, "filterByOwnerCheck", "on", "filterByTimeCheck", "on",
+				"timeFilterDateStart$dateDisplayTextBox", "11/4/2006", "timeFilterDateStart$hoursDropDownList", "12", "timeFilterDateStart$minutesDropDownList", "00", "timeFilterDateStart$ampmDropDownList", "AM",
+				"timeFilterDateEnd$dateDisplayTextBox", "1/16/2007", "timeFilterDateEnd$hoursDropDownList", "12", "timeFilterDateEnd$minutesDropDownList", "00", "timeFilterDateEnd$ampmDropDownList", "AM");
+			string completed = Form(b.Get(url).Text, "rbdList", "completed");
+			System.Threading.Tasks.Parallel.Invoke(
+				() => { for (int i = 0; i < 30; i++) Listed(a.Post(url, byOwnerAndTime).Text, "6020,6022", "1002,6021,6024"); },
+				() => { for (int i = 0; i < 30; i++) Listed(b.Post(url, completed).Text, "1002,6020,6021,6022", "6023,6024"); });
+		}
+
+		[Fact]
 		public void StatusActionShowsTheInstanceDetails()
 		{
 			Browser b = new Browser().LogOn("jsmith", "jsmith1");

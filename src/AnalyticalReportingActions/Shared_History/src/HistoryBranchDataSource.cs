@@ -22,11 +22,11 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
     /// </summary>
     public class HistoryBranchDataSource : FolderBranchDataSource, IContainerDataSource
     {
-        private static bool m_filterCompleted = false;
-        private static string m_ownerFilterStr = "";
+        private bool m_filterCompleted = false;
+        private string m_ownerFilterStr = "";
         // specify which tables to return.
         private static string[] TABLES = new string[] { "CI_SYSTEMOBJECTS", "CI_INFOOBJECTS", "CI_APPOBJECTS" };
-        private static DateTime m_startDate, m_endDate;
+        private DateTime m_startDate, m_endDate;
         private DateTime dummyDate;
         /// <summary>
         /// constructor
@@ -42,8 +42,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
         protected override IBranchDataSource CreateBranchDataSource() 
         {
             HistoryBranchDataSource hbds = new HistoryBranchDataSource();
-            hbds.FilterCompleted = HistoryBranchDataSource.m_filterCompleted;
-            hbds.SetOwnerFilter = HistoryBranchDataSource.m_ownerFilterStr;
+            hbds.FilterCompleted = m_filterCompleted;
+            hbds.SetOwnerFilter = m_ownerFilterStr;
+            hbds.FilterDates(m_startDate, m_endDate);
 
             return hbds;
         }
@@ -139,8 +140,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
         /// </summary>
         public string SetOwnerFilter
         {
-            get { return HistoryBranchDataSource.m_ownerFilterStr; }
-            set { HistoryBranchDataSource.m_ownerFilterStr = value; }
+            get { return m_ownerFilterStr; }
+            set { m_ownerFilterStr = value; }
         }
 
         /// <summary>
@@ -148,8 +149,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
         /// </summary>
         public bool FilterCompleted
         {
-            get { return HistoryBranchDataSource.m_filterCompleted; }
-            set { HistoryBranchDataSource.m_filterCompleted = value; }
+            get { return m_filterCompleted; }
+            set { m_filterCompleted = value; }
         }
 
         /// <summary>
