@@ -63,6 +63,11 @@ namespace AnalyticalReporting.Tests
 				"timeFilterDateStart$dateDisplayTextBox", "11/4/2006", "timeFilterDateStart$hoursDropDownList", "12", "timeFilterDateStart$minutesDropDownList", "00", "timeFilterDateStart$ampmDropDownList", "AM",
 				"timeFilterDateEnd$dateDisplayTextBox", "1/16/2007", "timeFilterDateEnd$hoursDropDownList", "12", "timeFilterDateEnd$minutesDropDownList", "00", "timeFilterDateEnd$ampmDropDownList", "AM")).Text,
 				"6020,6021,6022,6023", "1002,6024");
+			// the dates as the calendar shows them in a 24-hour locale; a date that the locale can't read leaves the list whole
+			string de = url + "&pvl=de-DE";
+			Listed(b.Post(de, Form(b.Get(de).Text, "filterByTimeCheck", "on", "timeFilterDateStart$dateDisplayTextBox", "04.11.2006", "timeFilterDateStart$hoursDropDownList", "00", "timeFilterDateStart$minutesDropDownList", "00",
+				"timeFilterDateEnd$dateDisplayTextBox", "16.01.2007", "timeFilterDateEnd$hoursDropDownList", "00", "timeFilterDateEnd$minutesDropDownList", "00")).Text, "6020,6021,6022,6023", "1002,6024");
+			Listed(b.Post(url, Form(page, "filterByTimeCheck", "on", "timeFilterDateStart$dateDisplayTextBox", "31/12/2006", "timeFilterDateEnd$dateDisplayTextBox", "31/1/2007")).Text, "1002,6020,6021,6022,6023,6024", "");
 
 			Assert.Contains("cafAction(&#39;Shared_Pause_PlatformServices&#39;", page);
 			string paused = b.Post(url, Form(page, "UniversalRepositoryExplorer1$cmd", "custom:PauseCustomAction", "UniversalRepositoryExplorer1$sel", "6023")).Text;

@@ -173,7 +173,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
         return true;
       if (!base.Equals(obj))
         return false;
-      if (this.GetType().Name.Equals(obj.GetType().Name))
+      if (!this.GetType().Name.Equals(obj.GetType().Name))
         return false;
       History history = (History) obj;
       if (this.m_endDate.Equals((object) null))
@@ -258,9 +258,16 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
       RootNode root = new RootNode(((BasicPage) this).GetInfoObject().ID, ((BasicPage) this).GetInfoObject().Title, ((BasicPage) this).GetInfoObject().Kind, new RootNodeIcon("ObjectPackage"));
       if (this.Request["timeFilterDateStart$dateDisplayTextBox"] != null && this.filterByTimeCheck.Checked)
       {
-        this.m_startDate = Convert.ToDateTime(this.Request["timeFilterDateStart$dateDisplayTextBox"] + " " + this.Request["timeFilterDateStart$hoursDropDownList"] + ":" + this.Request["timeFilterDateStart$minutesDropDownList"] + " " + this.Request["timeFilterDateStart$ampmDropDownList"]);
-        this.m_endDate = Convert.ToDateTime(this.Request["timeFilterDateEnd$dateDisplayTextBox"] + " " + this.Request["timeFilterDateEnd$hoursDropDownList"] + ":" + this.Request["timeFilterDateEnd$minutesDropDownList"] + " " + this.Request["timeFilterDateEnd$ampmDropDownList"]);
-        this.bds.FilterDates(this.m_startDate, this.m_endDate);
+        try
+        {
+          this.m_startDate = Convert.ToDateTime(this.Request["timeFilterDateStart$dateDisplayTextBox"] + " " + this.Request["timeFilterDateStart$hoursDropDownList"] + ":" + this.Request["timeFilterDateStart$minutesDropDownList"] + " " + this.Request["timeFilterDateStart$ampmDropDownList"], this.prefLocale);
+          this.m_endDate = Convert.ToDateTime(this.Request["timeFilterDateEnd$dateDisplayTextBox"] + " " + this.Request["timeFilterDateEnd$hoursDropDownList"] + ":" + this.Request["timeFilterDateEnd$minutesDropDownList"] + " " + this.Request["timeFilterDateEnd$ampmDropDownList"], this.prefLocale);
+          this.bds.FilterDates(this.m_startDate, this.m_endDate);
+        }
+        catch (FormatException)
+        {
+          this.bds.FilterDates(this.dummyDate, this.dummyDate);
+        }
       }
       else
         this.bds.FilterDates(this.dummyDate, this.dummyDate);
@@ -363,6 +370,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
       this.itemsPerPage = Convert.ToInt32(userPreferences.Max_Page_Objects_Ure);
       this.m_treeThreshold = Convert.ToInt32(userPreferences.Max_Page_Objects_Ure);
       this.UniversalRepositoryExplorer1.ItemsPerPage = this.itemsPerPage;
+      this.UniversalRepositoryExplorer1.TreeChildrenThreshold = this.m_treeThreshold;
       this.UniversalRepositoryExplorer1.CafApplicationKind = this.AppKind;
       this.UniversalRepositoryExplorer1.ListColumns = this.m_columns;
       this.UniversalRepositoryExplorer1.ViewMode = ViewModeEnum.List;
