@@ -29,7 +29,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
         protected bool renderTimeFilter = false;
         private DateTime startDate = DateTime.Now;
         private DateTime endDate = DateTime.Now;
-        private DateTime dummyDate = DateTime.Now;
+        private DateTime dummyDate;
         
         /// <summary> command name </summary>
         public const String COMMAND_NAME = "command";
@@ -126,7 +126,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
                 info = new ColumnInfo();
                 info.Header = rSet.GetString("history.heading.instanceTime");
                 info.ClientAction = new BusinessObjects.Components.Explorer.Model.Actions.ClientActionKind("View", BusinessObjects.Enterprise.WebUtil.clientaction.ClientActionKind.ACTIONTYPE_KIND);
-                column = new Column(info, ColumnDefinition.Name);                 
+                column = new Column(info, ColumnDefinition.UpdateTime);                 
                 columns.Add(column);
                 columns.InitialSortedColumn = column;
                 columns.SortDirection = SortDirection.Descending;
@@ -134,7 +134,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
                 ///insert the 2nd title of report
                 info = new ColumnInfo();
                 info.Header = rSet.GetString("history.heading.title");
-                column = new Column(ColumnDefinition.Name);
+                column = new Column(info, ColumnDefinition.Name);
                 columns.Add(column);
 
                 // Insert the 3rd owner of the instance
@@ -426,19 +426,26 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
                     ((HistoryBranchDataSource)node.BranchDataSource).SetOwnerFilter = "";
                 else if (COMMAND_FILTER_TIME.Equals(BasicPage.GetRequest.Params.Get(COMMAND_NAME)))
                 {
-                    string str1 = BasicPage.GetRequest.Params.Get("timeFilterDateStart:dateDisplayTextBox") + " ";
-                    string str2 = BasicPage.GetRequest.Params.Get("timeFilterDateStart:hoursDropDownList") + ":";
-                    string str3 = BasicPage.GetRequest.Params.Get("timeFilterDateStart:minutesDropDownList") + " ";
-                    string str4 = BasicPage.GetRequest.Params.Get("timeFilterDateStart:ampmDropDownList");
-                    startDate = System.Convert.ToDateTime(str1 + str2 + str3 + str4 );
+                    string str1 = BasicPage.GetRequest.Params.Get("timeFilterDateStart$dateDisplayTextBox") + " ";
+                    string str2 = BasicPage.GetRequest.Params.Get("timeFilterDateStart$hoursDropDownList") + ":";
+                    string str3 = BasicPage.GetRequest.Params.Get("timeFilterDateStart$minutesDropDownList") + " ";
+                    string str4 = BasicPage.GetRequest.Params.Get("timeFilterDateStart$ampmDropDownList");
+                    try
+                    {
+                        startDate = System.Convert.ToDateTime(str1 + str2 + str3 + str4, GetPreferredViewingLocale());
 
-                    string str5 = BasicPage.GetRequest.Params.Get("timeFilterDateEnd:dateDisplayTextBox") + " ";
-                    string str6 = BasicPage.GetRequest.Params.Get("timeFilterDateEnd:hoursDropDownList") + ":";
-                    string str7 = BasicPage.GetRequest.Params.Get("timeFilterDateEnd:minutesDropDownList") + " ";
-                    string str8 = BasicPage.GetRequest.Params.Get("timeFilterDateEnd:ampmDropDownList");
-                    endDate = System.Convert.ToDateTime(str5 + str6 + str7 + str8);
+                        string str5 = BasicPage.GetRequest.Params.Get("timeFilterDateEnd$dateDisplayTextBox") + " ";
+                        string str6 = BasicPage.GetRequest.Params.Get("timeFilterDateEnd$hoursDropDownList") + ":";
+                        string str7 = BasicPage.GetRequest.Params.Get("timeFilterDateEnd$minutesDropDownList") + " ";
+                        string str8 = BasicPage.GetRequest.Params.Get("timeFilterDateEnd$ampmDropDownList");
+                        endDate = System.Convert.ToDateTime(str5 + str6 + str7 + str8, GetPreferredViewingLocale());
 
-                    ((HistoryBranchDataSource)node.BranchDataSource).FilterDates(startDate, endDate);
+                        ((HistoryBranchDataSource)node.BranchDataSource).FilterDates(startDate, endDate);
+                    }
+                    catch (FormatException)
+                    {
+                        ((HistoryBranchDataSource)node.BranchDataSource).FilterDates(dummyDate, dummyDate);
+                    }
                 }
                 else if (COMMAND_FILTER_TIME_OFF.Equals(BasicPage.GetRequest.Params.Get(COMMAND_NAME)))
                     ((HistoryBranchDataSource)node.BranchDataSource).FilterDates(dummyDate, dummyDate);
