@@ -204,8 +204,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Controls
             if (this.hoursToSet != string.Empty)
             {
                 int intHours = int.Parse(this.hoursToSet);
-                if (intHours > 12) intHours = intHours - 12;
-                hoursDropDownList.SelectedIndex = intHours - 1;
+                if (ampm != null && intHours > 12) intHours = intHours - 12;
+                if (ampm != null && intHours == 0) intHours = 12;
+                hoursDropDownList.SelectedIndex = ampm == null ? intHours : intHours - 1;
             }
             else
                 hoursDropDownList.SelectedIndex = 0;
@@ -222,9 +223,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Controls
 
             DateTime now1 = DateTime.Now;
             if (this.dateToSet.Year != 1)
-                this.dateDisplayTextBox.Text = this.dateToSet.ToShortDateString();
+                this.dateDisplayTextBox.Text = this.dateToSet.ToString(DateTimeFormatInfo.ShortDatePattern, this.PreferredViewingLocale);
 
-            if (!Page.IsPostBack)
+            if (!Page.IsPostBack && this.dateToSet.Year == 1)
             {
                 // Set hidden date
                 dateHidden.Value = now1.ToString("yyyy.MM.dd");
@@ -617,6 +618,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Controls
                 this.dateToSet = value;
                 this.minutesToSet = value.Minute.ToString();
                 this.hoursToSet = value.Hour.ToString();
+                this.ampmToSet = value.Hour < 12 ? "0" : "1";
                 dateHidden.Value = this.dateToSet.ToString("yyyy.MM.dd");
 			}
         }
