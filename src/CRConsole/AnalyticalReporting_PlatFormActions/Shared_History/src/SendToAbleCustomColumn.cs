@@ -42,6 +42,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
                 }
                 catch (Exception ex)
                 {
+                    node.AddProperty("sendable", isSendable);
+                    node.AddProperty("id", io.ID);
                     Console.Write(ex.Message);
                 }
            }

@@ -46,6 +46,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_HistoryStat
 
 		private static Hashtable EXT_MAP_TABLE = null;
 
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
 		private static void InitExtTable()
 		{
 			if (EXT_MAP_TABLE == null)
@@ -740,7 +741,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_HistoryStat
 					hours = sch_info.IntervalHours;
 					minutes = sch_info.IntervalMinutes;
 					days = 0;
-					if (hours > 24)
+					if (hours >= 24)
 					{
 						days = (int)Math.Floor((double)(sch_info.IntervalHours / 24));
 						hours = hours % 24;
