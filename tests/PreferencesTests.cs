@@ -72,5 +72,23 @@ namespace AnalyticalReporting.Tests
 			Assert.Contains("done", Submit(b, page, "cmd=ok&viewmode=B"));
 			Assert.True(Checked(Open(b, "Desktop Intelligence Preferences"), "viewmode", "B"));
 		}
+
+		[Fact]
+		public void PreferencesChangedMeanwhileAreNotOverwritten()
+		{
+			Browser b = new Browser().LogOn("jsmith", "jsmith1");
+			string deski = Open(b, "Desktop Intelligence Preferences"), deskiLink = link;
+			// the user object is saved by the other preferences page while this one is open
+			string webi = Open(b, "Web Intelligence Preferences");
+			Assert.Contains("result=done", Submit(b, webi, "cmd=ok&viewMode=H"));
+			link = deskiLink;
+			Assert.DoesNotContain("result=done", Submit(b, deski, "cmd=ok&viewmode=H"));
+
+			webi = Open(b, "Web Intelligence Preferences");
+			string webiLink = link;
+			Assert.Contains("result=done", Submit(b, Open(b, "Desktop Intelligence Preferences"), "cmd=ok&viewmode=H"));
+			link = webiLink;
+			Assert.DoesNotContain("result=done", Submit(b, webi, "cmd=ok&viewMode=H"));
+		}
 	}
 }

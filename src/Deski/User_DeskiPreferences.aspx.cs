@@ -111,7 +111,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 					dsObj.Save();
 				}
 				else {
-					long updateTS = PropertyIds.SI_UPDATE_TS;
+					long updateTS = (long)userInfoObj.Properties[PropertyIds.SI_UPDATE_TS].Value;
 					hiddenParams.Add(ActionHelper.TIMESTAMP_PARAM, updateTS.ToString());
 				}
 			}
@@ -147,7 +147,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 			if ("ok".Equals(cmd)) {
 				// check time stamp if it were not a delta store					
 				if (dsObj == null) {
-					long updateTS = PropertyIds.SI_UPDATE_TS;
+					long updateTS = (long)userInfoObj.Properties[PropertyIds.SI_UPDATE_TS].Value;
 					long clientTS = long.Parse(Request[ActionHelper.TIMESTAMP_PARAM]);
 					if (updateTS != clientTS) throw new Exception();
 				}

@@ -174,8 +174,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 				prefForm.updateMainContentFromParameters(Request);
 				if ( deltaStore == null  )
 				{
-					// Not from desktop, verify that the preferences have changed
-					long updateTime = PropertyIds.SI_UPDATE_TS;
+					// Not from desktop, verify that the preferences have not changed since the page was shown
+					long updateTime = (long)userObj.Properties[PropertyIds.SI_UPDATE_TS].Value;
 					long requestTime = long.Parse(Request[ActionHelper.TIMESTAMP_PARAM]);
 					if(updateTime!=requestTime)
 						throw new Exception();

@@ -14,7 +14,7 @@ function cancelUniverse() { document.forms[0].reset(); submitCmd('unvlist_cancel
 <form id="webiPreferences" method="post" runat="server">
 <%= hiddenFields %>
 <input type="hidden" name="cmd" value=""/>
-<input type="hidden" name="ts" value="<%= BusinessObjects.Enterprise.Properties.Internal.PropertyIds.SI_UPDATE_TS %>"/>
+<input type="hidden" name="ts" value="<%= arrp.getUserObj().Properties[BusinessObjects.Enterprise.Properties.Internal.PropertyIds.SI_UPDATE_TS].Value %>"/>
 <% if (prefForm.webiMainContent) { %>
 <h1><%= rSet.GetString("preferences.webi.title") %></h1>
 <p><%= rSet.GetString("preferences.viewmode.label") %><br/>
