@@ -90,5 +90,18 @@ namespace AnalyticalReporting.Tests
 			link = webiLink;
 			Assert.DoesNotContain("result=done", Submit(b, webi, "cmd=ok&viewMode=H"));
 		}
+
+		[Fact]
+		public void PreferencesInASinglePageSequenceGoToTheParent()
+		{
+			Browser b = new Browser().LogOn("mlee", "mlee1");
+			foreach (string action in new[] { "Web Intelligence Preferences", "Desktop Intelligence Preferences" })
+			{
+				// opened alone in a page of its own, the action hands its changes to the parent page
+				Open(b, action);
+				link = link.Replace("context=&", "context=singlepage&");
+				Assert.Contains("parent.submitNext", Submit(b, b.Get(link).Text, "cmd=ok"));
+			}
+		}
 	}
 }

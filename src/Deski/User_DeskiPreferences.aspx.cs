@@ -100,7 +100,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 							ActionHelper.ParseObjIds(ActionHelper.GetParameter(Request, tmpInfoObj, ActionHelper.OBJID_PARAM)),
 							ActionHelper.GetLocale(Request, es));
 							
-				if (!actionSequence.IsSingleAction()) {
+				if (!actionSequence.IsSingleAction() || "singlepage".Equals(actionSequence.Context)) {
 					PluginInfo plugin = infoStore.PluginManager.GetPluginInfo("CrystalEnterprise.DeltaStore");
 					tmpInfoObj = infoObjs.Add(plugin);
 					dsObj = (DeltaStore)tmpInfoObj;

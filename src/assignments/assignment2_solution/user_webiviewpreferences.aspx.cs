@@ -118,7 +118,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 					store,
                     ActionHelper.ParseObjIds(ActionHelper.GetParameter(Request, actionTempObject, ActionHelper.OBJID_PARAM)),
                     clientLocale);
-                if (!seq.IsSingleAction())
+                if (!seq.IsSingleAction() || "singlepage".Equals(seq.Context))
                 {
                     PluginInfo plugininfo = store.PluginManager.GetPluginInfo("CrystalEnterprise.DeltaStore");
                     actionTempObject = tempObjectFromParameters.Add(plugininfo);
