@@ -39,6 +39,15 @@ namespace AnalyticalReporting.Tests
 			Assert.Contains("name='1012:formula' value='=Sum(<Employees>)>40'", page);
 			Assert.Contains("name=\"globalReportName\" readonly=\"readonly\" size=\"40\" value=\"Headcount\"", page);
 			Assert.Contains("name=\"globalReportFormula\" size=\"40\" value=\"=Count(<Store name>)>2\"", page);
+
+			// posted again after a new logon (the session holds no page state), naming a global document deleted since
+			page = b.Get(url).Text;
+			b = new Browser().LogOn("jsmith", "jsmith1");
+			done = b.Post(url, Form(page, "globalReportID", "1099", "globalReportName", "Old Headcount", "globalReportFormula", "=1", "hiddenSubmit", "OK"));
+			Assert.Contains("InfoView/done.aspx?result=done", done.Header("Location"));
+			page = b.Get(url).Text;
+			Assert.Contains("name=\"globalReportName\" readonly=\"readonly\" size=\"40\" value=\"\"", page);
+			Assert.Contains("name=\"globalReportFormula\" size=\"40\" value=\"=1\"", page);
 		}
 	}
 }

@@ -190,7 +190,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_DeliveryRule
 		/// <summary>
 		/// Initializes the global delivery rule expression, the global report name and ID,
 		/// the scheduledReports and the docFormulas.
-        /// Form post --> this.deliveryBean is assigned the session bean, and the global report properties are read from the posted form.
+        /// Form post --> this.deliveryBean is assigned the session bean (populated from the info store when the session has none), and the global report properties are read from the posted form.
         /// View rendering --> this.deliveryBean is assigned by calling PopulateBeanFromInfoStore() method, and all properties set
 		/// </summary>
         protected override void InitBean(HttpRequest request)
@@ -204,6 +204,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_DeliveryRule
             else
             {
                 this.deliveryBean = (Delivery)this.Session["deliveryBean"];
+                if (this.deliveryBean == null)
+                    PopulateBeanFromInfoStore(request);
 
                 this.deliveryBean.GlobalReportID = this.Request.Form["globalReportID"];
                 this.deliveryBean.GlobalReportName = this.Request.Form["globalReportName"];
@@ -301,7 +303,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_DeliveryRule
 						}
 					}
 					InfoObjects objs = ClientUtils.GetInfoStore(GetEnterpriseSession()).Query("SELECT SI_NAME FROM CI_INFOOBJECTS WHERE SI_ID = " + this.m_globalReportID);
-					if (objs != null)
+					if (objs.Count > 0)
 						this.m_globalReportName = objs[1].Title;
 				}
 
