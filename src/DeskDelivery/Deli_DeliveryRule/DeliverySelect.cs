@@ -182,6 +182,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_DeliveryRule
 			catch (Exception e)
 			{
 				string message = e.Message;
+				throw;
 			}
 		}
 
