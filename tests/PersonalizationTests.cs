@@ -85,5 +85,14 @@ namespace AnalyticalReporting.Tests
 			Assert.Equal("Country", Options(page, "DynRecMapComboTfR1012F1")[0]);
 			Assert.Equal("Not specified", Options(page, "EntRecMapComboTfR1012F1")[0]);
 		}
+
+		[Fact]
+		public void DocumentsWithoutSavedTargetsOpen()
+		{
+			// Quarterly Sales Pack: the same documents, none with a saved profile target yet
+			Browser b = new Browser().LogOn("Administrator", "Admin123");
+			Assert.Contains("Headcount", b.Get(Link(b, "personalization.aspx").Replace("=1030&", "=1036&")).Text);
+			Assert.Contains("Sales Summary", b.Get(Link(b, "personalizationshared.aspx").Replace("=1030&", "=1036&")).Text);
+		}
 	}
 }

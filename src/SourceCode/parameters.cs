@@ -462,7 +462,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 			try
 			{
 				PublicationDocumentProfileTargets docProfileTargets = pubObj.DocProfileTargets;
-				PublicationDocumentProfileTarget docProfileTarget = docProfileTargets.getDocProfileTarget(documentID);
+				PublicationDocumentProfileTarget docProfileTarget = GetEnterpriseRecipientProfileTarget(docProfileTargets, documentID);
 				PubDocumentVariableMappings variableMappings = docProfileTarget.PublicationDocumentVariableMappings;
 				
 				IEnumerator iter = variableMappings.GetEnumerator();
@@ -989,7 +989,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 
 			PublicationDocumentProfileTargets targets = pubObj.DocProfileTargets;
 			
-				PublicationDocumentProfileTarget target = targets.getDocProfileTarget(reportID);
+				PublicationDocumentProfileTarget target = GetEnterpriseRecipientProfileTarget(targets, reportID);
 				PubDocumentVariableMappings mappings = target.PublicationDocumentVariableMappings;
 				IEnumerator iter = mappings.GetEnumerator();
 				while (iter.MoveNext())

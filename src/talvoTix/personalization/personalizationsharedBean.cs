@@ -603,7 +603,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 
 				PublicationDocumentProfileTargets docProfileTargets = pubObj.DocProfileTargets;
 
-				PublicationDocumentProfileTarget docProfileTarget = docProfileTargets.getDocProfileTarget( documentID );
+				PublicationDocumentProfileTarget docProfileTarget = GetEnterpriseRecipientProfileTarget( docProfileTargets, documentID );
 
 				PubDocumentVariableMappings varMappings = docProfileTarget.PublicationDocumentVariableMappings;
 
@@ -1163,7 +1163,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 
 			PublicationDocumentProfileTargets docProfileTargets = pubObj.DocProfileTargets;
 
-			PublicationDocumentProfileTarget docProfileTarget = docProfileTargets.getDocProfileTarget(reportID);
+			PublicationDocumentProfileTarget docProfileTarget = GetEnterpriseRecipientProfileTarget(docProfileTargets, reportID);
 
 			PubDocumentVariableMappings varMappings = docProfileTarget.PublicationDocumentVariableMappings;
 		
