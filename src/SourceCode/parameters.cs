@@ -210,7 +210,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 				catch (SDKException ee)
 				{
 					CreateErrorMessage(ee.Message);
-					return;
+					throw;
 				}	
 				
 				GetProfilesFromInfostore(request);
@@ -940,7 +940,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
                         dynamicMapping.ProviderColumnIndex                          =   providerColumnIndex;
                     } else {
                         try {
-                            dynamicVarMappings.Delete(GetNextAvailableDynamicRecipientProfileMapping(dynamicVarMappings,parentID));     // Nuke old mapping.
+                            dynamicVarMappings.Delete(GetNextAvailableDynamicRecipientProfileMapping(dynamicVarMappings,varName));     // Nuke old mapping.
                         } catch(Exception) {
                         }
                     }

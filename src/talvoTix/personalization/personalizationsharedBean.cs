@@ -244,7 +244,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 				catch(BusinessObjects.Enterprise.Exception.SDKException e)
 				{
 					BasicPage.CreateErrorMessage(e.Message);
-					return;
+					throw;
 				}
 								
 				GetProfilesFromInfostore(request);
@@ -1113,7 +1113,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 					{
                         try
 							{
-								variableMappings.Delete( GetNextAvailableDynamicRecipientProfileMapping( variableMappings, dpObjectID ) );
+								variableMappings.Delete( GetNextAvailableDynamicRecipientProfileMapping( variableMappings, fieldName ) );
 							} catch ( System.Exception ex ) {}
 					}
 
