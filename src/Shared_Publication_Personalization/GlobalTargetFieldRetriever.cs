@@ -16,7 +16,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 
 		public IList GetVisibleFields (PublicationReport publicationReport)
 		{
-			return publicationReport.DocGlobalTargets.GetUnselected();
+			return publicationReport.DocGlobalTargets.GetSelected();
 		}
 	}
 }
