@@ -114,17 +114,17 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 		{
 
 			string retVal = val;
-			BusinessObjects.ThirdParty.Tokenizer st = new BusinessObjects.ThirdParty.Tokenizer(val, "'");
+			string[] st = val.Split('\'');
 
 			bool first = true;
-			while(st.HasMoreTokens())
+			for (int i = 0; i < st.Length; i++)
 			{
 				if (!first)
-					retVal = retVal+"''"+st.NextToken();
+					retVal = retVal+"''"+st[i];
 				else
 				{
 					first = false;
-					retVal = st.NextToken();
+					retVal = st[i];
 				}
 			}
 			retVal = "'"+retVal+"'";

@@ -120,17 +120,17 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 		{
 			string result = val;
 			
-			BusinessObjects.ThirdParty.Tokenizer token = new BusinessObjects.ThirdParty.Tokenizer(val, "\'");
+			string[] token = val.Split('\'');
 			bool first = true;
-			while (token.HasMoreTokens())
+			for (int i = 0; i < token.Length; i++)
 			{
 				if( !first )
-					result += "\'"+"'"+token.NextToken();
+					result += "\'"+"'"+token[i];
 				else
 				{
 					// move iter to the 2nd token
 					first = false;
-					result = token.NextToken();
+					result = token[i];
 				}
 			}
 			// Prepend and append quotes and return
