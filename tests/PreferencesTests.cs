@@ -89,6 +89,7 @@ namespace AnalyticalReporting.Tests
 			Assert.Contains("result=done", Submit(b, Open(b, "Desktop Intelligence Preferences"), "cmd=ok&viewmode=H"));
 			link = webiLink;
 			Assert.DoesNotContain("result=done", Submit(b, webi, "cmd=ok&viewMode=H"));
+			Assert.True(Checked(Open(b, "Web Intelligence Preferences"), "viewMode", "H"));
 		}
 
 		[Fact]

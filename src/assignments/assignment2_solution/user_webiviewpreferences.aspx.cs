@@ -171,6 +171,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 			}
 			else if ("ok".Equals(cmd))
 			{
+				this.Session.Remove("prevcmd");
 				prefForm.updateMainContentFromParameters(Request);
 				if ( deltaStore == null  )
 				{
