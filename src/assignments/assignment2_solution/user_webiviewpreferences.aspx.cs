@@ -118,7 +118,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 					store,
                     ActionHelper.ParseObjIds(ActionHelper.GetParameter(Request, actionTempObject, ActionHelper.OBJID_PARAM)),
                     clientLocale);
-                if (!seq.IsSingleAction())
+                if (!seq.IsSingleAction() || "singlepage".Equals(seq.Context))
                 {
                     PluginInfo plugininfo = store.PluginManager.GetPluginInfo("CrystalEnterprise.DeltaStore");
                     actionTempObject = tempObjectFromParameters.Add(plugininfo);
@@ -171,11 +171,12 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 			}
 			else if ("ok".Equals(cmd))
 			{
+				this.Session.Remove("prevcmd");
 				prefForm.updateMainContentFromParameters(Request);
 				if ( deltaStore == null  )
 				{
-					// Not from desktop, verify that the preferences have changed
-					long updateTime = PropertyIds.SI_UPDATE_TS;
+					// Not from desktop, verify that the preferences have not changed since the page was shown
+					long updateTime = (long)userObj.Properties[PropertyIds.SI_UPDATE_TS].Value;
 					long requestTime = long.Parse(Request[ActionHelper.TIMESTAMP_PARAM]);
 					if(updateTime!=requestTime)
 						throw new Exception();

@@ -244,7 +244,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 				catch(BusinessObjects.Enterprise.Exception.SDKException e)
 				{
 					BasicPage.CreateErrorMessage(e.Message);
-					return;
+					throw;
 				}
 								
 				GetProfilesFromInfostore(request);
@@ -603,7 +603,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 
 				PublicationDocumentProfileTargets docProfileTargets = pubObj.DocProfileTargets;
 
-				PublicationDocumentProfileTarget docProfileTarget = docProfileTargets.getDocProfileTarget( documentID );
+				PublicationDocumentProfileTarget docProfileTarget = GetEnterpriseRecipientProfileTarget( docProfileTargets, documentID );
 
 				PubDocumentVariableMappings varMappings = docProfileTarget.PublicationDocumentVariableMappings;
 
@@ -1113,7 +1113,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 					{
                         try
 							{
-								variableMappings.Delete( GetNextAvailableDynamicRecipientProfileMapping( variableMappings, dpObjectID ) );
+								variableMappings.Delete( GetNextAvailableDynamicRecipientProfileMapping( variableMappings, fieldName ) );
 							} catch ( System.Exception ex ) {}
 					}
 
@@ -1163,7 +1163,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 
 			PublicationDocumentProfileTargets docProfileTargets = pubObj.DocProfileTargets;
 
-			PublicationDocumentProfileTarget docProfileTarget = docProfileTargets.getDocProfileTarget(reportID);
+			PublicationDocumentProfileTarget docProfileTarget = GetEnterpriseRecipientProfileTarget(docProfileTargets, reportID);
 
 			PubDocumentVariableMappings varMappings = docProfileTarget.PublicationDocumentVariableMappings;
 		
