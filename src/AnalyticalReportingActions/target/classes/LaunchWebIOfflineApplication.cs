@@ -59,7 +59,7 @@ namespace AnalyticalReporting.PlatformActions.Webi_Common
             data += "RepositoryPath=<@deprecated>" + crlf;
             data += "DocumentId=" + getParam(Request, "nDocId") + crlf;
 
-            data += "DocumentName=" + docName + crlf;
+            data += "DocumentName=ZHVtbXlOYW1l" +  getParam(Request, "sDocName") + crlf;
             data += "DocumentExt=" + getParam(Request, "sDocExt") + crlf;
             data += "OpeningMode=" + openMode + crlf;
 
