@@ -1038,10 +1038,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination {
 			public override Type BindToType(String assemblyName, String typeName)
 			{
 				Type type = Type.GetType(typeName + ", " + assemblyName, false);
-				if (type != null && (type.Assembly == typeof(WebIDestinationFormat).Assembly
-					|| type.IsPrimitive || type == typeof(String)
-					|| type == typeof(ArrayList) || type == typeof(Hashtable)
-					|| (type.Namespace != null && type.Namespace.StartsWith("CrystalDecisions.Enterprise"))))
+				Type element = type != null && type.IsArray ? type.GetElementType() : type;
+				if (element != null && (element == typeof(WebIDestinationFormat) || element.DeclaringType == typeof(WebIDestinationFormat)
+					|| element.IsPrimitive || element == typeof(String) || element == typeof(ArrayList)))
 					return type;
 				throw new SerializationException("Type not allowed: " + typeName);
 			}

@@ -816,13 +816,13 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.DeskI_Destination
         {
             public override Type BindToType(string assemblyName, string typeName)
             {
-                string asm = new AssemblyName(assemblyName).Name;
-                bool allowed = asm == typeof(FullClientDestinationFormat).Assembly.GetName().Name
-                    || asm.StartsWith("CrystalDecisions.Enterprise")
-                    || (asm == "mscorlib" && (typeName.StartsWith("System.Collections.") || typeName == "System.String"));
+                Type type = Type.GetType(typeName + ", " + assemblyName, false);
+                Type element = type != null && type.IsArray ? type.GetElementType() : type;
+                bool allowed = element != null && (element == typeof(FullClientDestinationFormat) || element.DeclaringType == typeof(FullClientDestinationFormat)
+                    || element.IsPrimitive || element == typeof(string) || element == typeof(ArrayList));
                 if (!allowed)
                     throw new SerializationException("Type not allowed: " + typeName);
-                return null;
+                return type;
             }
         }
 
