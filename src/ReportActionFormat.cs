@@ -151,7 +151,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination {
 				m_displayName = formatOpt.m_displayName;
 				m_selected = formatOpt.m_selected;
 				m_selectedReportID = formatOpt.m_selectedReportID;
-				SelectedDestinations = formatOpt.SelectedDestinations;
+				if(formatOpt.m_selectedDestinations != null)
+					SelectedDestinations = formatOpt.SelectedDestinations;
 				m_isFormatWebi = formatOpt.m_isFormatWebi;
 				m_isFormatExcel = formatOpt.m_isFormatExcel;
 				m_isFormatPdf = formatOpt.m_isFormatPdf;			
@@ -318,6 +319,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination {
 			m_SMTPPackageAsZip = destinationObject.m_SMTPPackageAsZip;
 			m_FTPPackageAsZip = destinationObject.m_FTPPackageAsZip;
 			m_DIRPackageAsZip = destinationObject.m_DIRPackageAsZip;
+			m_packageAsZip = destinationObject.m_packageAsZip;
 			
 			m_selectedUseDefaults = destinationObject.m_selectedUseDefaults;
 			m_documents = destinationObject.m_documents;
@@ -326,7 +328,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination {
 			m_destinationPlugins = destinationObject.m_destinationPlugins;
 			m_isComponent = destinationObject.m_isComponent;
 
-			SetSelectedDestinations(destinationObject.m_selectedDestinations);
+			if(destinationObject.m_selectedDestinations != null)
+				SetSelectedDestinations(destinationObject.m_selectedDestinations);
         } //end copy constructor
 
 		//Document Wrapper functions

@@ -153,6 +153,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.DeskI_Destination
             m_SMTPPackageAsZip = destinationObject.m_SMTPPackageAsZip;
             m_FTPPackageAsZip = destinationObject.m_FTPPackageAsZip;
             m_DIRPackageAsZip = destinationObject.m_DIRPackageAsZip;
+            m_packageAsZip = destinationObject.m_packageAsZip;
             m_selectedUseDefaults = destinationObject.m_selectedUseDefaults;
             m_documents = destinationObject.m_documents;
             m_current_docID = destinationObject.m_current_docID;
@@ -160,7 +161,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.DeskI_Destination
             m_destinationPlugins = destinationObject.m_destinationPlugins;
             m_isComponent = destinationObject.m_isComponent;
 
-            SetSelectedDestinations(destinationObject.m_selectedDestinations);
+            if (destinationObject.m_selectedDestinations != null)
+                SetSelectedDestinations(destinationObject.m_selectedDestinations);
         }
 
         public IList Documents
@@ -1156,7 +1158,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.DeskI_Destination
                 m_selected = formatOpt.m_selected;
                 m_selectedReportID = formatOpt.m_selectedReportID;
                 m_selectedReportName = formatOpt.m_selectedReportName;
-                this.SelectedDestinations = formatOpt.SelectedDestinations;
+                if (formatOpt.m_selectedDestinations != null)
+                    this.SelectedDestinations = formatOpt.SelectedDestinations;
                 m_isFormatFullClient = formatOpt.m_isFormatFullClient;
                 m_isFormatExcel = formatOpt.m_isFormatExcel;
                 m_isFormatPdf = formatOpt.m_isFormatPdf;
