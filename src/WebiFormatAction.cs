@@ -142,7 +142,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Webi_Format
                     ActionHelper.GetParameter(Request, tempObj, ActionHelper.CONTEXT_PARAM), Request[ActionHelper.APP_KIND_PARAM],
                     istore, ActionHelper.ParseObjIds(ActionHelper.GetParameter(Request, tempObj, ActionHelper.OBJID_PARAM)), locale);
 
-                if (!actSeq.IsSingleAction())
+                if (!actSeq.IsSingleAction() || "singlepage".Equals(actSeq.Context))
                 {
                     CrystalDecisions.Enterprise.PluginInfo plugInfo = istore.PluginManager.GetPluginInfo("CrystalEnterprise.DeltaStore");
                     tempObj = temporaryObjects.Add(plugInfo);

@@ -102,7 +102,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
                     ActionHelper.ParseObjIds(ActionHelper.GetParameter(Request, temp, ActionHelper.OBJID_PARAM)),
                     ActionHelper.GetLocale(Request, GetEnterpriseSession()));
 
-                if ( !sequence.IsSingleAction() )
+                if ( !sequence.IsSingleAction() || "singlepage".Equals(sequence.Context) )
                 {
                     PluginInfo pi = store.PluginManager.GetPluginInfo("CrystalEnterprise.DeltaStore");
                     temp = objects.Add(pi);

@@ -103,7 +103,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
                                                     ActionHelper.ParseObjIds(ActionHelper.GetParameter(Request, temp, ActionHelper.OBJID_PARAM)),
                                                     ActionHelper.GetLocale(Request, GetEnterpriseSession(Request, Response)));
 
-                if (!actionSequence.IsSingleAction())
+                if (!actionSequence.IsSingleAction() || "singlepage".Equals(actionSequence.Context))
                 {
                     PluginInfo tempStoreInfo = infoStore.PluginManager.GetPluginInfo("CrystalEnterprise.DeltaStore");
                     temp = tempObjects.Add(tempStoreInfo);

@@ -434,7 +434,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 					);
 
 				// new action sequence, create a delta store
-				if (!actionSequence.IsSingleAction())
+				if (!actionSequence.IsSingleAction() || "singlepage".Equals(actionSequence.Context))
 				{
 					PluginInfo pluginInfo = store.PluginManager.GetPluginInfo("CrystalEnterprise.DeltaStore");
 					tempObj = tempObjs.Add(pluginInfo);
@@ -513,7 +513,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 				}
 				else 
 				{
-					UpdateDelta((infoObject), tempDeltaStore, isNewObject);
+					UpdateDelta((infoObject), deltaStore, isNewObject);
 					store.Commit(tempObjs);
 					if (actionSequence.NextAction() != null)
 					{

@@ -151,7 +151,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination
                 seq = new ActionSequence(int.Parse(ActionHelper.GetParameter(Request, deltaInfo, ActionHelper.ACTION_ID_PARAM)),
                     ActionHelper.GetParameter(Request, deltaInfo, ActionHelper.CONTEXT_PARAM), Request.Params.Get(ActionHelper.APP_KIND_PARAM),
                     infoStore, ActionHelper.ParseObjIds(ActionHelper.GetParameter(Request, deltaInfo, ActionHelper.OBJID_PARAM)), Locale);
-                if (!seq.IsSingleAction())
+                if (!seq.IsSingleAction() || "singlepage".Equals(seq.Context))
                 {
                     PluginInfo deltaStorePluginInfo = infoStore.PluginManager.GetPluginInfo("CrystalEnterprise.DeltaStore");
                     deltaInfo = objectsInDelta.Add(deltaStorePluginInfo);

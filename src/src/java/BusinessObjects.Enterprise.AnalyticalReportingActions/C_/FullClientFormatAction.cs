@@ -132,9 +132,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_Format
 				// Handle the stand-alone case where the user browses to the URL directly 
 				seq = new ActionSequence(int.Parse(ActionHelper.GetParameter(Request, deltaObj , ActionHelper.ACTION_ID_PARAM)), ActionHelper.GetParameter(Request, deltaObj , ActionHelper.CONTEXT_PARAM), Request[ActionHelper.APP_KIND_PARAM], inStore, ActionHelper.ParseObjIds(ActionHelper.GetParameter(Request, deltaObj , ActionHelper.OBJID_PARAM)), locale);
 				
-				// If there is 1 step, it is a old style action
-				// If there is more than one step, we need to create a changeable delta object to put stuff into
-				if (!seq.IsSingleAction())
+				// If there is 1 step outside a single page, it is a old style action
+				// If there is more than one step, or the page is one of a single page, we need to create a changeable delta object to put stuff into
+				if (!seq.IsSingleAction() || "singlepage".Equals(seq.Context))
 				{
 					// Need to create the dummy delta object to use for the URL action parameter
 					PluginInfo pInfo = inStore.PluginManager.GetPluginInfo("CrystalEnterprise.DeltaStore");

@@ -163,7 +163,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.DeskI_Destination 
                         Locale
                         );
 
-                if ( !actionSequence.IsSingleAction() )
+                if ( !actionSequence.IsSingleAction() || "singlepage".Equals(actionSequence.Context) )
                 {
                     CrystalDecisions.Enterprise.PluginInfo pinfo = store.PluginManager.GetPluginInfo("CrystalEnterprise.DeltaStore");
                     tempInfoObject = tempObjInfo.Add(pinfo);
