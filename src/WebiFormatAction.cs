@@ -83,7 +83,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Webi_Format
             Shared.ITraversalLogic trv = Shared.TraversalLogic.GetInstance();
             InfoStore istore = GetInfoStore(Request, Response);
 
-            InfoObjects temporaryObjects = trv.GetInfoObjects(istore, new int[] { int.Parse(Request[ActionHelper.TEMPOBJID_PARAM]) }, Shared.Utility.TEMPOBJ_PROPS);
+            InfoObjects temporaryObjects = trv.GetInfoObjects(istore, new int[] { int.Parse(Request[ActionHelper.TEMPOBJID_PARAM] ?? "0") }, Shared.Utility.TEMPOBJ_PROPS);
 
             tempObj = null;
             dstor = null;

@@ -59,7 +59,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
                 isPostBack = false;
 
             // Get the infoobject that contains delta properties (may not exist)
-            InfoObjects objects = logic.GetInfoObjects(store, new int[] { int.Parse(Request[ActionHelper.TEMPOBJID_PARAM]) }, Utility.TEMPOBJ_PROPS);
+            InfoObjects objects = logic.GetInfoObjects(store, new int[] { int.Parse(Request[ActionHelper.TEMPOBJID_PARAM] ?? "0") }, Utility.TEMPOBJ_PROPS);
 
             InfoObject temp = null;
             if (objects.Count > 0)

@@ -61,7 +61,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
             infoStore = GetInfoStore(Request, Response);
 
             InfoObjects tempObjects = logic.GetInfoObjects(infoStore,
-                                                           new int[] { int.Parse(Request[ActionHelper.TEMPOBJID_PARAM]) },
+                                                           new int[] { int.Parse(Request[ActionHelper.TEMPOBJID_PARAM] ?? "0") },
                                                            Utility.TEMPOBJ_PROPS);
             if (tempObjects.Count > 0)
                 temp = tempObjects[1];

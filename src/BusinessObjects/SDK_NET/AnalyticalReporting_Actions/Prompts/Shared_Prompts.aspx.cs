@@ -357,7 +357,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 
 			InfoStore store = GetInfoStore(this.Request, this.Response);
 
-			int[] tempObjIds = new int[] { int.Parse(this.Request[ActionHelper.TEMPOBJID_PARAM]) };
+			int[] tempObjIds = new int[] { int.Parse(this.Request[ActionHelper.TEMPOBJID_PARAM] ?? "0") };
 			InfoObjects tempObjs = traversal.GetInfoObjects(store, tempObjIds, Utility.TEMPOBJ_PROPS);
 			InfoObject tempObj = null;
 			tempDeltaStore = null;

@@ -96,7 +96,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination
 
             WebIDestinationFormat bean = new WebIDestinationFormat();
 
-            int[] tempIds = new int[] { int.Parse(Request[ActionHelper.TEMPOBJID_PARAM]) };
+            int[] tempIds = new int[] { int.Parse(Request[ActionHelper.TEMPOBJID_PARAM] ?? "0") };
             InfoObjects objectsInDelta = logic.GetInfoObjects(store, tempIds, Utility.TEMPOBJ_PROPS);
             InfoObject deltaInfo = null;
             deltaStore = null;

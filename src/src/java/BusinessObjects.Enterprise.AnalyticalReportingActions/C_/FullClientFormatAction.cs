@@ -79,7 +79,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_Format
 			ITraversalLogic traversalLogic = TraversalLogic.GetInstance();
 			InfoStore inStore = GetInfoStore(Request, Response);
 
-			InfoObjects deltaObjs = traversalLogic.GetInfoObjects(inStore, new int[]{int.Parse(Request[ActionHelper.TEMPOBJID_PARAM])} , Utility.TEMPOBJ_PROPS);
+			InfoObjects deltaObjs = traversalLogic.GetInfoObjects(inStore, new int[]{int.Parse(Request[ActionHelper.TEMPOBJID_PARAM] ?? "0")} , Utility.TEMPOBJ_PROPS);
 			InfoObject deltaObj = null;
 			tempObj = null;
 			if (deltaObjs.Count > 0)

@@ -102,7 +102,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.DeskI_Destination 
             string tempObjId;
 
 
-            int[] tempObjIds = new int[] { int.Parse( Request[ActionHelper.TEMPOBJID_PARAM] ) };
+            int[] tempObjIds = new int[] { int.Parse( Request[ActionHelper.TEMPOBJID_PARAM] ?? "0" ) };
             tempObjInfo = traversalLogic.GetInfoObjects( store, tempObjIds, Utility.TEMPOBJ_PROPS );
             tempInfoObject = null;
             tempObj = null;
