@@ -54,9 +54,10 @@ namespace AnalyticalReporting.Tests
 		public void ScheduleKeepsTheChosenFormatAndReportOfEachDocument()
 		{
 			Browser b = new Browser().LogOn("Administrator", "Admin123");
-			// the sequence starts with the prompts of the publication's documents of the first document's kind
+			// the sequence starts with the prompts of the publication's documents of the first document's kind that have prompts
 			string prompts = Open(b, "PlatformActions/Shared_Prompts/Shared_Prompts.aspx", 5001).Text;
-			Assert.Contains("for&nbsp;Customer List", prompts);
+			Assert.Contains("for&nbsp;Sales Summary", prompts);
+			Assert.DoesNotContain("Customer List", prompts);
 			Assert.DoesNotContain("Headcount", prompts);
 			Reply r = Post(b, Webi, Open(b, Webi, 5004), "okOrCancel=ok&chgDocId=1003&Webi=false&MHTML=true&selectedReportId=&selectedFormat=Webi");
 			r = b.Get(Next(Post(b, Webi, r, "okOrCancel=schedule&chgDocId=1003&Webi=true")));

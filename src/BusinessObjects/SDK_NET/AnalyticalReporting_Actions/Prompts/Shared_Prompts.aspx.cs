@@ -127,6 +127,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 							IPrompts prompts = documentInstance.GetPrompts();
 							if(InfoStore.CeKind.WEBI.Equals(i_SI_KIND))
 							{
+								root = (Webi)newInfoObjs.Add(InfoStore.CeKind.WEBI);
 								Properties proPerties = publication.GetDocumentProcessingInfo(docId);
 								System.Collections.IEnumerator enuProperties = proPerties.GetEnumerator();
 								while (enuProperties.MoveNext())
@@ -139,6 +140,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 							}
 							else
 							{
+								fullclient = (FullClient)newInfoObjs.Add(InfoStore.CeKind.FullClient);
 								Properties proPerties = publication.GetDocumentProcessingInfo(docId);
 								System.Collections.IEnumerator enuProperties = proPerties.GetEnumerator();
 								while (enuProperties.MoveNext())
@@ -626,6 +628,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 					IDocumentInstance documentInstance = null;
 					if(InfoStore.CeKind.WEBI.Equals(i_CeKind))
 					{
+						root = (Webi)GetInfoStore(request, Response).NewInfoObjectCollection().Add(InfoStore.CeKind.WEBI);
 						Properties proPerties = publication.GetDocumentProcessingInfo(id);
 						System.Collections.IEnumerator enuProperties = proPerties.GetEnumerator();
 						while (enuProperties.MoveNext())
@@ -644,6 +647,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 					}
 					else
 					{
+						fullclient = (FullClient)GetInfoStore(request, Response).NewInfoObjectCollection().Add(InfoStore.CeKind.FullClient);
 						Properties proPerties = publication.GetDocumentProcessingInfo(id);
 						System.Collections.IEnumerator enuProperties = proPerties.GetEnumerator();
 						while (enuProperties.MoveNext())
