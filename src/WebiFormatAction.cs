@@ -497,7 +497,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Webi_Format
                     CrystalDecisions.Enterprise.Properties pubProcProps = convObj.GetDocumentProcessingInfo(docID);
                     CrystalDecisions.Enterprise.Properties docProcProps = currDocWrapper.Doc.ProcessingInfo.Properties;
 
-                    AddProperties(docProcProps, pubProcProps);
+                    if (pubProcProps != null)
+                        AddProperties(docProcProps, pubProcProps);
 
                     FormatInfos formats = currDoc.FormatInfos;
 

@@ -569,7 +569,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_Format
 					FullClient fcPubDoc = Utility.GetFullClientProcInfo(docWrap.Doc);
 					Properties newProcessinfo = pub.GetDocumentProcessingInfo(docID);
 					Properties existingProcessingInfo = docWrap.Doc.ProcessingInfo.Properties;
-					AddProperties(existingProcessingInfo,newProcessinfo);
+					if(newProcessinfo != null)
+						AddProperties(existingProcessingInfo,newProcessinfo);
 					
 					//Clean up the FormatInfo collection first ,else the FormatInfo objects in the collection 
 					//will be appened,hence populating the SelectedFormat array
