@@ -95,5 +95,16 @@ namespace AnalyticalReporting.Tests
 			Assert.Contains("name=\"ftpDirectory\" value=\"in\"", ftp);
 			Assert.Contains("value=\"Excel\" checked", ftp);
 		}
+
+		[Fact]
+		public void DeskiDestinationIsScheduledWhenAnotherStepHasDroppedItsStateFromTheSession()
+		{
+			Browser b = new Browser().LogOn("Administrator", "Admin123");
+			Reply shown = Open(b, Deski, 1010, 5007);
+			// the formats step of the publication, cancelled meanwhile, drops the state that the destination step kept
+			Post(b, "PlatformActions/Webi_Format/WebiFormatAction.aspx", Open(b, "PlatformActions/Webi_Format/WebiFormatAction.aspx", 1030, 5004), "okOrCancel=cancel");
+			Assert.Contains("Scheduled: Revenue by Region", Schedule(b, Deski, shown, "Pdf", "CrystalEnterprise.Ftp", "ftpHost=ftp.example.net", "ftpDirectory=out"));
+			Assert.Contains("name=\"ftpHost\" value=\"ftp.example.net\"", Open(b, Deski, 1010, 5007).Text);
+		}
 	}
 }

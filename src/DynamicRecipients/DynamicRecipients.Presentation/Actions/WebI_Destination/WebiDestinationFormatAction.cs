@@ -177,7 +177,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination
             HttpContext.Current.Session["helpURL"] = seq.CurrentAction().HelpUrl;
 
             string serializedBean = ActionHelper.GetParameter(Request, deltaInfo, "serializedBean");
-            if (serializedBean != null)
+            if (serializedBean != null && HttpContext.Current.Session["bean"] != null)
             {
                 bean = (WebIDestinationFormat)HttpContext.Current.Session["bean"];
                 if (bean != null)
@@ -205,6 +205,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination
 
                 bean.Documents = docs;
                 HttpContext.Current.Session.Add("bean.documents", bean.Documents);
+                if (serializedBean != null)
+                    InitBeanFromCMS(infoObject, bean, Request);
             }
 
             UpdateBeanFromRequest(deltaStore, bean, Request, objs);

@@ -197,7 +197,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.DeskI_Destination 
             //this is a new instance of the destination page. need to make
             //sure we have a bean to work with.
             string serializedBean = ActionHelper.GetParameter (Request, tempObj, "serializedBean");
-            if (serializedBean != null)
+            if (serializedBean != null && HttpContext.Current.Session["bean"] != null)
             {
                 // only get the PluginInfoWrappers from the seralize bean
                 bean = (FullClientDestinationFormat) HttpContext.Current.Session["bean"];
@@ -227,6 +227,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.DeskI_Destination 
                 bean.CurrentFormat = InfoStore.CeKind.FullClient;
                 bean.Documents = documents;
                 HttpContext.Current.Session.Add ("bean.documents", bean.Documents);
+                if (serializedBean != null)
+                    InitBeanFromCMS (objInfo, bean, Request);
             }
             UpdateBeanFromRequest (tempObj, bean, Request, objsInfo);
             String okOrCancel = ActionHelper.GetParameter(Request, tempObj, "okOrCancel");
