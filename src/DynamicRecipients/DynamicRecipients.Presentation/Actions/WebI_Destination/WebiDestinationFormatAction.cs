@@ -763,7 +763,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination
 
                 // at this time it seems that there is a 1-1 correspondence between
                 // destinations and formats, but this may grow to one to many
-                if (destinations.Count == 1)
+                if (destinations.Count == 1 && !"".Equals(destinations[1].Name))
                 {
                     Destination destination = destinations[1];
                     string dest = destination.Name;

@@ -701,7 +701,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.DeskI_Destination 
 	            bool[] selectedUseDefaults = new bool[]{true, true, true, true};
 	            bool[] selectedDeliverPerUser = new bool[]{true, true, true, true};
 
-	            if (dests.Count == 1) {
+	            if (dests.Count == 1 && !"".Equals (dests[1].Name)) {
 	                CrystalDecisions.Enterprise.Destination fromDest = dests[1];
 	                string selectedDestPlugin = fromDest.Name;
 
