@@ -846,7 +846,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination
                 if (bean.IsCurrentDocStatic)
                     bean.SelectedDestinations = bean.CurrentDoc.StaticDestinations;
                 else
-                    bean.SelectedDestinations = bean.CurrentDoc.SelectedFormats[1].SelectedDestinations;
+                    bean.SelectedDestinations = bean.CurrentDoc.SelectedFormats[dfltFormatIndex].SelectedDestinations;
 
                 bean.CurrentDoc.SelectedFormats[0].SelectedDestinations[0].IsAvailable = true;
 

@@ -756,7 +756,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.DeskI_Destination 
 	                // show destinations for static doc if it's static
 	                bean.SelectedDestinations = bean.CurrentDoc.StaticDestinations;
 	            else
-	                bean.SelectedDestinations = bean.CurrentDoc.SelectedFormats[1].SelectedDestinations;
+	                bean.SelectedDestinations = bean.CurrentDoc.SelectedFormats[deIndex].SelectedDestinations;
 
 	            bean.CurrentDoc.SelectedFormats[0].SelectedDestinations[0].IsAvailable = true; //Inbox - always on
 
