@@ -1246,7 +1246,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination
                     return dest;
                 }
             }
-            return dest;
+            return null;
         }
 
         protected void SetStaticDocuments(Destination destination, WebIDestinationFormat bean)
