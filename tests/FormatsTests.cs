@@ -11,10 +11,10 @@ namespace AnalyticalReporting.Tests
 		private const string Webi = "PlatformActions/Webi_Format/WebiFormatAction.aspx", Deski = "PlatformActions/Deski_Format/FullClientFormatAction.aspx";
 
 		/// <summary>Opens a step of the publication's Schedule sequence with the parameters of the start page's Schedule link.</summary>
-		private static Reply Open(Browser b, string page, int actId)
+		private static Reply Open(Browser b, string page, int actId, int objId = 1030)
 		{
 			string start = b.Get("InfoView/start.aspx").Text;
-			string link = HttpUtility.HtmlDecode(Regex.Match(start, "class=\"sequence\" href=\"([^\"]*\\?objId=1030&[^\"]*)\"").Groups[1].Value);
+			string link = HttpUtility.HtmlDecode(Regex.Match(start, "class=\"sequence\" href=\"([^\"]*\\?objId=" + objId + "&[^\"]*)\"").Groups[1].Value);
 			return b.Get(Regex.Replace(link, "PlatformActions/[^?]*", page).Replace("actId=5001", "actId=" + actId));
 		}
 
@@ -70,6 +70,15 @@ namespace AnalyticalReporting.Tests
 			Assert.Contains("Customer List: Web Intelligence</option>", webi);
 			Assert.Contains("Revenue by Region: Microsoft Excel, Rich text</option>", deski);
 			Assert.Contains("Headcount: Adobe Acrobat [Headcount by Department]</option>", deski);
+		}
+
+		[Fact]
+		public void PublicationWhoseDocumentHasNoProcessingInfoYetIsScheduled()
+		{
+			Browser b = new Browser().LogOn("Administrator", "Admin123");
+			Reply r = b.Get(Next(Post(b, Webi, Open(b, Webi, 5004, 1032), "okOrCancel=schedule&chgDocId=1003&Pdf=true")));
+			Assert.Contains("Scheduled: Customer Pack", b.Get(Post(b, Deski, r, "okOrCancel=schedule&chgDocId=1003").Header("Location")).Text);
+			Assert.Contains("Customer List: Adobe Acrobat</option>", Open(b, Webi, 5004, 1032).Text);
 		}
 	}
 }
