@@ -106,5 +106,14 @@ namespace AnalyticalReporting.Tests
 			Assert.Contains("Scheduled: Revenue by Region", Schedule(b, Deski, shown, "Pdf", "CrystalEnterprise.Ftp", "ftpHost=ftp.example.net", "ftpDirectory=out"));
 			Assert.Contains("name=\"ftpHost\" value=\"ftp.example.net\"", Open(b, Deski, 1010, 5007).Text);
 		}
+
+		[Fact]
+		public void DeskiDestinationOfAnObjectScheduledToTheDefaultLocationOpens()
+		{
+			// Headcount's one destination has no name: the default location
+			Reply shown = Open(new Browser().LogOn("Administrator", "Admin123"), Deski, 1012, 5007);
+			Assert.Equal(200, shown.Status);
+			Assert.Contains("name=\"CrystalEnterprise.Ftp\"", shown.Text);
+		}
 	}
 }
