@@ -30,9 +30,9 @@ namespace AnalyticalReporting.Tests
 		private static string Next(Reply r) { return HttpUtility.HtmlDecode(Regex.Match(r.Text, "id=\"next\" href=\"([^\"]*)\"").Groups[1].Value); }
 
 		/// <summary>Modify on the prompts step: the viewer's prompt page takes the value, then the step shows it.</summary>
-		private static string EnterPrompt(Browser b, string page, string value)
+		private static string EnterPrompt(Browser b, string page, string value, int doc = 0)
 		{
-			string sentry = Regex.Match(page, "setPrompts\\(\"([^\"]*)\"").Groups[1].Value;
+			string sentry = Regex.Matches(page, "setPrompts\\(\"([^\"]*)\"")[doc].Groups[1].Value;
 			string back = Regex.Match(page, "encodeURIComponent\\(\"([^\"]*)\"\\)").Groups[1].Value;
 			Assert.Contains("name=\"prompt0\"", b.Get("Viewer/enterPrompts.aspx?sEntry=" + sentry + "&back=" + HttpUtility.UrlEncode(back)).Text);
 			return b.Get(b.Post("Viewer/enterPrompts.aspx", "sEntry=" + sentry + "&back=" + HttpUtility.UrlEncode(back) + "&prompt0=" + value).Header("Location")).Text;
@@ -84,6 +84,19 @@ namespace AnalyticalReporting.Tests
 			Assert.Matches("<input[^>]*id=\"xlsBox\"[^>]*checked", b.Get(caching).Text);
 			Assert.DoesNotMatch("<input[^>]*id=\"pdfBox\"[^>]*checked", b.Get(caching).Text);
 			Assert.Contains("West", b.Get(caching.Replace("FullClient_Caching/FullClientCaching.aspx?actId=5003", "Shared_Prompts/Shared_Prompts.aspx?actId=5001")).Text);
+		}
+
+		[Fact]
+		public void PublicationPromptsOfEachDocumentStayWithIt()
+		{
+			Browser b = new Browser().LogOn("Administrator", "Admin123");
+			string page = EnterPrompt(b, EnterPrompt(b, Schedule(b, 1035), "Germany"), "e-Fashion Berlin", 1);
+			Assert.Contains("Germany", page);
+			Assert.Contains("e-Fashion Berlin", page);
+			// the formats step reads each document's processing info that the prompts step kept
+			string formats = b.Get(Next(b.Post(Prompts, Form(page, "submit", "")))).Text;
+			Assert.Contains("Sales Summary: Adobe Acrobat</option>", formats);
+			Assert.Contains("Store Stock: </option>", formats);
 		}
 	}
 }
