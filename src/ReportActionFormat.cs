@@ -151,7 +151,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination {
 				m_displayName = formatOpt.m_displayName;
 				m_selected = formatOpt.m_selected;
 				m_selectedReportID = formatOpt.m_selectedReportID;
-				SelectedDestinations = formatOpt.SelectedDestinations;
+				if(formatOpt.m_selectedDestinations != null)
+					SelectedDestinations = formatOpt.SelectedDestinations;
 				m_isFormatWebi = formatOpt.m_isFormatWebi;
 				m_isFormatExcel = formatOpt.m_isFormatExcel;
 				m_isFormatPdf = formatOpt.m_isFormatPdf;			
@@ -318,6 +319,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination {
 			m_SMTPPackageAsZip = destinationObject.m_SMTPPackageAsZip;
 			m_FTPPackageAsZip = destinationObject.m_FTPPackageAsZip;
 			m_DIRPackageAsZip = destinationObject.m_DIRPackageAsZip;
+			m_packageAsZip = destinationObject.m_packageAsZip;
 			
 			m_selectedUseDefaults = destinationObject.m_selectedUseDefaults;
 			m_documents = destinationObject.m_documents;
@@ -326,7 +328,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination {
 			m_destinationPlugins = destinationObject.m_destinationPlugins;
 			m_isComponent = destinationObject.m_isComponent;
 
-			SetSelectedDestinations(destinationObject.m_selectedDestinations);
+			if(destinationObject.m_selectedDestinations != null)
+				SetSelectedDestinations(destinationObject.m_selectedDestinations);
         } //end copy constructor
 
 		//Document Wrapper functions
@@ -1038,10 +1041,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination {
 			public override Type BindToType(String assemblyName, String typeName)
 			{
 				Type type = Type.GetType(typeName + ", " + assemblyName, false);
-				if (type != null && (type.Assembly == typeof(WebIDestinationFormat).Assembly
-					|| type.IsPrimitive || type == typeof(String)
-					|| type == typeof(ArrayList) || type == typeof(Hashtable)
-					|| (type.Namespace != null && type.Namespace.StartsWith("CrystalDecisions.Enterprise"))))
+				Type element = type != null && type.IsArray ? type.GetElementType() : type;
+				if (element != null && (element == typeof(WebIDestinationFormat) || element.DeclaringType == typeof(WebIDestinationFormat)
+					|| element.IsPrimitive || element == typeof(String) || element == typeof(ArrayList)))
 					return type;
 				throw new SerializationException("Type not allowed: " + typeName);
 			}

@@ -83,7 +83,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Webi_Format
             Shared.ITraversalLogic trv = Shared.TraversalLogic.GetInstance();
             InfoStore istore = GetInfoStore(Request, Response);
 
-            InfoObjects temporaryObjects = trv.GetInfoObjects(istore, new int[] { int.Parse(Request[ActionHelper.TEMPOBJID_PARAM]) }, Shared.Utility.TEMPOBJ_PROPS);
+            InfoObjects temporaryObjects = trv.GetInfoObjects(istore, new int[] { int.Parse(Request[ActionHelper.TEMPOBJID_PARAM] ?? "0") }, Shared.Utility.TEMPOBJ_PROPS);
 
             tempObj = null;
             dstor = null;
@@ -142,7 +142,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Webi_Format
                     ActionHelper.GetParameter(Request, tempObj, ActionHelper.CONTEXT_PARAM), Request[ActionHelper.APP_KIND_PARAM],
                     istore, ActionHelper.ParseObjIds(ActionHelper.GetParameter(Request, tempObj, ActionHelper.OBJID_PARAM)), locale);
 
-                if (!actSeq.IsSingleAction())
+                if (!actSeq.IsSingleAction() || "singlepage".Equals(actSeq.Context))
                 {
                     CrystalDecisions.Enterprise.PluginInfo plugInfo = istore.PluginManager.GetPluginInfo("CrystalEnterprise.DeltaStore");
                     tempObj = temporaryObjects.Add(plugInfo);
@@ -497,7 +497,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Webi_Format
                     CrystalDecisions.Enterprise.Properties pubProcProps = convObj.GetDocumentProcessingInfo(docID);
                     CrystalDecisions.Enterprise.Properties docProcProps = currDocWrapper.Doc.ProcessingInfo.Properties;
 
-                    AddProperties(docProcProps, pubProcProps);
+                    if (pubProcProps != null)
+                        AddProperties(docProcProps, pubProcProps);
 
                     FormatInfos formats = currDoc.FormatInfos;
 

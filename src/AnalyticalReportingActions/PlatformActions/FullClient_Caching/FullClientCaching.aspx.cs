@@ -59,7 +59,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
                 isPostBack = false;
 
             // Get the infoobject that contains delta properties (may not exist)
-            InfoObjects objects = logic.GetInfoObjects(store, new int[] { int.Parse(Request[ActionHelper.TEMPOBJID_PARAM]) }, Utility.TEMPOBJ_PROPS);
+            InfoObjects objects = logic.GetInfoObjects(store, new int[] { int.Parse(Request[ActionHelper.TEMPOBJID_PARAM] ?? "0") }, Utility.TEMPOBJ_PROPS);
 
             InfoObject temp = null;
             if (objects.Count > 0)
@@ -102,7 +102,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
                     ActionHelper.ParseObjIds(ActionHelper.GetParameter(Request, temp, ActionHelper.OBJID_PARAM)),
                     ActionHelper.GetLocale(Request, GetEnterpriseSession()));
 
-                if ( !sequence.IsSingleAction() )
+                if ( !sequence.IsSingleAction() || "singlepage".Equals(sequence.Context) )
                 {
                     PluginInfo pi = store.PluginManager.GetPluginInfo("CrystalEnterprise.DeltaStore");
                     temp = objects.Add(pi);

@@ -61,7 +61,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
             infoStore = GetInfoStore(Request, Response);
 
             InfoObjects tempObjects = logic.GetInfoObjects(infoStore,
-                                                           new int[] { int.Parse(Request[ActionHelper.TEMPOBJID_PARAM]) },
+                                                           new int[] { int.Parse(Request[ActionHelper.TEMPOBJID_PARAM] ?? "0") },
                                                            Utility.TEMPOBJ_PROPS);
             if (tempObjects.Count > 0)
                 temp = tempObjects[1];
@@ -103,7 +103,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
                                                     ActionHelper.ParseObjIds(ActionHelper.GetParameter(Request, temp, ActionHelper.OBJID_PARAM)),
                                                     ActionHelper.GetLocale(Request, GetEnterpriseSession(Request, Response)));
 
-                if (!actionSequence.IsSingleAction())
+                if (!actionSequence.IsSingleAction() || "singlepage".Equals(actionSequence.Context))
                 {
                     PluginInfo tempStoreInfo = infoStore.PluginManager.GetPluginInfo("CrystalEnterprise.DeltaStore");
                     temp = tempObjects.Add(tempStoreInfo);

@@ -127,6 +127,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 							IPrompts prompts = documentInstance.GetPrompts();
 							if(InfoStore.CeKind.WEBI.Equals(i_SI_KIND))
 							{
+								root = (Webi)newInfoObjs.Add(InfoStore.CeKind.WEBI);
 								Properties proPerties = publication.GetDocumentProcessingInfo(docId);
 								System.Collections.IEnumerator enuProperties = proPerties.GetEnumerator();
 								while (enuProperties.MoveNext())
@@ -139,6 +140,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 							}
 							else
 							{
+								fullclient = (FullClient)newInfoObjs.Add(InfoStore.CeKind.FullClient);
 								Properties proPerties = publication.GetDocumentProcessingInfo(docId);
 								System.Collections.IEnumerator enuProperties = proPerties.GetEnumerator();
 								while (enuProperties.MoveNext())
@@ -357,7 +359,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 
 			InfoStore store = GetInfoStore(this.Request, this.Response);
 
-			int[] tempObjIds = new int[] { int.Parse(this.Request[ActionHelper.TEMPOBJID_PARAM]) };
+			int[] tempObjIds = new int[] { int.Parse(this.Request[ActionHelper.TEMPOBJID_PARAM] ?? "0") };
 			InfoObjects tempObjs = traversal.GetInfoObjects(store, tempObjIds, Utility.TEMPOBJ_PROPS);
 			InfoObject tempObj = null;
 			tempDeltaStore = null;
@@ -434,7 +436,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 					);
 
 				// new action sequence, create a delta store
-				if (!actionSequence.IsSingleAction())
+				if (!actionSequence.IsSingleAction() || "singlepage".Equals(actionSequence.Context))
 				{
 					PluginInfo pluginInfo = store.PluginManager.GetPluginInfo("CrystalEnterprise.DeltaStore");
 					tempObj = tempObjs.Add(pluginInfo);
@@ -513,7 +515,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 				}
 				else 
 				{
-					UpdateDelta((infoObject), tempDeltaStore, isNewObject);
+					UpdateDelta((infoObject), deltaStore, isNewObject);
 					store.Commit(tempObjs);
 					if (actionSequence.NextAction() != null)
 					{
@@ -626,6 +628,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 					IDocumentInstance documentInstance = null;
 					if(InfoStore.CeKind.WEBI.Equals(i_CeKind))
 					{
+						root = (Webi)GetInfoStore(request, Response).NewInfoObjectCollection().Add(InfoStore.CeKind.WEBI);
 						Properties proPerties = publication.GetDocumentProcessingInfo(id);
 						System.Collections.IEnumerator enuProperties = proPerties.GetEnumerator();
 						while (enuProperties.MoveNext())
@@ -644,6 +647,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 					}
 					else
 					{
+						fullclient = (FullClient)GetInfoStore(request, Response).NewInfoObjectCollection().Add(InfoStore.CeKind.FullClient);
 						Properties proPerties = publication.GetDocumentProcessingInfo(id);
 						System.Collections.IEnumerator enuProperties = proPerties.GetEnumerator();
 						while (enuProperties.MoveNext())

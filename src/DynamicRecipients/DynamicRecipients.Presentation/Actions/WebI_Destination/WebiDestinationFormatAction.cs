@@ -96,7 +96,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination
 
             WebIDestinationFormat bean = new WebIDestinationFormat();
 
-            int[] tempIds = new int[] { int.Parse(Request[ActionHelper.TEMPOBJID_PARAM]) };
+            int[] tempIds = new int[] { int.Parse(Request[ActionHelper.TEMPOBJID_PARAM] ?? "0") };
             InfoObjects objectsInDelta = logic.GetInfoObjects(store, tempIds, Utility.TEMPOBJ_PROPS);
             InfoObject deltaInfo = null;
             deltaStore = null;
@@ -151,7 +151,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination
                 seq = new ActionSequence(int.Parse(ActionHelper.GetParameter(Request, deltaInfo, ActionHelper.ACTION_ID_PARAM)),
                     ActionHelper.GetParameter(Request, deltaInfo, ActionHelper.CONTEXT_PARAM), Request.Params.Get(ActionHelper.APP_KIND_PARAM),
                     infoStore, ActionHelper.ParseObjIds(ActionHelper.GetParameter(Request, deltaInfo, ActionHelper.OBJID_PARAM)), Locale);
-                if (!seq.IsSingleAction())
+                if (!seq.IsSingleAction() || "singlepage".Equals(seq.Context))
                 {
                     PluginInfo deltaStorePluginInfo = infoStore.PluginManager.GetPluginInfo("CrystalEnterprise.DeltaStore");
                     deltaInfo = objectsInDelta.Add(deltaStorePluginInfo);
@@ -177,7 +177,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination
             HttpContext.Current.Session["helpURL"] = seq.CurrentAction().HelpUrl;
 
             string serializedBean = ActionHelper.GetParameter(Request, deltaInfo, "serializedBean");
-            if (serializedBean != null)
+            if (serializedBean != null && HttpContext.Current.Session["bean"] != null)
             {
                 bean = (WebIDestinationFormat)HttpContext.Current.Session["bean"];
                 if (bean != null)
@@ -205,6 +205,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination
 
                 bean.Documents = docs;
                 HttpContext.Current.Session.Add("bean.documents", bean.Documents);
+                if (serializedBean != null)
+                    InitBeanFromCMS(infoObject, bean, Request);
             }
 
             UpdateBeanFromRequest(deltaStore, bean, Request, objs);
@@ -761,7 +763,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination
 
                 // at this time it seems that there is a 1-1 correspondence between
                 // destinations and formats, but this may grow to one to many
-                if (destinations.Count == 1)
+                if (destinations.Count == 1 && !"".Equals(destinations[1].Name))
                 {
                     Destination destination = destinations[1];
                     string dest = destination.Name;
@@ -844,7 +846,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination
                 if (bean.IsCurrentDocStatic)
                     bean.SelectedDestinations = bean.CurrentDoc.StaticDestinations;
                 else
-                    bean.SelectedDestinations = bean.CurrentDoc.SelectedFormats[1].SelectedDestinations;
+                    bean.SelectedDestinations = bean.CurrentDoc.SelectedFormats[dfltFormatIndex].SelectedDestinations;
 
                 bean.CurrentDoc.SelectedFormats[0].SelectedDestinations[0].IsAvailable = true;
 
@@ -1244,7 +1246,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination
                     return dest;
                 }
             }
-            return dest;
+            return null;
         }
 
         protected void SetStaticDocuments(Destination destination, WebIDestinationFormat bean)

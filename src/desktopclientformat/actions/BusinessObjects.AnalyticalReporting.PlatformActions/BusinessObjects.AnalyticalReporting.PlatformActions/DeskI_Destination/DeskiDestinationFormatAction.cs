@@ -102,7 +102,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.DeskI_Destination 
             string tempObjId;
 
 
-            int[] tempObjIds = new int[] { int.Parse( Request[ActionHelper.TEMPOBJID_PARAM] ) };
+            int[] tempObjIds = new int[] { int.Parse( Request[ActionHelper.TEMPOBJID_PARAM] ?? "0" ) };
             tempObjInfo = traversalLogic.GetInfoObjects( store, tempObjIds, Utility.TEMPOBJ_PROPS );
             tempInfoObject = null;
             tempObj = null;
@@ -163,7 +163,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.DeskI_Destination 
                         Locale
                         );
 
-                if ( !actionSequence.IsSingleAction() )
+                if ( !actionSequence.IsSingleAction() || "singlepage".Equals(actionSequence.Context) )
                 {
                     CrystalDecisions.Enterprise.PluginInfo pinfo = store.PluginManager.GetPluginInfo("CrystalEnterprise.DeltaStore");
                     tempInfoObject = tempObjInfo.Add(pinfo);
@@ -197,7 +197,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.DeskI_Destination 
             //this is a new instance of the destination page. need to make
             //sure we have a bean to work with.
             string serializedBean = ActionHelper.GetParameter (Request, tempObj, "serializedBean");
-            if (serializedBean != null)
+            if (serializedBean != null && HttpContext.Current.Session["bean"] != null)
             {
                 // only get the PluginInfoWrappers from the seralize bean
                 bean = (FullClientDestinationFormat) HttpContext.Current.Session["bean"];
@@ -227,6 +227,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.DeskI_Destination 
                 bean.CurrentFormat = InfoStore.CeKind.FullClient;
                 bean.Documents = documents;
                 HttpContext.Current.Session.Add ("bean.documents", bean.Documents);
+                if (serializedBean != null)
+                    InitBeanFromCMS (objInfo, bean, Request);
             }
             UpdateBeanFromRequest (tempObj, bean, Request, objsInfo);
             String okOrCancel = ActionHelper.GetParameter(Request, tempObj, "okOrCancel");
@@ -699,7 +701,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.DeskI_Destination 
 	            bool[] selectedUseDefaults = new bool[]{true, true, true, true};
 	            bool[] selectedDeliverPerUser = new bool[]{true, true, true, true};
 
-	            if (dests.Count == 1) {
+	            if (dests.Count == 1 && !"".Equals (dests[1].Name)) {
 	                CrystalDecisions.Enterprise.Destination fromDest = dests[1];
 	                string selectedDestPlugin = fromDest.Name;
 
@@ -754,7 +756,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.DeskI_Destination 
 	                // show destinations for static doc if it's static
 	                bean.SelectedDestinations = bean.CurrentDoc.StaticDestinations;
 	            else
-	                bean.SelectedDestinations = bean.CurrentDoc.SelectedFormats[1].SelectedDestinations;
+	                bean.SelectedDestinations = bean.CurrentDoc.SelectedFormats[deIndex].SelectedDestinations;
 
 	            bean.CurrentDoc.SelectedFormats[0].SelectedDestinations[0].IsAvailable = true; //Inbox - always on
 
