@@ -1308,13 +1308,13 @@ namespace BusinessObjects.AnalyticalReporting.Shared
                     // get the prompts - need to problaby catch some exceptions
                     BusinessObjects.Enterprise.Desktop.WebiPrompts prompts = webi.Prompts;
 
-                    IEnumerator richmanen = prompts.GetEnumerator();
+                    IEnumerator promptIter = prompts.GetEnumerator();
 
                     // for each prompt...
-                    while ( richmanen.MoveNext() )
+                    while ( promptIter.MoveNext() )
                     {
                         BusinessObjects.Enterprise.Desktop.WebiPrompt currPrompt
-                            = ( BusinessObjects.Enterprise.Desktop.WebiPrompt )richmanen.Current;
+                            = ( BusinessObjects.Enterprise.Desktop.WebiPrompt )promptIter.Current;
 
                         // get the values.  This is an array of object.
                         BusinessObjects.Enterprise.Desktop.PromptValues values =
@@ -1323,11 +1323,11 @@ namespace BusinessObjects.AnalyticalReporting.Shared
                         int count = 0;
 
                         // for each value, append to the string, with a semi colon delimitted between each value
-                        for ( IEnumerator blip = values.GetEnumerator(); blip.MoveNext(); count++ )
+                        for ( IEnumerator valueIter = values.GetEnumerator(); valueIter.MoveNext(); count++ )
                         {
                             if ( count != 0 )
                                 defv = defv + ";";
-                            defv = defv + blip.Current.ToString();
+                            defv = defv + valueIter.Current.ToString();
                         } // for
                     } // while
                 } // if
@@ -1337,21 +1337,21 @@ namespace BusinessObjects.AnalyticalReporting.Shared
                     BusinessObjects.Enterprise.Desktop.FullClient fullClient = GetFullClientProcInfo( Obj );
                     BusinessObjects.Enterprise.Desktop.FullClientPrompts prompts = fullClient.FullClientPrompts;
 
-                    IEnumerator richmanen = prompts.GetEnumerator();
-                    while ( richmanen.MoveNext() )
+                    IEnumerator promptIter = prompts.GetEnumerator();
+                    while ( promptIter.MoveNext() )
                     {
                         BusinessObjects.Enterprise.Desktop.FullClientPrompt currPrompt
-                            = ( BusinessObjects.Enterprise.Desktop.FullClientPrompt )richmanen.Current;
+                            = ( BusinessObjects.Enterprise.Desktop.FullClientPrompt )promptIter.Current;
                         BusinessObjects.Enterprise.Desktop.FullClientPromptValues values =
                             currPrompt.Values;
 
                         int count = 0;
 
-                        for ( IEnumerator blip = values.GetEnumerator(); blip.MoveNext(); count++ )
+                        for ( IEnumerator valueIter = values.GetEnumerator(); valueIter.MoveNext(); count++ )
                         {
                             if ( count != 0 )
                                 defv = defv + ";";
-                            defv = defv + blip.Current.ToString();
+                            defv = defv + valueIter.Current.ToString();
                         } // for
                     } // while
                 } // else
