@@ -218,7 +218,7 @@ userObj.Save();
         }
         else if(hasData)
         {
-          Properties pros = ((CrystalDecisions.Enterprise.InfoObject)userObj).Properties["SI_DATA"].Properties;
+          Properties pros = userObj.Properties["SI_DATA"].Properties;
           if (!ifPropExists(pros.GetEnumerator(), PreferenceConstants.DI_VIEWMODE))
             userObj.SetProfileString(PreferenceConstants.DI_VIEWMODE, PreferenceConstants.DI_VIEWMODE_DEFAULT);
           if (!ifPropExists(pros.GetEnumerator(), PreferenceConstants.WEBI_VIEWMODE))

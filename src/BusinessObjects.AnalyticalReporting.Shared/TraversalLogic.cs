@@ -371,7 +371,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared
                     if (objects.Count == 1)
                         lastObj = objects[objects.Count];
                     else
-                        lastObj = (InfoObject)objects[objects.Count];
+                        lastObj = objects[objects.Count];
 
                     if (results == null)
                         results = objects;
@@ -490,7 +490,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared
             {
                 try
                 {
-                    prop = (CrystalDecisions.Enterprise.Property) o.Properties[WebutilConstants.SI_PATH];
+                    prop = o.Properties[WebutilConstants.SI_PATH];
                 }
                 catch (Exception)
                 {
@@ -562,7 +562,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared
             {
                 InfoObjects	jobInstances = iStore.Query(queryLastInstance);
                 if (jobInstances.Count > 0)
-                    lastJobInstance = (InfoObject) jobInstances[1];
+                    lastJobInstance = jobInstances[1];
             }
             catch (BusinessObjects.Enterprise.Exception.SDKException)
             {	

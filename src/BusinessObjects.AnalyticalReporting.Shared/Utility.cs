@@ -640,7 +640,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared
                 CultureInfo locale = ActionHelper.GetLocale( request,
                                                              ActionHelper.GetEnterpriseSession( request ) );
                 
-                if(locale.Name.Equals(((CeLocale)CeLocale.JAPANESE).ToString()))
+                if(locale.Name.Equals(CeLocale.JAPANESE.ToString()))
                     mimeType += "; charset=shift_jis";
                 else
                     mimeType += "; charset=iso-8859-1";

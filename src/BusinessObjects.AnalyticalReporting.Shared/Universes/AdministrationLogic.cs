@@ -191,7 +191,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared
             InfoObjects infos = iStore.NewInfoObjectCollection();
 
             PluginInfo pluginInfo = iStore.PluginManager.GetPluginInfo(progID);
-            IInfoObject infoObj = (IInfoObject) infos.Add(pluginInfo);
+            IInfoObject infoObj = infos.Add(pluginInfo);
 
 		    infoObj.Title = title;
 		    infoObj.Description = desc;
