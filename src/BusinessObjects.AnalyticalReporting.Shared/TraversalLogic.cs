@@ -555,7 +555,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared
             string queryLastInstance = "select top 1 " + props 
                 + " from CI_INFOOBJECTS where SI_PARENTID=" + currObj.ID
                 + " AND SI_INSTANCE=" + 1
-                + " AND SI_SCHEDULE_STATUS=" + 1
+                + " AND SI_SCHEDULE_STATUS=" + CeScheduleStatus.ceStatusSuccess
                 + " order by SI_ENDTIME DESC";
 
             try

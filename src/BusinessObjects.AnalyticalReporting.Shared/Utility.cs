@@ -1032,7 +1032,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared
                             pathInfo[ 1 ];
                         names.Add( fldObj.Title );
                         ids.Add( fldObj.ID );
-                        int index = ids.IndexOf( 95 );
+                        int index = ids.IndexOf( BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvider.Constants.ID_UNIVERSE_ROOT_FOLDER );
                         int s = index + 2;
                         int count = ids.Count;
                         if ( s < count )

@@ -50,7 +50,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared
 
                 EnterpriseSession enterpriseSession = ActionHelper.GetEnterpriseSession(Request);
                 CultureInfo locale = ActionHelper.GetLocale(Request, enterpriseSession);
-                strLanguage = Utility.getSupportedLanguage(Locale, 1);
+                strLanguage = Utility.getSupportedLanguage(Locale, Utility.LANGUAGES_DHTMLLIB_FORMAT);
                 if (!utils.IsInstalledLanguage(strLanguage))
                     strLanguage = "en";
                 if ("en".Equals(strLanguage))
