@@ -20,15 +20,15 @@ namespace BusinessObjects.AnalyticalReporting.Shared
 		{
 			try
 			{
-                string cuid = Request["id"];
-                if (cuid == null)
+                string id = Request["id"];
+                if (id == null)
                 {
                     throw new BusinessObjects.Enterprise.Exception.SDKException.InvalidArgumentException();
                 }
 
                 EnterpriseSession es = ActionHelper.GetEnterpriseSession(Request);
                 InfoStore iS = (InfoStore)es.GetService("InfoStore");
-                InfoObject infoObject = TraversalLogic.GetInstance().GetInfoObject(iS, Convert.ToInt32(cuid), "SI_PROGID, SI_FILES");
+                InfoObject infoObject = TraversalLogic.GetInstance().GetInfoObject(iS, Convert.ToInt32(id), "SI_PROGID, SI_FILES");
 
                 Response.Clear();
                 Utility.displayContent(Request, Response, infoObject);

@@ -28,13 +28,13 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
                     (EnterpriseSession)Session[Utility.SESSION_ENTERPRISESESSION];
                 if (esession != null)
                 {
-                    ReportEngines ae =
+                    ReportEngines reportEngines =
                         (ReportEngines)Session[Utility.REPORT_ENGINES];
-                    if (ae != null)
+                    if (reportEngines != null)
                     {
                         try
                         {
-                            ae.Close();
+                            reportEngines.Close();
                         }
                         catch (Exception) { }
                     }
