@@ -510,9 +510,6 @@ namespace BusinessObjects.AnalyticalReporting.Shared
                 string SI_FOLDER_NAME1 = "SI_FOLDER_NAME";
                 string SI_FOLDER_ID1 = "SI_FOLDER_ID";
 
-                int SI_FOLDER_NAME2 = BusinessObjects.Enterprise.Infostore.CePropertyID.SI_FOLDER_NAME0;
-                int SI_FOLDER_ID2 = BusinessObjects.Enterprise.Infostore.CePropertyID.SI_FOLDER_ID0;
-
                 for (i = sequence; i > 0; i--)
                 {
                     string folderName = 
