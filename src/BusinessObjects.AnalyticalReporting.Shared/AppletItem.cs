@@ -1,7 +1,7 @@
 namespace BusinessObjects.AnalyticalReporting.Shared
 {
 	/// <summary>
-	/// Summary description for AppletItem_Base.
+	/// Summary description for AppletItem.
 	/// </summary>
 	public class AppletItem
 	{
