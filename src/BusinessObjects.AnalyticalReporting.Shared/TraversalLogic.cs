@@ -371,7 +371,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared
                     if (objects.Count == 1)
                         lastObj = objects[objects.Count];
                     else
-                        lastObj = (InfoObject)objects[objects.Count];
+                        lastObj = objects[objects.Count];
 
                     if (results == null)
                         results = objects;
@@ -490,7 +490,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared
             {
                 try
                 {
-                    prop = (CrystalDecisions.Enterprise.Property) o.Properties[WebutilConstants.SI_PATH];
+                    prop = o.Properties[WebutilConstants.SI_PATH];
                 }
                 catch (Exception)
                 {
@@ -509,9 +509,6 @@ namespace BusinessObjects.AnalyticalReporting.Shared
             {
                 string SI_FOLDER_NAME1 = "SI_FOLDER_NAME";
                 string SI_FOLDER_ID1 = "SI_FOLDER_ID";
-
-                int SI_FOLDER_NAME2 = BusinessObjects.Enterprise.Infostore.CePropertyID.SI_FOLDER_NAME0;
-                int SI_FOLDER_ID2 = BusinessObjects.Enterprise.Infostore.CePropertyID.SI_FOLDER_ID0;
 
                 for (i = sequence; i > 0; i--)
                 {
@@ -555,14 +552,14 @@ namespace BusinessObjects.AnalyticalReporting.Shared
             string queryLastInstance = "select top 1 " + props 
                 + " from CI_INFOOBJECTS where SI_PARENTID=" + currObj.ID
                 + " AND SI_INSTANCE=" + 1
-                + " AND SI_SCHEDULE_STATUS=" + 1
+                + " AND SI_SCHEDULE_STATUS=" + CeScheduleStatus.ceStatusSuccess
                 + " order by SI_ENDTIME DESC";
 
             try
             {
                 InfoObjects	jobInstances = iStore.Query(queryLastInstance);
                 if (jobInstances.Count > 0)
-                    lastJobInstance = (InfoObject) jobInstances[1];
+                    lastJobInstance = jobInstances[1];
             }
             catch (BusinessObjects.Enterprise.Exception.SDKException)
             {	
