@@ -31,21 +31,21 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 			if ("param".Equals (instanceParam) || "Param".Equals (instanceParam)) 
 				id = getId (Request, Response, Request[ActionHelper.OBJID_PARAM]);
 
-			string docID = "";
+			string viewActionCuid = "";
 
 			string type = Request["objType"];
 
-			if ("webi".Equals(type)) docID = "AUpatZO59slHuOBDChdF1A8";
-			else if ("deski".Equals(type)) docID = "ARJvw61fuaJIlgRVwhGZBkE";
+			if ("webi".Equals(type)) viewActionCuid = "AUpatZO59slHuOBDChdF1A8";
+			else if ("deski".Equals(type)) viewActionCuid = "ARJvw61fuaJIlgRVwhGZBkE";
 
 			IList ids = new ArrayList ();
-			ids.Add (docID);
+			ids.Add (viewActionCuid);
 
-			Hashtable cuids = ActionHelper.GetFirstActionInfoByCuids(ids, GetInfoStore(Request, Response));
-			ArrayList iconUrl = (ArrayList) cuids[docID];
+			Hashtable actionInfos = ActionHelper.GetFirstActionInfoByCuids(ids, GetInfoStore(Request, Response));
+			ArrayList viewActionInfo = (ArrayList) actionInfos[viewActionCuid];
 			
 			if (!id.Equals ("-1")) 
-				viewDocument (Request, Response, ActionHelper.GetContextPath(Request, "/AnalyticalReporting"), iconUrl[0] + "", iconUrl[1].ToString (), id);
+				viewDocument (Request, Response, ActionHelper.GetContextPath(Request, "/AnalyticalReporting"), viewActionInfo[0] + "", viewActionInfo[1].ToString (), id);
 			else {
 				String noinstance = actionResource.GetString("opendoc.params.noinstance");
 				ActionHelper.HandleException(new Exception (noinstance), Request, Response, Request[ActionHelper.APP_SERVICE_URL_PARAM] + "?service=" + ActionHelper.ERROR_SERVICE);
