@@ -161,14 +161,14 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 					string paramName = (string) paramSet [i];
 					IList values = new ArrayList ();
 
-					string fullSrtingValues = sQueryString;
+					string fullStringValues = sQueryString;
 					int index = -1;
 					do {
 
-						index = indexOfURLAnd (fullSrtingValues);
+						index = indexOfURLAnd (fullStringValues);
 
-						string pValues = fullSrtingValues;
-						if (index != -1 ) pValues = fullSrtingValues.Substring (0, index);
+						string pValues = fullStringValues;
+						if (index != -1 ) pValues = fullStringValues.Substring (0, index);
 
 						int pos = pValues.IndexOf ("=");
 						string gotValues = pValues.Substring (pos + 1);
@@ -200,7 +200,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 						}
 						
 						// cut the string from the beginning up to the &
-						fullSrtingValues = fullSrtingValues.Substring (index + 1);
+						fullStringValues = fullStringValues.Substring (index + 1);
 
 					} while (index != -1);
 					param_value [i]	= values;
