@@ -53,8 +53,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 					for (int k = 0; k < iURLNames.Length; k++)
 					{
 						bool bSameName = false;
-						String paramValue = (String)iURLNames[k];
-						if (name.CompareTo(paramValue) == 0)
+						String urlName = (String)iURLNames[k];
+						if (name.CompareTo(urlName) == 0)
 							bSameName = true;
 
 						bool bSameValue = false;
