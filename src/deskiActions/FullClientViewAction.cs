@@ -27,17 +27,17 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions{
 			InfoStore iStore = GetInfoStore(Request,Response);
 
 			InfoObject iObj=null;
-			DeltaStore applyingDeskI = null;
+			DeltaStore deltaStore = null;
 			if(Request[WebUtil.clientaction.ActionHelper.TEMPOBJID_PARAM] != null && !"".Equals(Request[WebUtil.clientaction.ActionHelper.TEMPOBJID_PARAM])){
 				iObjs = traversalObj.GetInfoObjects(iStore, new int[]{int.Parse(Request[WebUtil.clientaction.ActionHelper.TEMPOBJID_PARAM])}, Utility.TEMPOBJ_PROPS);
 			}
 
 			if(iObjs !=null && iObjs.Count > 0){
 				iObj = (InfoObject) iObjs[1];
-				applyingDeskI = (DeltaStore) iObj;
+				deltaStore = (DeltaStore) iObj;
 			}
 
-			int objId = int.Parse(WebUtil.clientaction.ActionHelper.GetParameter (Request, applyingDeskI, WebUtil.clientaction.ActionHelper.OBJID_PARAM));
+			int objId = int.Parse(WebUtil.clientaction.ActionHelper.GetParameter (Request, deltaStore, WebUtil.clientaction.ActionHelper.OBJID_PARAM));
 
 			InfoObjects iObjects = traversalObj.GetInfoObjects (iStore, new int[] { objId }, Utility.DESKI_PROPS);
 			if(iObjects.Count == 0) throw new Exception ("invalid object id" +objId);
@@ -48,12 +48,12 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions{
 			// Now get the sequence of operations to apply			
 			WebUtil.clientaction.ActionSequence sequence = null;
 			if(iObj != null){
-				applyingDeskI = (DeltaStore)iObj;
-				string delta = applyingDeskI.GetStoredDelta(obj.CUID);
+				deltaStore = (DeltaStore)iObj;
+				string delta = deltaStore.GetStoredDelta(obj.CUID);
 				if(delta != null)
 					obj.ApplyDelta(delta);
 
-				sequence = new WebUtil.clientaction.ActionSequence (applyingDeskI,
+				sequence = new WebUtil.clientaction.ActionSequence (deltaStore,
 					int.Parse (WebUtil.clientaction.ActionHelper.GetParameter (Request, iObj, WebUtil.clientaction.ActionHelper.ACTION_ID_PARAM)),
 					WebUtil.clientaction.ActionHelper.GetParameter (Request,iObj,WebUtil.clientaction.ActionHelper.CONTEXT_PARAM));
 			}else{
@@ -69,13 +69,13 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions{
 					CrystalDecisions.Enterprise.PluginInfo plugInfo = iStore.PluginManager.GetPluginInfo("CrystalEnterprise.DeltaStore");
 					iObjs = (iObjs == null) ? iStore.NewInfoObjectCollection() : iObjs;
 					iObj = iObjs.Add(plugInfo);
-					applyingDeskI = (DeltaStore)iObj;
+					deltaStore = (DeltaStore)iObj;
 
 
-					applyingDeskI.ParentID = iStore.SessionFolderID;
-					applyingDeskI.Title = "temp" + applyingDeskI.ID;
-					sequence.Store(applyingDeskI, iStore);
-					applyingDeskI.Save();
+					deltaStore.ParentID = iStore.SessionFolderID;
+					deltaStore.Title = "temp" + deltaStore.ID;
+					sequence.Store(deltaStore, iStore);
+					deltaStore.Save();
 				}
 			}
 	
@@ -273,9 +273,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions{
 			if (Request["bypassLatestInstance"] == null){
 				return true;
 			} 
-			string className = Request["bypassLatestInstance"];
+			string bypassParam = Request["bypassLatestInstance"];
 			char[] separator ={','};
-			string[] arr = className.Split(separator);
+			string[] arr = bypassParam.Split(separator);
 			if (arr == null || arr.Length == 0)
 			{
 				return true;
