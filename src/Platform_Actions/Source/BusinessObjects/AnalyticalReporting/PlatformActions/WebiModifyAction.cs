@@ -108,9 +108,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 
                 if (!actionSequence.IsSingleAction())
                 {
-                    PluginInfo objIconPluginInfo = iStore.PluginManager.GetPluginInfo("CrystalEnterprise.DeltaStore");
+                    PluginInfo deltaStorePluginInfo = iStore.PluginManager.GetPluginInfo("CrystalEnterprise.DeltaStore");
                     infoTempObjs = (infoTempObjs == null) ? iStore.NewInfoObjectCollection() : infoTempObjs;
-                    infoTempObj = infoTempObjs.Add(objIconPluginInfo);
+                    infoTempObj = infoTempObjs.Add(deltaStorePluginInfo);
                     deltaStore = (DeltaStore)infoTempObj;
                     deltaStore.ParentID = iStore.SessionFolderID;
                     deltaStore.Title = "temp" + deltaStore.ID;
