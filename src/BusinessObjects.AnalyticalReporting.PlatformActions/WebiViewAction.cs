@@ -66,7 +66,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
                 throw new Exception("invalid object id" + id);
 
             InfoObjects docs = (InfoObjects)datas[0];
-            InfoObjects tempobjs = (InfoObjects)datas[1];
+            InfoObjects modifyActions = (InfoObjects)datas[1];
             InfoObject doc = docs[1];  //There should be only one record
 
             //-------------------------------------------
@@ -91,7 +91,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 
             //------------------------------------------------
 
-            ClientAction action = (ClientAction)tempobjs[1];
+            ClientAction action = (ClientAction)modifyActions[1];
             Session.Add("modifyUrl", action.ContextPath + action.Url);
             Session.Add("modifyId", System.Convert.ToString(action.ID));
             Session.Add("modifyType", action.Type);
