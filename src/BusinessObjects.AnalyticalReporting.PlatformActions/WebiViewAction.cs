@@ -296,7 +296,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
             if (isNew)
                 viewUrl.Append("&isNew=true");
 
-            this.Session[Utility.SESSION_VIEWURL] = (object) viewUrl.ToString();
+            this.Session[Utility.SESSION_VIEWURL] = viewUrl.ToString();
 
             //This will let the original request not lose its param so as to be used in viewDocument.jsp
             string viewURL = this.Session[Utility.SESSION_VIEWURL].ToString();
@@ -311,7 +311,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
             viewUrl = ActionHelper.CreateActionUrl(request, viewUrl, ("" + sequence.CurrentAction().ID)
                 , null);
 
-            this.Session[Utility.SESSION_VIEWURL] = (object)viewUrl;
+            this.Session[Utility.SESSION_VIEWURL] = viewUrl;
             base.Server.Transfer(ActionHelper.GetContextPath(base.Request, base.Request.ApplicationPath)
                 + Utility.FindForward("webi_view", false));
         }

@@ -33,7 +33,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions{
 			}
 
 			if(iObjs !=null && iObjs.Count > 0){
-				iObj = (InfoObject) iObjs[1];
+				iObj = iObjs[1];
 				deltaStore = (DeltaStore) iObj;
 			}
 
@@ -242,7 +242,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions{
 			System.Web.HttpContext.Current.Session.Add("modifyId", ca.ID);
 			System.Web.HttpContext.Current.Session.Add("modifyType", ca.Type);
 			
-			this.Session[Utility.SESSION_VIEWURL] = url.ToString();
+			this.Session[Utility.SESSION_VIEWURL] = url;
 			Server.Transfer (WebUtil.clientaction.ActionHelper.GetContextPath(Request, Request.ApplicationPath) + Utility.FindForward("deski_view", false));
 		}
 

@@ -280,7 +280,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 			InfoObjects iObjs = iStore.Query (sQuery);
 			long count = iObjs.Count;
 			InfoObject iObj = null;
-			if (count > 0) iObj = (InfoObject) iObjs [1];
+			if (count > 0) iObj = iObjs [1];
 
 			if (iObj == null || (!"Webi".Equals (iObj.Kind) && !"FullClient".Equals (iObj.Kind))) return id.ToString ();
 				

@@ -27,7 +27,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 
 			for(int i = 1; i <= iObjs.Count;i++)
 			{
-				InfoObject iObj = (InfoObject)iObjs[i];
+				InfoObject iObj = iObjs[i];
 				Webi webiObj = null;
 				if("Webi".Equals(iObj.Kind))
 					webiObj = (Webi)iObj;
@@ -70,7 +70,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 								bSameValue = true;
 								for (int j2 = 0; j2 < promptValuesList.Count; j2++)
 								{
-									Object prompt = (Object)promptValuesList[j2];
+									Object prompt = promptValuesList[j2];
 									if (prompt == null || iValues.IndexOf(prompt.ToString()) < 0)
 									{
 										bSameValue = false;

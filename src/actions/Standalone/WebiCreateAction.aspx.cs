@@ -167,7 +167,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
                     System.Web.HttpContext.Current.Session.Add("helpURL", helpStr.ToString());
 
                     //Get BaseURL from URL
-                    String strBaseUrl = (String)Request["urlBase"];
+                    String strBaseUrl = Request["urlBase"];
 
                     /*
                      * If urlBase is null, keep the action URL in the Session and
