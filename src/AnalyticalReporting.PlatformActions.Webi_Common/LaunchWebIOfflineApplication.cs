@@ -88,15 +88,13 @@ namespace AnalyticalReporting.PlatformActions.Webi_Common
         /// This method returns the session serialized object
         private string getSerializedSession(HttpRequest request, HttpResponse response)
         {
-            string result = ((EnterpriseSession)HttpContext.Current.Session["CE_ENTERPRISESESSION"]).SerializedSession;
-            return result;
+            return ((EnterpriseSession)HttpContext.Current.Session["CE_ENTERPRISESESSION"]).SerializedSession;
         }
 
         /// Return the default token
         private string getDefaultToken(HttpRequest request, HttpResponse response)
         {
-            string result = ((EnterpriseSession)HttpContext.Current.Session["CE_ENTERPRISESESSION"]).LogonTokenMgr.DefaultToken;
-            return result;
+            return ((EnterpriseSession)HttpContext.Current.Session["CE_ENTERPRISESESSION"]).LogonTokenMgr.DefaultToken;
         }
 
         private string getSessionLocale( HttpRequest request )

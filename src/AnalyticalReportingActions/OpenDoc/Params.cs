@@ -140,8 +140,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 							break;
 					}
 				}
-                string returnStr = System.Text.Encoding.UTF8.GetString(bytes, 0, j);
-				return returnStr;
+                return System.Text.Encoding.UTF8.GetString(bytes, 0, j);
 			}
 			catch (Exception)
 			{
