@@ -31,21 +31,21 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 			if ("param".Equals (instanceParam) || "Param".Equals (instanceParam)) 
 				id = getId (Request, Response, Request[ActionHelper.OBJID_PARAM]);
 
-			string docID = "";
+			string viewActionCuid = "";
 
 			string type = Request["objType"];
 
-			if ("webi".Equals(type)) docID = "AUpatZO59slHuOBDChdF1A8";
-			else if ("deski".Equals(type)) docID = "ARJvw61fuaJIlgRVwhGZBkE";
+			if ("webi".Equals(type)) viewActionCuid = "AUpatZO59slHuOBDChdF1A8";
+			else if ("deski".Equals(type)) viewActionCuid = "ARJvw61fuaJIlgRVwhGZBkE";
 
 			IList ids = new ArrayList ();
-			ids.Add (docID);
+			ids.Add (viewActionCuid);
 
-			Hashtable cuids = ActionHelper.GetFirstActionInfoByCuids(ids, GetInfoStore(Request, Response));
-			ArrayList iconUrl = (ArrayList) cuids[docID];
+			Hashtable actionInfos = ActionHelper.GetFirstActionInfoByCuids(ids, GetInfoStore(Request, Response));
+			ArrayList viewActionInfo = (ArrayList) actionInfos[viewActionCuid];
 			
 			if (!id.Equals ("-1")) 
-				viewDocument (Request, Response, ActionHelper.GetContextPath(Request, "/AnalyticalReporting"), iconUrl[0] + "", iconUrl[1].ToString (), id);
+				viewDocument (Request, Response, ActionHelper.GetContextPath(Request, "/AnalyticalReporting"), viewActionInfo[0] + "", viewActionInfo[1].ToString (), id);
 			else {
 				String noinstance = actionResource.GetString("opendoc.params.noinstance");
 				ActionHelper.HandleException(new Exception (noinstance), Request, Response, Request[ActionHelper.APP_SERVICE_URL_PARAM] + "?service=" + ActionHelper.ERROR_SERVICE);
@@ -140,8 +140,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 							break;
 					}
 				}
-                string returnStr = System.Text.Encoding.UTF8.GetString(bytes, 0, j);
-				return returnStr;
+                return System.Text.Encoding.UTF8.GetString(bytes, 0, j);
 			}
 			catch (Exception)
 			{
@@ -161,14 +160,14 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 					string paramName = (string) paramSet [i];
 					IList values = new ArrayList ();
 
-					string fullSrtingValues = sQueryString;
+					string fullStringValues = sQueryString;
 					int index = -1;
 					do {
 
-						index = indexOfURLAnd (fullSrtingValues);
+						index = indexOfURLAnd (fullStringValues);
 
-						string pValues = fullSrtingValues;
-						if (index != -1 ) pValues = fullSrtingValues.Substring (0, index);
+						string pValues = fullStringValues;
+						if (index != -1 ) pValues = fullStringValues.Substring (0, index);
 
 						int pos = pValues.IndexOf ("=");
 						string gotValues = pValues.Substring (pos + 1);
@@ -200,7 +199,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 						}
 						
 						// cut the string from the beginning up to the &
-						fullSrtingValues = fullSrtingValues.Substring (index + 1);
+						fullStringValues = fullStringValues.Substring (index + 1);
 
 					} while (index != -1);
 					param_value [i]	= values;
@@ -280,7 +279,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 			InfoObjects iObjs = iStore.Query (sQuery);
 			long count = iObjs.Count;
 			InfoObject iObj = null;
-			if (count > 0) iObj = (InfoObject) iObjs [1];
+			if (count > 0) iObj = iObjs [1];
 
 			if (iObj == null || (!"Webi".Equals (iObj.Kind) && !"FullClient".Equals (iObj.Kind))) return id.ToString ();
 				

@@ -27,7 +27,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 
 			for(int i = 1; i <= iObjs.Count;i++)
 			{
-				InfoObject iObj = (InfoObject)iObjs[i];
+				InfoObject iObj = iObjs[i];
 				Webi webiObj = null;
 				if("Webi".Equals(iObj.Kind))
 					webiObj = (Webi)iObj;
@@ -53,8 +53,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 					for (int k = 0; k < iURLNames.Length; k++)
 					{
 						bool bSameName = false;
-						String paramValue = (String)iURLNames[k];
-						if (name.CompareTo(paramValue) == 0)
+						String urlName = (String)iURLNames[k];
+						if (name.CompareTo(urlName) == 0)
 							bSameName = true;
 
 						bool bSameValue = false;
@@ -70,7 +70,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 								bSameValue = true;
 								for (int j2 = 0; j2 < promptValuesList.Count; j2++)
 								{
-									Object prompt = (Object)promptValuesList[j2];
+									Object prompt = promptValuesList[j2];
 									if (prompt == null || iValues.IndexOf(prompt.ToString()) < 0)
 									{
 										bSameValue = false;

@@ -66,7 +66,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
                 throw new Exception("invalid object id" + id);
 
             InfoObjects docs = (InfoObjects)datas[0];
-            InfoObjects tempobjs = (InfoObjects)datas[1];
+            InfoObjects modifyActions = (InfoObjects)datas[1];
             InfoObject doc = docs[1];  //There should be only one record
 
             //-------------------------------------------
@@ -91,7 +91,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 
             //------------------------------------------------
 
-            ClientAction action = (ClientAction)tempobjs[1];
+            ClientAction action = (ClientAction)modifyActions[1];
             Session.Add("modifyUrl", action.ContextPath + action.Url);
             Session.Add("modifyId", System.Convert.ToString(action.ID));
             Session.Add("modifyType", action.Type);
@@ -296,7 +296,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
             if (isNew)
                 viewUrl.Append("&isNew=true");
 
-            this.Session[Utility.SESSION_VIEWURL] = (object) viewUrl.ToString();
+            this.Session[Utility.SESSION_VIEWURL] = viewUrl.ToString();
 
             //This will let the original request not lose its param so as to be used in viewDocument.jsp
             string viewURL = this.Session[Utility.SESSION_VIEWURL].ToString();
@@ -311,7 +311,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
             viewUrl = ActionHelper.CreateActionUrl(request, viewUrl, ("" + sequence.CurrentAction().ID)
                 , null);
 
-            this.Session[Utility.SESSION_VIEWURL] = (object)viewUrl;
+            this.Session[Utility.SESSION_VIEWURL] = viewUrl;
             base.Server.Transfer(ActionHelper.GetContextPath(base.Request, base.Request.ApplicationPath)
                 + Utility.FindForward("webi_view", false));
         }
