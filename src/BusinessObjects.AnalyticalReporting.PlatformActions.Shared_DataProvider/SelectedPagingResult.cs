@@ -108,7 +108,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
 
                         if (Columns != null)
                         {
-                            for (int j = 0; j < ((ICollection)Columns).Count; j++)
+                            for (int j = 0; j < Columns.Count; j++)
                             {
                                 IColumn currentColumn = (IColumn)Columns[j];
                                 currentColumn.PopulateDataNode(dtn, null, null);

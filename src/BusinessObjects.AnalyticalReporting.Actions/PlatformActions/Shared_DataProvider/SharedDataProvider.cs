@@ -510,7 +510,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
 
             SelectReportDataSource favoriteFolderDataSource = new SelectReportDataSource();
             favoriteFolderRootNode.DataSource = favoriteFolderDataSource;
-            ((BaseRootNode)favoriteFolderRootNode).SelectionController = new LocalSelectionController();
+            favoriteFolderRootNode.SelectionController = new LocalSelectionController();
             favoriteFolderRootNode.ClearContainerKinds();
             favoriteFolderRootNode.AddContainerKind("Folder");
             favoriteFolderRootNode.AddContainerKind("FavoritesFolder");
@@ -530,7 +530,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
             SelectReportDataSource folderDataSource = new SelectReportDataSource();
             folderRootNode.DataSource = folderDataSource;
             folderRootNode.SetStartLocation("-2");
-            ((BaseRootNode)folderRootNode).SelectionController = new LocalSelectionController();
+            folderRootNode.SelectionController = new LocalSelectionController();
             folderRootNode.ClearContainerKinds();
             folderRootNode.AddContainerKind("Folder");
             folderRootNode.AddContainerKind("FullClient");
@@ -568,7 +568,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
             {
                 listColumns.Add(new CheckboxColumn());
 
-                REResultSetMetaData metadata = (REResultSetMetaData)(((REResultSet)resultSet).GetMetaData());
+                REResultSetMetaData metadata = ((REResultSet)resultSet).GetMetaData();
                 ColumnInfo columnInfo;
 
                 for (int i = 0; i < metadata.GetColumnCount(); i++)
@@ -863,7 +863,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
         {
             if (resultSet != null)
             {
-                REResultSetMetaData resultMetaData = (REResultSetMetaData)(((REResultSet)resultSet).GetMetaData());
+                REResultSetMetaData resultMetaData = ((REResultSet)resultSet).GetMetaData();
                 bool isFirst = false;
                 if (resultMetaData != null)
                 {
@@ -1818,7 +1818,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
                 currentNode.CachedPagedChildren.Clear();
             }
 
-            UINode baseNode = (UINode)((SearchUINode)currentNode).BaseNode;
+            UINode baseNode = ((SearchUINode)currentNode).BaseNode;
             DataBasePagingResult foo = new DataBasePagingResult((DataBasePagingResult)baseNode.PagingResult);
 
             //some search other than a blank string were not working so need
