@@ -1123,7 +1123,6 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
                     }
                 }
 
-                HttpContext cur = HttpContext.Current;
                 HttpResponse response = Context.Response;
 
                 Session.Remove("reportId");
