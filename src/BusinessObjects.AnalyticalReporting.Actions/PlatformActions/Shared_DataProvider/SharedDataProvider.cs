@@ -594,7 +594,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
 
             if (resultSet == null || useEntireList || showReportURE)
             {
-                RootNode emptyRootNode = new RootNode(23);
+                RootNode emptyRootNode = new RootNode(CrystalDecisions.Enterprise.InfoStore.CeSecurityID.Folder.ROOT);
                 rootNodes.Add(emptyRootNode);
             }
             else
@@ -653,7 +653,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
 
             if (resultSet == null || useEntireList || showReportURE)
             {
-                RootNode emptyRootNode = new RootNode(23);
+                RootNode emptyRootNode = new RootNode(CrystalDecisions.Enterprise.InfoStore.CeSecurityID.Folder.ROOT);
                 rootNodes.Add(emptyRootNode);
             }
             else
@@ -679,7 +679,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
 
             if (resultSet == null || useEntireList || showReportURE)
             {
-                RootNode emptyRootNode = new RootNode(23);
+                RootNode emptyRootNode = new RootNode(CrystalDecisions.Enterprise.InfoStore.CeSecurityID.Folder.ROOT);
                 rootNodesexcluded.Add(emptyRootNode);
             }
             else
