@@ -447,24 +447,24 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
 
         private static IDataProvider GetSharedDataProvider(string appKind, System.Web.SessionState.HttpSessionState session, string dataProvider)
         {
-            IDataProvider dataProvider1 = null;
+            IDataProvider provider = null;
             try
             {
-                dataProvider1 = (IDataProvider)session[appKind + SESSION_DATAPROVIDER];
-                if (dataProvider1 == null)
+                provider = (IDataProvider)session[appKind + SESSION_DATAPROVIDER];
+                if (provider == null)
                 {
-                    dataProvider1 = DataProviderFactory.GetDataProvider("BusinessObjects.AnalyticalReporting.DynamicRecipients.REDataProvider",
+                    provider = DataProviderFactory.GetDataProvider("BusinessObjects.AnalyticalReporting.DynamicRecipients.REDataProvider",
                         "BusinessObjects.AnalyticalReporting.DynamicRecipients.REDataProvider.REDataProvider");
-                    session[appKind + SESSION_DATAPROVIDER] = dataProvider1;
+                    session[appKind + SESSION_DATAPROVIDER] = provider;
                 }
             }
             catch (Exception)
             {
-                dataProvider1 = DataProviderFactory.GetDataProvider("BusinessObjects.AnalyticalReporting.DynamicRecipients.REDataProvider",
+                provider = DataProviderFactory.GetDataProvider("BusinessObjects.AnalyticalReporting.DynamicRecipients.REDataProvider",
                         "BusinessObjects.AnalyticalReporting.DynamicRecipients.REDataProvider.REDataProvider");
-                session[appKind + SESSION_DATAPROVIDER] = dataProvider1;
+                session[appKind + SESSION_DATAPROVIDER] = provider;
             }
-            return dataProvider1;
+            return provider;
         }
 
         private void GetReportInfo(int reportId)
@@ -952,14 +952,14 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
                 tmp = 0;
             }
 
-            string tmp1 = String.Empty;
+            string pluginClassName = String.Empty;
             try
             {
-                tmp1 = handlerInfo.PluginClassName;
+                pluginClassName = handlerInfo.PluginClassName;
             }
             catch (System.Exception)
             {
-                tmp1 = "";
+                pluginClassName = "";
             }
 
             String tmpDPName = "";
@@ -975,7 +975,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
                 this.reportDPName = tmpDPName;
 
             //if different data providre than one currently stored : reset info stored !!
-            if (!dataProvider.Equals(tmp1))
+            if (!dataProvider.Equals(pluginClassName))
             {
                 handlerInfo.PluginClassName = dataProvider;
                 handlerInfo.GenericParamater = null;
@@ -1818,14 +1818,14 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
             }
 
             UINode baseNode = ((SearchUINode)currentNode).BaseNode;
-            DataBasePagingResult foo = new DataBasePagingResult((DataBasePagingResult)baseNode.PagingResult);
+            DataBasePagingResult pagingResult = new DataBasePagingResult((DataBasePagingResult)baseNode.PagingResult);
 
             //some search other than a blank string were not working so need
             //this to reset the result set to the next result set before getting page
-            foo.SetResultSet(resultSet);
+            pagingResult.SetResultSet(resultSet);
 
-            IList members = foo.CurrentPage;
-            currentNode.PagingResult = foo;
+            IList members = pagingResult.CurrentPage;
+            currentNode.PagingResult = pagingResult;
             currentNode.ClearChildren();
             IEnumerator it = members.GetEnumerator();
             while (it.MoveNext())
