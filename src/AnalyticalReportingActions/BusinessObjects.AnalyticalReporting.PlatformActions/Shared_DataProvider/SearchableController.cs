@@ -10,7 +10,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
 	[Serializable]
 	class SearchableController : INodeSearchableController
 	{
-		public bool IsSearchable(IUINode arg0)
+		public bool IsSearchable(IUINode node)
 		{
 			return true;
 		}
