@@ -17,4 +17,3 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
 
 	}
 }
-#pragma warning restore 1591
