@@ -10,11 +10,10 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
 	[Serializable]
 	class SearchableController : INodeSearchableController
 	{
-		public bool IsSearchable(IUINode arg0)
+		public bool IsSearchable(IUINode node)
 		{
 			return true;
 		}
 
 	}
 }
-#pragma warning restore 1591

@@ -447,24 +447,24 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
 
         private static IDataProvider GetSharedDataProvider(string appKind, System.Web.SessionState.HttpSessionState session, string dataProvider)
         {
-            IDataProvider dataProvider1 = null;
+            IDataProvider provider = null;
             try
             {
-                dataProvider1 = (IDataProvider)session[appKind + SESSION_DATAPROVIDER];
-                if (dataProvider1 == null)
+                provider = (IDataProvider)session[appKind + SESSION_DATAPROVIDER];
+                if (provider == null)
                 {
-                    dataProvider1 = DataProviderFactory.GetDataProvider("BusinessObjects.AnalyticalReporting.DynamicRecipients.REDataProvider",
+                    provider = DataProviderFactory.GetDataProvider("BusinessObjects.AnalyticalReporting.DynamicRecipients.REDataProvider",
                         "BusinessObjects.AnalyticalReporting.DynamicRecipients.REDataProvider.REDataProvider");
-                    session[appKind + SESSION_DATAPROVIDER] = dataProvider1;
+                    session[appKind + SESSION_DATAPROVIDER] = provider;
                 }
             }
             catch (Exception)
             {
-                dataProvider1 = DataProviderFactory.GetDataProvider("BusinessObjects.AnalyticalReporting.DynamicRecipients.REDataProvider",
+                provider = DataProviderFactory.GetDataProvider("BusinessObjects.AnalyticalReporting.DynamicRecipients.REDataProvider",
                         "BusinessObjects.AnalyticalReporting.DynamicRecipients.REDataProvider.REDataProvider");
-                session[appKind + SESSION_DATAPROVIDER] = dataProvider1;
+                session[appKind + SESSION_DATAPROVIDER] = provider;
             }
-            return dataProvider1;
+            return provider;
         }
 
         private void GetReportInfo(int reportId)
@@ -510,7 +510,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
 
             SelectReportDataSource favoriteFolderDataSource = new SelectReportDataSource();
             favoriteFolderRootNode.DataSource = favoriteFolderDataSource;
-            ((BaseRootNode)favoriteFolderRootNode).SelectionController = new LocalSelectionController();
+            favoriteFolderRootNode.SelectionController = new LocalSelectionController();
             favoriteFolderRootNode.ClearContainerKinds();
             favoriteFolderRootNode.AddContainerKind("Folder");
             favoriteFolderRootNode.AddContainerKind("FavoritesFolder");
@@ -530,7 +530,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
             SelectReportDataSource folderDataSource = new SelectReportDataSource();
             folderRootNode.DataSource = folderDataSource;
             folderRootNode.SetStartLocation("-2");
-            ((BaseRootNode)folderRootNode).SelectionController = new LocalSelectionController();
+            folderRootNode.SelectionController = new LocalSelectionController();
             folderRootNode.ClearContainerKinds();
             folderRootNode.AddContainerKind("Folder");
             folderRootNode.AddContainerKind("FullClient");
@@ -568,7 +568,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
             {
                 listColumns.Add(new CheckboxColumn());
 
-                REResultSetMetaData metadata = (REResultSetMetaData)(((REResultSet)resultSet).GetMetaData());
+                REResultSetMetaData metadata = ((REResultSet)resultSet).GetMetaData();
                 ColumnInfo columnInfo;
 
                 for (int i = 0; i < metadata.GetColumnCount(); i++)
@@ -594,7 +594,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
 
             if (resultSet == null || useEntireList || showReportURE)
             {
-                RootNode emptyRootNode = new RootNode(23);
+                RootNode emptyRootNode = new RootNode(CrystalDecisions.Enterprise.InfoStore.CeSecurityID.Folder.ROOT);
                 rootNodes.Add(emptyRootNode);
             }
             else
@@ -653,7 +653,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
 
             if (resultSet == null || useEntireList || showReportURE)
             {
-                RootNode emptyRootNode = new RootNode(23);
+                RootNode emptyRootNode = new RootNode(CrystalDecisions.Enterprise.InfoStore.CeSecurityID.Folder.ROOT);
                 rootNodes.Add(emptyRootNode);
             }
             else
@@ -679,7 +679,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
 
             if (resultSet == null || useEntireList || showReportURE)
             {
-                RootNode emptyRootNode = new RootNode(23);
+                RootNode emptyRootNode = new RootNode(CrystalDecisions.Enterprise.InfoStore.CeSecurityID.Folder.ROOT);
                 rootNodesexcluded.Add(emptyRootNode);
             }
             else
@@ -863,7 +863,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
         {
             if (resultSet != null)
             {
-                REResultSetMetaData resultMetaData = (REResultSetMetaData)(((REResultSet)resultSet).GetMetaData());
+                REResultSetMetaData resultMetaData = ((REResultSet)resultSet).GetMetaData();
                 bool isFirst = false;
                 if (resultMetaData != null)
                 {
@@ -952,14 +952,14 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
                 tmp = 0;
             }
 
-            string tmp1 = String.Empty;
+            string pluginClassName = String.Empty;
             try
             {
-                tmp1 = handlerInfo.PluginClassName;
+                pluginClassName = handlerInfo.PluginClassName;
             }
             catch (System.Exception)
             {
-                tmp1 = "";
+                pluginClassName = "";
             }
 
             String tmpDPName = "";
@@ -975,7 +975,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
                 this.reportDPName = tmpDPName;
 
             //if different data providre than one currently stored : reset info stored !!
-            if (!dataProvider.Equals(tmp1))
+            if (!dataProvider.Equals(pluginClassName))
             {
                 handlerInfo.PluginClassName = dataProvider;
                 handlerInfo.GenericParamater = null;
@@ -1123,7 +1123,6 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
                     }
                 }
 
-                HttpContext cur = HttpContext.Current;
                 HttpResponse response = Context.Response;
 
                 Session.Remove("reportId");
@@ -1818,15 +1817,15 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_DataProvide
                 currentNode.CachedPagedChildren.Clear();
             }
 
-            UINode baseNode = (UINode)((SearchUINode)currentNode).BaseNode;
-            DataBasePagingResult foo = new DataBasePagingResult((DataBasePagingResult)baseNode.PagingResult);
+            UINode baseNode = ((SearchUINode)currentNode).BaseNode;
+            DataBasePagingResult pagingResult = new DataBasePagingResult((DataBasePagingResult)baseNode.PagingResult);
 
             //some search other than a blank string were not working so need
             //this to reset the result set to the next result set before getting page
-            foo.SetResultSet(resultSet);
+            pagingResult.SetResultSet(resultSet);
 
-            IList members = foo.CurrentPage;
-            currentNode.PagingResult = foo;
+            IList members = pagingResult.CurrentPage;
+            currentNode.PagingResult = pagingResult;
             currentNode.ClearChildren();
             IEnumerator it = members.GetEnumerator();
             while (it.MoveNext())
