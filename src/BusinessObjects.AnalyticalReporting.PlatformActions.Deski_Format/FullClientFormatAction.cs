@@ -25,8 +25,6 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_Format
 	public class FullClientFormatAction : CheckSessionAction
 	{
 		#region Class Member Declarations
-		private const int PropFlagReadableString = 0x20000000;
-		private const int PropFlagObject = 0x08000000;
 
 		protected string hiddenFields = string.Empty;
 		protected Hashtable hiddenParams = new Hashtable();
@@ -609,9 +607,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_Format
 			while(eProperties.MoveNext())
 			{
 				Property currentProperty = (Property)eProperties.Current;
-				if((int)currentProperty.Flags != PropFlagReadableString)
+				if(currentProperty.Flags != CePropFlags.cePropFlagContainer)
 				{
-					Property childPropertyBag = propertiesBag.Add(currentProperty.Name, "",(CePropFlags)PropFlagObject);
+					Property childPropertyBag = propertiesBag.Add(currentProperty.Name, "",CePropFlags.cePropFlagBag);
 					AddProperties(childPropertyBag.Properties, currentProperty.Properties);
 				}
 				else
