@@ -402,7 +402,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Webi_Format
         {
             for (int i = 0; i < this.GetCurrentDoc().SelectedFormats.Length; i++)
             {
-                FormatOption formatOption = (FormatOption)this.GetCurrentDoc().SelectedFormats[i];
+                FormatOption formatOption = this.GetCurrentDoc().SelectedFormats[i];
                 if (formatOption.FormatID.Equals(this.CurrentFormat))
                     return this.GetCurrentDoc().SelectedFormats[i].SelectedReportID;
             }

@@ -582,7 +582,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_Format
 						if(docWrap.SelectedFormats[ndx].IsSelected)
 						{
 							FormatInfo fmtInfo = fmtInfos.Add();
-							fmtInfo.SetSourceDocumentKind((string)docWrap.Doc.Kind);
+							fmtInfo.SetSourceDocumentKind(docWrap.Doc.Kind);
 							fmtInfo.SetFormat(docWrap.Doc.Kind,ndx);
 							string tmpReportID = docWrap.SelectedFormats[ndx].SelectedReportName;
 							if(tmpReportID != null && !"".Equals(tmpReportID))

@@ -802,9 +802,9 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 
 		private Hashtable GetInstances(ITraversalLogic traversal, IList docs, HttpRequest request)
 		{
-			IEnumerator enu = ((IEnumerable)docs).GetEnumerator();
+			IEnumerator enu = docs.GetEnumerator();
 
-			int[] docsarray = new int[((System.Collections.ICollection)docs).Count];
+			int[] docsarray = new int[docs.Count];
 			int i = 0;
 			while (enu.MoveNext())
 			{
@@ -818,7 +818,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 			for (int counter = 1; counter <= InfoObjects.Count; counter++)
 			{
 				bool isInstance = false;
-				InfoObject documentInfoObject = (InfoObject)InfoObjects[(object)counter];
+				InfoObject documentInfoObject = InfoObjects[(object)counter];
 				if ((bool)documentInfoObject.Properties["SI_INSTANCE"].Value)
 				{
 					isInstance = true;
