@@ -189,8 +189,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination
 
                 int did = infoObject.ID;
                 bean.Current_docID = did;
-                string preferredViewingFormat = infoObject.Title;
-                WebIDestinationFormat.DocumentWrapper d = new WebIDestinationFormat.DocumentWrapper(did, infoObject, preferredViewingFormat, null, false);
+                string docName = infoObject.Title;
+                WebIDestinationFormat.DocumentWrapper d = new WebIDestinationFormat.DocumentWrapper(did, infoObject, docName, null, false);
                 SetDestinations(d, bundle);
                 docs.Add(d);
                 if ((bool)infoObject.Properties[Utility.SI_COMPONENT].Value)
@@ -211,7 +211,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination
 
             UpdateBeanFromRequest(deltaStore, bean, Request, objs);
 
-            string origIndex = ActionHelper.GetParameter(Request, deltaInfo, "okOrCancel");
+            string okOrCancel = ActionHelper.GetParameter(Request, deltaInfo, "okOrCancel");
             string cmdMultiFormat = ActionHelper.GetParameter(Request, deltaInfo, "cmdMultiFormat");
             if ("chgDoc".Equals(cmdMultiFormat))
             {
@@ -222,7 +222,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination
                 HttpContext.Current.Session.Add(ActionHelper.CMD_PARAM, "showOptions");
                 SetAvailableDestinations(bean);
             }
-            else if ("doSearch".Equals(origIndex))
+            else if ("doSearch".Equals(okOrCancel))
             {
                 HttpContext.Current.Session.Add(ActionHelper.CMD_PARAM, "showOptions");
                 bean.IsDefaultOption = false;
@@ -237,7 +237,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination
                     bean.InboxSelectedInboxes = tempString;
                 QueryForInboxes(bean, Request);
             }
-            else if ("schedule".Equals(origIndex))
+            else if ("schedule".Equals(okOrCancel))
             {
                 /********** for Crystal Reports Server and 3.0 interChange with plugins ************/
                 EnterpriseSession es = GetEnterpriseSession(Request, Response);
@@ -294,7 +294,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination
                         ActionHelper.CallParentSubmitNext(Response);
                 }
             }
-            else if ("cancel".Equals(origIndex))
+            else if ("cancel".Equals(okOrCancel))
             {
                 if (deltaInfo != null)
                     deltaInfo.DeleteNow();
@@ -920,8 +920,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.WebI_Destination
             if (!bean.SetDestinationAllowed)
             {
                 InfoObjects objs = bean.Obj;
-                InfoObject param = objs[1];
-                bean.SetDestinationAllowed = param.SecurityInfo.CheckRight(RIGHT_SET_DESTINATION);
+                InfoObject obj = objs[1];
+                bean.SetDestinationAllowed = obj.SecurityInfo.CheckRight(RIGHT_SET_DESTINATION);
             }
             return bean.SetDestinationAllowed;
         }
