@@ -49,14 +49,14 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.DeskI_Destination 
         {
             HttpContext.Current.Session[ActionHelper.CMD_PARAM] = "";
 
-            Utils UTIL = new Utils();
+            Utils utils = new Utils();
 
             EnterpriseSession enterpriseSession = ActionHelper.GetEnterpriseSession(Request);
             System.Globalization.CultureInfo localeToUse = ActionHelper.GetLocale(Request, enterpriseSession);
 	        
             bundle = Utility.GetResourceSet(localeToUse);
             strLanguage = Utility.getSupportedLanguage(localeToUse, 1);
-            if (false == UTIL.IsInstalledLanguage(strLanguage))
+            if (false == utils.IsInstalledLanguage(strLanguage))
                 strLanguage = "en";
 
             contextPath = Request.ApplicationPath;
@@ -99,7 +99,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.DeskI_Destination 
 			CrystalDecisions.Enterprise.InfoObjects tempObjInfo;
 			CrystalDecisions.Enterprise.InfoObject tempInfoObject;
 			CrystalDecisions.Enterprise.InfoObjects objsInfo = null;
-            string tempObjId;
+            string objId;
 
 
             int[] tempObjIds = new int[] { int.Parse( Request[ActionHelper.TEMPOBJID_PARAM] ?? "0" ) };
@@ -117,18 +117,18 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.DeskI_Destination 
             isNewDeltaStoreObject = false;
             objsInfo = null;
 
-            tempObjId = ActionHelper.GetParameter( Request, tempObj, ActionHelper.OBJID_PARAM );
+            objId = ActionHelper.GetParameter( Request, tempObj, ActionHelper.OBJID_PARAM );
 
             string objectQueryProps = "SI_ID, SI_CUID, SI_NAME, SI_PROCESSINFO, SI_SCHEDULEINFO, SI_COMPONENT, SI_PARENTID, SI_INSTANCE, SI_SCHEDULE_STATUS, SI_OWNERID, SI_PROGID, SI_PROGID_MACHINE, SI_UPDATE_TS, SI_DEFAULT_DESTINATION_PLUGIN_FORMATS, SI_LOC_NAMES, SI_LOC_ORIGINAL_LOCALE ";
             Query query = new Query( objectQueryProps, "CI_APPOBJECTS, CI_SYSTEMOBJECTS, CI_INFOOBJECTS",
-                                     String.Concat("SI_ID='", EscapeQueryValue(tempObjId), "'"), null );
+                                     String.Concat("SI_ID='", EscapeQueryValue(objId), "'"), null );
 
             objsInfo = traversalLogic.GetInfoObjects( store, query );
             // no object found
             if( objsInfo.Count==0 ) {
 
                 BusinessObjects.Enterprise.Exception.SDKException.InvalidObjectIDException notFoundException =
-                new BusinessObjects.Enterprise.Exception.SDKException.InvalidObjectIDException(tempObjId);
+                new BusinessObjects.Enterprise.Exception.SDKException.InvalidObjectIDException(objId);
 
                 throw notFoundException;
             } //If InfoObject is not Found.
@@ -996,7 +996,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.DeskI_Destination 
 
 	        CrystalDecisions.Enterprise.Destinations destinations = obj.SchedulingInfo.Destinations;
 	        bool[] defaultList = bean.SelectedUseDefaults;
-	        bool isCurrentIndexFIDOnly = true;
+	        bool destEmpty = true;
 	        for (int i = 0; i < bean.SelectedDestinations.Length; i++ ) {
 	            if (bean.SelectedDestinations[i].IsSelected ) {
 	                plugin = bean.SelectedDestinations[i].DestName;
@@ -1008,11 +1008,11 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.DeskI_Destination 
 	                }
 	                bool useDefaults = defaultList[GetIndexFromPlugin (plugin)];
 	                SetEachFinalDestination (useDefaults, destinations, createDest, bean, plugin, bean.SelectedDeliverPerUser[i], obj);
-	                isCurrentIndexFIDOnly = false;
+	                destEmpty = false;
 	            }
 	        }
 	        bool cleanup = bean.IsCleanup;
-	        destinations.Cleanup = isCurrentIndexFIDOnly ? false : cleanup;
+	        destinations.Cleanup = destEmpty ? false : cleanup;
 	    }
 
     	private void SetFormatInProcessingInfo (FullClientDestinationFormat bean, CrystalDecisions.Enterprise.InfoObject obj) {
@@ -1285,7 +1285,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.DeskI_Destination 
 
 	    private void QueryForInboxes (FullClientDestinationFormat form, HttpRequest request) {
 
-	        String progId = null;
+	        String where = null;
 	        IList dataList = null;
 
 	        //Get the IDs of the currently selected users and groups
@@ -1295,12 +1295,12 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.DeskI_Destination 
 	            if (loop == 0) {
 	                //User Stuff
 	                selectedIDs.AddAll(BuildSelectedUsersOrGroupsIDSet(form, "users"));
-	                progId = "(SI_PROGID = '"+CeProgID.USER+"')";
+	                where = "(SI_PROGID = '"+CeProgID.USER+"')";
 	                dataList = form.InboxUsers;
 	            } else {
 	                //Group Stuff
 	                selectedIDs.AddAll(BuildSelectedUsersOrGroupsIDSet(form, "groups"));
-	                progId = "(SI_PROGID = '"+CeProgID.USERGROUP+"')";
+	                where = "(SI_PROGID = '"+CeProgID.USERGROUP+"')";
 	                dataList = form.InboxGroups;
 	            }
 
@@ -1321,12 +1321,12 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.DeskI_Destination 
 
 	            String filter = form.InboxFilter;
 	            if (filter != null && filter.Length > 0) {
-	                progId += " AND (SI_NAME like '%"+ EscapeQueryValue(LogicUtils.WrapWildCardCharsFromString(filter)) +"%')";
+	                where += " AND (SI_NAME like '%"+ EscapeQueryValue(LogicUtils.WrapWildCardCharsFromString(filter)) +"%')";
 	            }
 
 
 
-                String query = "select top 100 SI_ID, SI_NAME from CI_SYSTEMOBJECTS where "+progId+" ORDER BY SI_NAME";
+                String query = "select top 100 SI_ID, SI_NAME from CI_SYSTEMOBJECTS where "+where+" ORDER BY SI_NAME";
 
 	            CrystalDecisions.Enterprise.InfoObjects objs = GetInfoStore(request, Response).Query(query);
 
