@@ -88,8 +88,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_Format
 			
 			bool isNew = false;
 			InfoObjects infoObjs = null;
-			string instanceId = ActionHelper.GetParameter(Request, tempObj, ActionHelper.OBJID_PARAM);
-			if(instanceId == null || instanceId.Equals(""))
+			string objId = ActionHelper.GetParameter(Request, tempObj, ActionHelper.OBJID_PARAM);
+			if(objId == null || objId.Equals(""))
 			{
 				isNew = true;
 				infoObjs = this.GetNewInfoObjectsFromDelta((DeltaStore)deltaObj, CeKind.PUBLICATION);
@@ -98,16 +98,16 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_Format
 			else
 			{ 			
 				int objectId;
-				if (!int.TryParse(instanceId, out objectId))
+				if (!int.TryParse(objId, out objectId))
 				{
-					throw new Enterprise.Exception.SDKException.InvalidObjectIDException(instanceId);
+					throw new Enterprise.Exception.SDKException.InvalidObjectIDException(objId);
 				}
-				String s = "SI_ID, SI_CUID, SI_NAME, SI_PUBLICATION_DOCUMENTS, SI_PUBLICATIONS, SI_PROCESSINFO, SI_COMPONENT, SI_PARENTID, SI_INSTANCE, SI_SCHEDULE_STATUS, SI_OWNERID, SI_PROGID, SI_PROGID_MACHINE, SI_UPDATE_TS, SI_LOC_NAMES, SI_LOC_ORIGINAL_LOCALE ";
-				Query query = new Query(s, "CI_APPOBJECTS, CI_SYSTEMOBJECTS, CI_INFOOBJECTS", "SI_ID='" + objectId + "'", null);
+				String queryProps = "SI_ID, SI_CUID, SI_NAME, SI_PUBLICATION_DOCUMENTS, SI_PUBLICATIONS, SI_PROCESSINFO, SI_COMPONENT, SI_PARENTID, SI_INSTANCE, SI_SCHEDULE_STATUS, SI_OWNERID, SI_PROGID, SI_PROGID_MACHINE, SI_UPDATE_TS, SI_LOC_NAMES, SI_LOC_ORIGINAL_LOCALE ";
+				Query query = new Query(queryProps, "CI_APPOBJECTS, CI_SYSTEMOBJECTS, CI_INFOOBJECTS", "SI_ID='" + objectId + "'", null);
 				infoObjs = traversalLogic.GetInfoObjects(inStore, query);
 				if(infoObjs.Count == 0)
 				{
-					throw new Enterprise.Exception.SDKException.InvalidObjectIDException(instanceId);
+					throw new Enterprise.Exception.SDKException.InvalidObjectIDException(objId);
 				}
 				iObject = infoObjs[1];
 			}
