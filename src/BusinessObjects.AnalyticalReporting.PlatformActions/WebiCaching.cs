@@ -86,9 +86,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
             {
                 tempStore = (DeltaStore)temp;
                 tempStore.SetupProperties();
-                string encQuery = tempStore.GetStoredDelta(infoObject.CUID);
-                if (encQuery != null)
-                    infoObject.ApplyDelta(encQuery);
+                string delta = tempStore.GetStoredDelta(infoObject.CUID);
+                if (delta != null)
+                    infoObject.ApplyDelta(delta);
 
                 actionSequence = new ActionSequence(tempStore,
                                                     int.Parse(ActionHelper.GetParameter(Request, temp, ActionHelper.ACTION_ID_PARAM)),
@@ -165,8 +165,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
                 }
                 else
                 {
-                    String newQuery = infoObject.Delta;
-                    tempStore.SetDeltaParams(infoObject.CUID, newQuery);
+                    String newDelta = infoObject.Delta;
+                    tempStore.SetDeltaParams(infoObject.CUID, newDelta);
                     infoStore.Commit(tempObjects);
 
                     if (actionSequence.NextAction() != null)
