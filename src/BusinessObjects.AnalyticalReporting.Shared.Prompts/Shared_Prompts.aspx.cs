@@ -495,9 +495,9 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 			{
 				if (deltaStore == null)
 				{
-					long latestHashCode = (long)infoObject.Properties["SI_UPDATE_TS"].Value;
-					long sessionHashCode = System.Int64.Parse(Request[ActionHelper.TIMESTAMP_PARAM]);
-					if (latestHashCode != sessionHashCode)
+					long latestTimestamp = (long)infoObject.Properties["SI_UPDATE_TS"].Value;
+					long sessionTimestamp = System.Int64.Parse(Request[ActionHelper.TIMESTAMP_PARAM]);
+					if (latestTimestamp != sessionTimestamp)
 						throw new System.Exception("original object has changed");
 				}
 
@@ -813,12 +813,12 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 			}
 			Hashtable documentList = new Hashtable();
 
-			InfoObjects InfoObjects = traversal.GetInfoObjects(GetInfoStore(request, Response), docsarray, 
+			InfoObjects documentObjects = traversal.GetInfoObjects(GetInfoStore(request, Response), docsarray, 
 				"SI_ID, SI_INSTANCE");
-			for (int counter = 1; counter <= InfoObjects.Count; counter++)
+			for (int counter = 1; counter <= documentObjects.Count; counter++)
 			{
 				bool isInstance = false;
-				InfoObject documentInfoObject = InfoObjects[(object)counter];
+				InfoObject documentInfoObject = documentObjects[(object)counter];
 				if ((bool)documentInfoObject.Properties["SI_INSTANCE"].Value)
 				{
 					isInstance = true;
