@@ -96,12 +96,12 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 			if (promptsBean.isPublication)
 			{
 				Publication publication = (Publication)infoObject;
-				string i_SI_KIND = promptsBean.ObjKind;
+				string objKind = promptsBean.ObjKind;
 
 				InfoObjects newInfoObjs = GetInfoStore(request, Response).NewInfoObjectCollection();
 				Webi root = null;
 				FullClient fullclient = null;
-				if(InfoStore.CeKind.WEBI.Equals(i_SI_KIND))
+				if(InfoStore.CeKind.WEBI.Equals(objKind))
 					root = (Webi)newInfoObjs.Add(InfoStore.CeKind.WEBI);
 				else
 					fullclient = (FullClient)newInfoObjs.Add(InfoStore.CeKind.FullClient);
@@ -125,32 +125,32 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 						if( doc.IsModified )
 						{   					
 							IPrompts prompts = documentInstance.GetPrompts();
-							if(InfoStore.CeKind.WEBI.Equals(i_SI_KIND))
+							if(InfoStore.CeKind.WEBI.Equals(objKind))
 							{
 								root = (Webi)newInfoObjs.Add(InfoStore.CeKind.WEBI);
-								Properties proPerties = publication.GetDocumentProcessingInfo(docId);
-								System.Collections.IEnumerator enuProperties = proPerties.GetEnumerator();
+								Properties properties = publication.GetDocumentProcessingInfo(docId);
+								System.Collections.IEnumerator enuProperties = properties.GetEnumerator();
 								while (enuProperties.MoveNext())
 								{
-									Property proProperty = (Property)enuProperties.Current;
-									root.ProcessingInfo.Properties.Add(proProperty.Name, proProperty.Value);
+									Property property = (Property)enuProperties.Current;
+									root.ProcessingInfo.Properties.Add(property.Name, property.Value);
 								}
 								PopulateWebiPrompts(prompts,root);
-								publication.SetDocumentProcessingInfo(docId, i_SI_KIND, root.ProcessingInfo.Properties);
+								publication.SetDocumentProcessingInfo(docId, objKind, root.ProcessingInfo.Properties);
 							}
 							else
 							{
 								fullclient = (FullClient)newInfoObjs.Add(InfoStore.CeKind.FullClient);
-								Properties proPerties = publication.GetDocumentProcessingInfo(docId);
-								System.Collections.IEnumerator enuProperties = proPerties.GetEnumerator();
+								Properties properties = publication.GetDocumentProcessingInfo(docId);
+								System.Collections.IEnumerator enuProperties = properties.GetEnumerator();
 								while (enuProperties.MoveNext())
 								{
-									Property proProperty = (Property)enuProperties.Current;
-									fullclient.ProcessingInfo.Properties.Add(proProperty.Name, proProperty.Value);
+									Property property = (Property)enuProperties.Current;
+									fullclient.ProcessingInfo.Properties.Add(property.Name, property.Value);
 								}
 
 								PopulateFullClientPrompts(prompts,fullclient);
-								publication.SetDocumentProcessingInfo(docId,i_SI_KIND, fullclient.ProcessingInfo.Properties);
+								publication.SetDocumentProcessingInfo(docId,objKind, fullclient.ProcessingInfo.Properties);
 							}
 						}
 					  if (documentInstance != null)
@@ -205,12 +205,12 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 			for (int i=0; i<promptFields.Count; i++)
 			{
 				IPrompt promptField = promptFields[i];
-				int index2 = i + 1;
-				Property promptField1 = promptsProps.Add(index2.ToString(), "", CePropFlags.cePropFlagBag);
-				Properties promptField1Props = promptField1.Properties;
-				promptField1Props.Add("SI_NAME", promptField.Name);
+				int index = i + 1;
+				Property promptProperty = promptsProps.Add(index.ToString(), "", CePropFlags.cePropFlagBag);
+				Properties promptPropProperties = promptProperty.Properties;
+				promptPropProperties.Add("SI_NAME", promptField.Name);
 
-				Property valuesProp = promptField1Props.Add("SI_VALUES", "", CePropFlags.cePropFlagBag);
+				Property valuesProp = promptPropProperties.Add("SI_VALUES", "", CePropFlags.cePropFlagBag);
 				Properties valuesProperties = valuesProp.Properties;
 				Array values = promptField.GetCurrentValues();
 				if(values.Length == 0)
@@ -218,20 +218,20 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 				valuesProperties.Add("SI_TOTAL", values.Length);
 				for (int j=0; j<values.Length; j++)
 				{
-					index2 = j + 1;
-					valuesProperties.Add(index2.ToString(), values.GetValue(j));
+					index = j + 1;
+					valuesProperties.Add(index.ToString(), values.GetValue(j));
 				}
 
 
-				Property dataProvidersProp = promptField1Props.Add("SI_DATAPROVIDERS", "", CePropFlags.cePropFlagBag);
+				Property dataProvidersProp = promptPropProperties.Add("SI_DATAPROVIDERS", "", CePropFlags.cePropFlagBag);
 				Properties dataProviderProperties = dataProvidersProp.Properties;
 				IDataProviders dataProviders = promptField.GetDataProviders();
 				dataProviderProperties.Add("SI_TOTAL", dataProviders.Count);
 				for (int j=0; j<dataProviders.Count; j++)
 				{
 					IDataProvider dataProvider = dataProviders[j];
-					index2 = j + 1;
-					Property dataProviderProperty = dataProviderProperties.Add(index2.ToString(), "", CePropFlags.cePropFlagBag);
+					index = j + 1;
+					Property dataProviderProperty = dataProviderProperties.Add(index.ToString(), "", CePropFlags.cePropFlagBag);
 					Properties dataProviderPropProperties = dataProviderProperty.Properties;
 					dataProviderPropProperties.Add("SI_NAME", dataProvider.Name);
 					dataProviderPropProperties.Add("SI_ID", dataProvider.ID);
@@ -262,31 +262,31 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 			for (int i=0; i<promptFields.Count; i++)
 			{
 				IPrompt promptField = promptFields[i];
-				int index2 = i + 1;
-				Property promptField1 = promptsProps.Add(index2.ToString(), "", CePropFlags.cePropFlagBag);
-				Properties promptField1Props = promptField1.Properties;
-				promptField1Props.Add("SI_NAME", promptField.Name);
+				int index = i + 1;
+				Property promptProperty = promptsProps.Add(index.ToString(), "", CePropFlags.cePropFlagBag);
+				Properties promptPropProperties = promptProperty.Properties;
+				promptPropProperties.Add("SI_NAME", promptField.Name);
 
-				Property valuesProp = promptField1Props.Add("SI_VALUES", "", CePropFlags.cePropFlagBag);
+				Property valuesProp = promptPropProperties.Add("SI_VALUES", "", CePropFlags.cePropFlagBag);
 				Properties valuesProperties = valuesProp.Properties;
 				Array values = promptField.GetCurrentValues();
 				valuesProperties.Add("SI_TOTAL", values.Length);
 				for (int j=0; j<values.Length; j++)
 				{
-					index2 = j + 1;
-					valuesProperties.Add(index2.ToString(), values.GetValue(j));
+					index = j + 1;
+					valuesProperties.Add(index.ToString(), values.GetValue(j));
 				}
 
 
-				Property dataProvidersProp = promptField1Props.Add("SI_DATAPROVIDERS", "", CePropFlags.cePropFlagBag);
+				Property dataProvidersProp = promptPropProperties.Add("SI_DATAPROVIDERS", "", CePropFlags.cePropFlagBag);
 				Properties dataProviderProperties = dataProvidersProp.Properties;
 				IDataProviders dataProviders = promptField.GetDataProviders();
 				dataProviderProperties.Add("SI_TOTAL", dataProviders.Count);
 				for (int j=0; j<dataProviders.Count; j++)
 				{
 					IDataProvider dataProvider = dataProviders[j];
-					index2 = j + 1;
-					Property dataProviderProperty = dataProviderProperties.Add(index2.ToString(), "", CePropFlags.cePropFlagBag);
+					index = j + 1;
+					Property dataProviderProperty = dataProviderProperties.Add(index.ToString(), "", CePropFlags.cePropFlagBag);
 					Properties dataProviderPropProperties = dataProviderProperty.Properties;
 					dataProviderPropProperties.Add("SI_NAME", dataProvider.Name);
 					dataProviderPropProperties.Add("SI_ID", dataProvider.ID);
@@ -307,9 +307,9 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 
 					// values can only be set for modifiable prompts
 					PromptValues srcValues = srcPrompt.Values;
-					int size1 = srcValues.Count;
-					string[] valueStr = new String[size1];
-					for (int j=1; j<=size1; j++)
+					int valueCount = srcValues.Count;
+					string[] valueStr = new String[valueCount];
+					for (int j=1; j<=valueCount; j++)
 						valueStr[j-1] = (string)srcValues[(object)j];
 					destPrompt.EnterValues(valueStr);
 				}
@@ -333,9 +333,9 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 
 					// values can only be set for modifiable prompts
 					FullClientPromptValues srcValues = srcPrompt.Values;
-					int size1 = srcValues.Count;
-					string[] valueStr = new String[size1];
-					for (int j=1; j<=size1; j++)
+					int valueCount = srcValues.Count;
+					string[] valueStr = new String[valueCount];
+					for (int j=1; j<=valueCount; j++)
 						valueStr[j-1] = (string)srcValues[(object)j];
 					destPrompt.EnterValues(valueStr);
 				}
@@ -574,7 +574,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 				Webi root = null;
 				FullClient fullclient = null;
 				IReportEngine reportEngine = null;
-			    string i_CeKind = "";
+			    string docKind = "";
 				
 				IEnumerator i = list.GetEnumerator();
 				while (i.MoveNext())
@@ -602,39 +602,39 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 
 					if (reportEngine == null)
 					{
-						i_CeKind = (string)(documentProcessingInfo["SI_SOURCE_DOC_KIND"].Value);
-						if ((!(InfoStore.CeKind.WEBI.Equals(i_CeKind))) && (!(InfoStore.CeKind.FullClient.Equals(i_CeKind))))
+						docKind = (string)(documentProcessingInfo["SI_SOURCE_DOC_KIND"].Value);
+						if ((!(InfoStore.CeKind.WEBI.Equals(docKind))) && (!(InfoStore.CeKind.FullClient.Equals(docKind))))
 						{
 							continue;
 						}			
-						promptsBean.ObjKind = i_CeKind;
+						promptsBean.ObjKind = docKind;
 
 
 
 						InfoObjects newInfoObjs = GetInfoStore(request, Response).NewInfoObjectCollection();
-						if (InfoStore.CeKind.WEBI.Equals(i_CeKind))
+						if (InfoStore.CeKind.WEBI.Equals(docKind))
 							root = (Webi)newInfoObjs.Add(InfoStore.CeKind.WEBI);
 						else
 							fullclient = (FullClient)newInfoObjs.Add(InfoStore.CeKind.FullClient);
 							
 							
 						reportEngine = Utility.getReportEngine(request, reportEngines,
-							InfoStore.CeKind.WEBI.Equals(i_CeKind)?BusinessObjects.Enterprise.WebUtil.CeProgID.WEBI:BusinessObjects.Enterprise.WebUtil.CeProgID.FullClient);
+							InfoStore.CeKind.WEBI.Equals(docKind)?BusinessObjects.Enterprise.WebUtil.CeProgID.WEBI:BusinessObjects.Enterprise.WebUtil.CeProgID.FullClient);
 					}
-					else if (!i_CeKind.Equals(documentProcessingInfo["SI_SOURCE_DOC_KIND"].Value))
+					else if (!docKind.Equals(documentProcessingInfo["SI_SOURCE_DOC_KIND"].Value))
 						continue;
 
 					int id = docId;
 					IDocumentInstance documentInstance = null;
-					if(InfoStore.CeKind.WEBI.Equals(i_CeKind))
+					if(InfoStore.CeKind.WEBI.Equals(docKind))
 					{
 						root = (Webi)GetInfoStore(request, Response).NewInfoObjectCollection().Add(InfoStore.CeKind.WEBI);
-						Properties proPerties = publication.GetDocumentProcessingInfo(id);
-						System.Collections.IEnumerator enuProperties = proPerties.GetEnumerator();
+						Properties properties = publication.GetDocumentProcessingInfo(id);
+						System.Collections.IEnumerator enuProperties = properties.GetEnumerator();
 						while (enuProperties.MoveNext())
 						{
-							Property proProperty = (Property)enuProperties.Current;
-							root.ProcessingInfo.Properties.Add(proProperty.Name, proProperty.Value);
+							Property property = (Property)enuProperties.Current;
+							root.ProcessingInfo.Properties.Add(property.Name, property.Value);
 						}
 
 						if (root.HasPrompts)
@@ -648,12 +648,12 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 					else
 					{
 						fullclient = (FullClient)GetInfoStore(request, Response).NewInfoObjectCollection().Add(InfoStore.CeKind.FullClient);
-						Properties proPerties = publication.GetDocumentProcessingInfo(id);
-						System.Collections.IEnumerator enuProperties = proPerties.GetEnumerator();
+						Properties properties = publication.GetDocumentProcessingInfo(id);
+						System.Collections.IEnumerator enuProperties = properties.GetEnumerator();
 						while (enuProperties.MoveNext())
 						{
-							Property proProperty = (Property)enuProperties.Current;
-							fullclient.ProcessingInfo.Properties.Add(proProperty.Name, proProperty.Value);
+							Property property = (Property)enuProperties.Current;
+							fullclient.ProcessingInfo.Properties.Add(property.Name, property.Value);
 						}
 
 						if (fullclient.HasPrompts)
@@ -678,7 +678,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 			else
 			{
 				promptsBean.isInstance = infoObject.Instance;
-				int id1 = promptsBean.isInstance ? infoObject.ParentID : infoObject.ID;	 
+				int docId = promptsBean.isInstance ? infoObject.ParentID : infoObject.ID;	 
 				string progId = "";
 				if(promptsBean.isInstance && ifPropExists(infoObject.Properties.GetEnumerator(), "SI_PROGID_MACHINE"))
 				{
@@ -690,12 +690,12 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 
 				IReportEngine reportEngine = Utility.getReportEngine(request, reportEngines, progId);
 
-				IDocumentInstance documentInstance = reportEngine.OpenDocument(id1);
+				IDocumentInstance documentInstance = reportEngine.OpenDocument(docId);
 
 				// check for prompts
 				if (documentInstance.GetPrompts().Count > 0)
 				{
-					promptsBean.ID = id1;
+					promptsBean.ID = docId;
 					promptsBean.ObjKind = kind;
 
 					if(kind.Equals(InfoStore.CeKind.WEBI))
@@ -757,7 +757,7 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 							CopyFullClientPromptValues(fullclient.FullClientPrompts, documentInstance.GetPrompts());        
 					}
 
-					PromptsUtils.DocumentWrapper doc = CopyDocPromptsToBean(documentInstance, documentInstance.StorageToken, id1, true);
+					PromptsUtils.DocumentWrapper doc = CopyDocPromptsToBean(documentInstance, documentInstance.StorageToken, docId, true);
 					documentWrappers.Add(doc);
 				}
 			}
@@ -776,12 +776,12 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 
 		}
 
-		public bool ifPropExists(IEnumerator temp, string check)
+		public bool ifPropExists(IEnumerator properties, string name)
 		{
-			while(temp.MoveNext())
+			while(properties.MoveNext())
 			{
-				string temp1 = ((Property)temp.Current).Name;
-				if(temp1.Equals(check))
+				string propName = ((Property)properties.Current).Name;
+				if(propName.Equals(name))
 					return true;
 			}
 			return false;
