@@ -118,8 +118,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Webi_Format
                 objs = trv.GetInfoObjects(istore, q);
                 if (objs.Count == 0)
                 {
-                    SDKException.InvalidObjectIDException ex = new SDKException.InvalidObjectIDException(objId);
-                    throw ex;
+                    throw new SDKException.InvalidObjectIDException(objId);
                 }
                 infoObj = objs[1];
             }
@@ -198,8 +197,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Webi_Format
                 InfoObjects col = trv.GetInfoObjects(istore, docIDCol, "SI_ID, SI_CUID, SI_NAME");
                 if (col.Count == 0)
                 {
-                    OriginalObjectChangedException ex = new OriginalObjectChangedException();
-                    throw ex;
+                    throw new OriginalObjectChangedException();
                 }
 
                 ReportEngine.ReportEngines engs = Shared.Utility.getReportEngines(Request, GetEnterpriseSession(Request, Response));

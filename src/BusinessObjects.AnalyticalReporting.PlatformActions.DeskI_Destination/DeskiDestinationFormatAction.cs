@@ -127,10 +127,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.DeskI_Destination 
             // no object found
             if( objsInfo.Count==0 ) {
 
-                BusinessObjects.Enterprise.Exception.SDKException.InvalidObjectIDException notFoundException =
-                new BusinessObjects.Enterprise.Exception.SDKException.InvalidObjectIDException(objId);
-
-                throw notFoundException;
+                throw new BusinessObjects.Enterprise.Exception.SDKException.InvalidObjectIDException(objId);
             } //If InfoObject is not Found.
 
             objInfo = objsInfo[1];
@@ -280,8 +277,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.DeskI_Destination 
 
                         if( infoObjectTimestamp != httpParamTimestamp )
                         {
-                            OriginalObjectChangedException ex = new OriginalObjectChangedException();
-                            throw ex;
+                            throw new OriginalObjectChangedException();
                         }
                     }
                     if ( actionSequence.NextAction() == null && !"singlepage".Equals(actionSequence.Context))

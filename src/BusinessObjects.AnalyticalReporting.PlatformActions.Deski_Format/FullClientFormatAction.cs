@@ -219,8 +219,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_Format
 							Properties props = null;
 							if(docPropCollection == null)
 							{
-								string propSet = Utility.DESKI_PROPS;
-								string query = "SELECT " + propSet + " FROM CI_APPOBJECTS, CI_SYSTEMOBJECTS, CI_INFOOBJECTS WHERE SI_ID=" + docID;
+								string query = "SELECT " + Utility.DESKI_PROPS + " FROM CI_APPOBJECTS, CI_SYSTEMOBJECTS, CI_INFOOBJECTS WHERE SI_ID=" + docID;
 								Query qry = new Query(query);
 								InfoObjects iObjs = traversalLogic.GetInfoObjects(GetInfoStore(Request, Response), qry);
 								InfoObject iOb = null;
