@@ -478,10 +478,10 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Webi_Format
         {
             try
             {
-                Publication convObj = (Publication)obj;
+                Publication pub = (Publication)obj;
 
                 // iterate through all infoObjects and set the new format selections
-                ObjectRelativeIDs docIDs = convObj.Documents;
+                ObjectRelativeIDs docIDs = pub.Documents;
                 IEnumerator docIDsEnum = docIDs.GetEnumerator();
                 while (docIDsEnum.MoveNext())
                 {
@@ -492,7 +492,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Webi_Format
 
                     BusinessObjects.Enterprise.Desktop.Webi currDoc = Shared.Utility.GetWebiProcInfo(currDocWrapper.Doc);
                     // get the processing info from the publication object
-                    CrystalDecisions.Enterprise.Properties pubProcProps = convObj.GetDocumentProcessingInfo(docID);
+                    CrystalDecisions.Enterprise.Properties pubProcProps = pub.GetDocumentProcessingInfo(docID);
                     CrystalDecisions.Enterprise.Properties docProcProps = currDocWrapper.Doc.ProcessingInfo.Properties;
 
                     if (pubProcProps != null)
@@ -519,7 +519,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Webi_Format
                                 currFormatInfo.GetSelectedDocumentObjects().Add().ID = selRpID;
                         }
                     }
-                    convObj.SetDocumentProcessingInfo(currDocWrapper.DocID, currDocWrapper.Doc.Kind, currDocWrapper.Doc.ProcessingInfo.Properties);
+                    pub.SetDocumentProcessingInfo(currDocWrapper.DocID, currDocWrapper.Doc.Kind, currDocWrapper.Doc.ProcessingInfo.Properties);
                 }
             }
             catch (SDKException e)

@@ -179,20 +179,20 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_Format
 				Documents pubDocs = pub.Documents;
         
 				IEnumerator piEnum = pubDocs.GetEnumerator();
-				int[] intArray = new int[pubDocs.Count];
+				int[] docIDs = new int[pubDocs.Count];
 				int counter = 0;
 
 				while (piEnum.MoveNext())
 				{ 
-					int element = (int)piEnum.Current;
+					int docID = (int)piEnum.Current;
 
 					if (counter == 0)
-						bean.Current_docID = element;
+						bean.Current_docID = docID;
 			        
-					intArray[counter++] = element;
+					docIDs[counter++] = docID;
 				}
 
-				InfoObjects dInfos = traversalLogic.GetInfoObjects(inStore, intArray, "SI_ID, SI_CUID, SI_NAME");
+				InfoObjects dInfos = traversalLogic.GetInfoObjects(inStore, docIDs, "SI_ID, SI_CUID, SI_NAME");
 
 				if(dInfos.Count == 0)
 				{
