@@ -118,8 +118,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Webi_Format
                 objs = trv.GetInfoObjects(istore, q);
                 if (objs.Count == 0)
                 {
-                    SDKException.InvalidObjectIDException ex = new SDKException.InvalidObjectIDException(objId);
-                    throw ex;
+                    throw new SDKException.InvalidObjectIDException(objId);
                 }
                 infoObj = objs[1];
             }
@@ -198,8 +197,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Webi_Format
                 InfoObjects col = trv.GetInfoObjects(istore, docIDCol, "SI_ID, SI_CUID, SI_NAME");
                 if (col.Count == 0)
                 {
-                    OriginalObjectChangedException ex = new OriginalObjectChangedException();
-                    throw ex;
+                    throw new OriginalObjectChangedException();
                 }
 
                 ReportEngine.ReportEngines engs = Shared.Utility.getReportEngines(Request, GetEnterpriseSession(Request, Response));
@@ -480,10 +478,10 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Webi_Format
         {
             try
             {
-                Publication convObj = (Publication)obj;
+                Publication pub = (Publication)obj;
 
                 // iterate through all infoObjects and set the new format selections
-                ObjectRelativeIDs docIDs = convObj.Documents;
+                ObjectRelativeIDs docIDs = pub.Documents;
                 IEnumerator docIDsEnum = docIDs.GetEnumerator();
                 while (docIDsEnum.MoveNext())
                 {
@@ -494,7 +492,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Webi_Format
 
                     BusinessObjects.Enterprise.Desktop.Webi currDoc = Shared.Utility.GetWebiProcInfo(currDocWrapper.Doc);
                     // get the processing info from the publication object
-                    CrystalDecisions.Enterprise.Properties pubProcProps = convObj.GetDocumentProcessingInfo(docID);
+                    CrystalDecisions.Enterprise.Properties pubProcProps = pub.GetDocumentProcessingInfo(docID);
                     CrystalDecisions.Enterprise.Properties docProcProps = currDocWrapper.Doc.ProcessingInfo.Properties;
 
                     if (pubProcProps != null)
@@ -521,7 +519,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Webi_Format
                                 currFormatInfo.GetSelectedDocumentObjects().Add().ID = selRpID;
                         }
                     }
-                    convObj.SetDocumentProcessingInfo(currDocWrapper.DocID, currDocWrapper.Doc.Kind, currDocWrapper.Doc.ProcessingInfo.Properties);
+                    pub.SetDocumentProcessingInfo(currDocWrapper.DocID, currDocWrapper.Doc.Kind, currDocWrapper.Doc.ProcessingInfo.Properties);
                 }
             }
             catch (SDKException e)

@@ -25,8 +25,6 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_Format
 	public class FullClientFormatAction : CheckSessionAction
 	{
 		#region Class Member Declarations
-		private const int PropFlagReadableString = 0x20000000;
-		private const int PropFlagObject = 0x08000000;
 
 		protected string hiddenFields = string.Empty;
 		protected Hashtable hiddenParams = new Hashtable();
@@ -90,8 +88,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_Format
 			
 			bool isNew = false;
 			InfoObjects infoObjs = null;
-			string instanceId = ActionHelper.GetParameter(Request, tempObj, ActionHelper.OBJID_PARAM);
-			if(instanceId == null || instanceId.Equals(""))
+			string objId = ActionHelper.GetParameter(Request, tempObj, ActionHelper.OBJID_PARAM);
+			if(objId == null || objId.Equals(""))
 			{
 				isNew = true;
 				infoObjs = this.GetNewInfoObjectsFromDelta((DeltaStore)deltaObj, CeKind.PUBLICATION);
@@ -100,16 +98,16 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_Format
 			else
 			{ 			
 				int objectId;
-				if (!int.TryParse(instanceId, out objectId))
+				if (!int.TryParse(objId, out objectId))
 				{
-					throw new Enterprise.Exception.SDKException.InvalidObjectIDException(instanceId);
+					throw new Enterprise.Exception.SDKException.InvalidObjectIDException(objId);
 				}
-				String s = "SI_ID, SI_CUID, SI_NAME, SI_PUBLICATION_DOCUMENTS, SI_PUBLICATIONS, SI_PROCESSINFO, SI_COMPONENT, SI_PARENTID, SI_INSTANCE, SI_SCHEDULE_STATUS, SI_OWNERID, SI_PROGID, SI_PROGID_MACHINE, SI_UPDATE_TS, SI_LOC_NAMES, SI_LOC_ORIGINAL_LOCALE ";
-				Query query = new Query(s, "CI_APPOBJECTS, CI_SYSTEMOBJECTS, CI_INFOOBJECTS", "SI_ID='" + objectId + "'", null);
+				String queryProps = "SI_ID, SI_CUID, SI_NAME, SI_PUBLICATION_DOCUMENTS, SI_PUBLICATIONS, SI_PROCESSINFO, SI_COMPONENT, SI_PARENTID, SI_INSTANCE, SI_SCHEDULE_STATUS, SI_OWNERID, SI_PROGID, SI_PROGID_MACHINE, SI_UPDATE_TS, SI_LOC_NAMES, SI_LOC_ORIGINAL_LOCALE ";
+				Query query = new Query(queryProps, "CI_APPOBJECTS, CI_SYSTEMOBJECTS, CI_INFOOBJECTS", "SI_ID='" + objectId + "'", null);
 				infoObjs = traversalLogic.GetInfoObjects(inStore, query);
 				if(infoObjs.Count == 0)
 				{
-					throw new Enterprise.Exception.SDKException.InvalidObjectIDException(instanceId);
+					throw new Enterprise.Exception.SDKException.InvalidObjectIDException(objId);
 				}
 				iObject = infoObjs[1];
 			}
@@ -181,20 +179,20 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_Format
 				Documents pubDocs = pub.Documents;
         
 				IEnumerator piEnum = pubDocs.GetEnumerator();
-				int[] intArray = new int[pubDocs.Count];
+				int[] docIDs = new int[pubDocs.Count];
 				int counter = 0;
 
 				while (piEnum.MoveNext())
 				{ 
-					int element = (int)piEnum.Current;
+					int docID = (int)piEnum.Current;
 
 					if (counter == 0)
-						bean.Current_docID = element;
+						bean.Current_docID = docID;
 			        
-					intArray[counter++] = element;
+					docIDs[counter++] = docID;
 				}
 
-				InfoObjects dInfos = traversalLogic.GetInfoObjects(inStore, intArray, "SI_ID, SI_CUID, SI_NAME");
+				InfoObjects dInfos = traversalLogic.GetInfoObjects(inStore, docIDs, "SI_ID, SI_CUID, SI_NAME");
 
 				if(dInfos.Count == 0)
 				{
@@ -221,8 +219,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_Format
 							Properties props = null;
 							if(docPropCollection == null)
 							{
-								string propSet = Utility.DESKI_PROPS;
-								string query = "SELECT " + propSet + " FROM CI_APPOBJECTS, CI_SYSTEMOBJECTS, CI_INFOOBJECTS WHERE SI_ID=" + docID;
+								string query = "SELECT " + Utility.DESKI_PROPS + " FROM CI_APPOBJECTS, CI_SYSTEMOBJECTS, CI_INFOOBJECTS WHERE SI_ID=" + docID;
 								Query qry = new Query(query);
 								InfoObjects iObjs = traversalLogic.GetInfoObjects(GetInfoStore(Request, Response), qry);
 								InfoObject iOb = null;
@@ -584,7 +581,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_Format
 						if(docWrap.SelectedFormats[ndx].IsSelected)
 						{
 							FormatInfo fmtInfo = fmtInfos.Add();
-							fmtInfo.SetSourceDocumentKind((string)docWrap.Doc.Kind);
+							fmtInfo.SetSourceDocumentKind(docWrap.Doc.Kind);
 							fmtInfo.SetFormat(docWrap.Doc.Kind,ndx);
 							string tmpReportID = docWrap.SelectedFormats[ndx].SelectedReportName;
 							if(tmpReportID != null && !"".Equals(tmpReportID))
@@ -609,9 +606,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_Format
 			while(eProperties.MoveNext())
 			{
 				Property currentProperty = (Property)eProperties.Current;
-				if((int)currentProperty.Flags != PropFlagReadableString)
+				if(currentProperty.Flags != CePropFlags.cePropFlagContainer)
 				{
-					Property childPropertyBag = propertiesBag.Add(currentProperty.Name, "",(CePropFlags)PropFlagObject);
+					Property childPropertyBag = propertiesBag.Add(currentProperty.Name, "",CePropFlags.cePropFlagBag);
 					AddProperties(childPropertyBag.Properties, currentProperty.Properties);
 				}
 				else
