@@ -58,7 +58,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
     protected bool isCmc = false;
     protected string tempObjectID = string.Empty;
     protected string lastUpdateTS = string.Empty;
-    public ActionResourceSet rSet = (ActionResourceSet) null;
+    public ActionResourceSet rSet = null;
     protected HtmlGenericControl StyleSheetLink = new HtmlGenericControl();
     public string displayName = string.Empty;
     public string title = string.Empty;
@@ -104,7 +104,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
     private void PopulateUREControl()
     {
       this.UniversalRepositoryExplorer1.CommunicationMode = this.CommunicationMode;
-      this.UniversalRepositoryExplorer1.EnterpriseSession = (object) this.GetEnterpriseSession();
+      this.UniversalRepositoryExplorer1.EnterpriseSession = this.GetEnterpriseSession();
       this.UniversalRepositoryExplorer1.ShowToolbar = true;
       this.UniversalRepositoryExplorer1.ShowSearch = false;
       this.UniversalRepositoryExplorer1.ShowNavigation = false;
@@ -169,28 +169,28 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
 
     public override bool Equals(object obj)
     {
-      if (object.ReferenceEquals(obj, (object) this))
+      if (object.ReferenceEquals(obj, this))
         return true;
       if (!base.Equals(obj))
         return false;
       if (!this.GetType().Name.Equals(obj.GetType().Name))
         return false;
       History history = (History) obj;
-      if (this.m_endDate.Equals((object) null))
+      if (this.m_endDate.Equals(null))
       {
-        if (!history.m_endDate.Equals((object) null))
+        if (!history.m_endDate.Equals(null))
           return false;
       }
-      else if (!this.m_endDate.Equals((object) history.m_endDate))
+      else if (!this.m_endDate.Equals(history.m_endDate))
         return false;
       if (this.m_renderTimeFilter != history.m_renderTimeFilter)
         return false;
-      if (this.m_startDate.Equals((object) null))
+      if (this.m_startDate.Equals(null))
       {
-        if (!history.m_startDate.Equals((object) null))
+        if (!history.m_startDate.Equals(null))
           return false;
       }
-      else if (!this.m_startDate.Equals((object) history.m_startDate))
+      else if (!this.m_startDate.Equals(history.m_startDate))
         return false;
       if (this.m_startLocation == null)
       {
@@ -206,13 +206,13 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
     {
       int num = 31;
       int hashCode = base.GetHashCode();
-      hashCode = num * hashCode + (this.m_columns.Equals((object) null) ? 0 : this.m_columns.GetHashCode());
-      hashCode = num * hashCode + (this.m_endDate.Equals((object) null) ? 0 : this.m_endDate.GetHashCode());
+      hashCode = num * hashCode + (this.m_columns.Equals(null) ? 0 : this.m_columns.GetHashCode());
+      hashCode = num * hashCode + (this.m_endDate.Equals(null) ? 0 : this.m_endDate.GetHashCode());
       hashCode = num * hashCode + (this.m_renderTimeFilter ? 1231 : 1237);
-      hashCode = num * hashCode + (this.m_rootNodes.Equals((object) null) ? 0 : this.m_rootNodes.GetHashCode());
-      hashCode = num * hashCode + (this.m_startDate.Equals((object) null) ? 0 : this.m_startDate.GetHashCode());
-      hashCode = num * hashCode + (this.m_startLocation.Equals((string) null) ? 0 : this.m_startLocation.GetHashCode());
-      hashCode = num * hashCode + (this.m_viewMode.Equals((object) null) ? 0 : this.m_viewMode.GetHashCode());
+      hashCode = num * hashCode + (this.m_rootNodes.Equals(null) ? 0 : this.m_rootNodes.GetHashCode());
+      hashCode = num * hashCode + (this.m_startDate.Equals(null) ? 0 : this.m_startDate.GetHashCode());
+      hashCode = num * hashCode + (this.m_startLocation.Equals(null) ? 0 : this.m_startLocation.GetHashCode());
+      hashCode = num * hashCode + (this.m_viewMode.Equals(null) ? 0 : this.m_viewMode.GetHashCode());
       return hashCode;
     }
 
@@ -221,7 +221,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
       this.logonTitleBar.InnerText = this.rSet.GetString("history.title");
       this.onlyUserLabel.Text = this.rSet.GetString("history.filter.onlyUserInstances");
       this.filterByTimeLabel.Text = this.rSet.GetString("history.filter.time");
-      this.StyleSheetLink.Attributes.Add("href", ((BasicPage) this).GetApplicationService() + "?service=skinning&resource=stylesheet");
+      this.StyleSheetLink.Attributes.Add("href", this.GetApplicationService() + "?service=skinning&resource=stylesheet");
       this.lblInstanceTime.Text = this.rSet.GetString("IDS_HISTORY_INST_TIME");
       this.applicationServicePath = this.GetApplicationService();
       this.applicationServicePath += "?service=skinning&amp;resource=stylesheet";
@@ -233,7 +233,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
       this.filterByOwnerCheck.Attributes.Add("OnCheckedChanged", "return doOwnerFilter();");
       this.filterByTimeCheck.Attributes.Add("OnCheckedChanged", "filterByTimeCheck_CheckedChanged");
       this.filterByTimeCheck.Attributes.Add("OnCheckedChanged", "return toggleTimeFilter( this );");
-      this.hiddenInputToRender.Add((object) ActionHelper.CMD_PARAM, (object) "");
+      this.hiddenInputToRender.Add(ActionHelper.CMD_PARAM, "");
       this.renderedString = ActionHelper.RenderParameters(this.Request, this.hiddenInputToRender);
       this.timeFilterDateStart.PreferredViewingLocale = this.prefLocale;
       this.timeFilterDateEnd.PreferredViewingLocale = this.prefLocale;
@@ -241,7 +241,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
 
     protected override void InitBean(HttpRequest request)
     {
-      this.m_rootNodes = (IList) new ArrayList();
+      this.m_rootNodes = new ArrayList();
       base.InitBean(request);
       try
       {
@@ -255,7 +255,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
       catch
       {
       }
-      RootNode root = new RootNode(((BasicPage) this).GetInfoObject().ID, ((BasicPage) this).GetInfoObject().Title, ((BasicPage) this).GetInfoObject().Kind, new RootNodeIcon("ObjectPackage"));
+      RootNode root = new RootNode(this.GetInfoObject().ID, this.GetInfoObject().Title, this.GetInfoObject().Kind, new RootNodeIcon("ObjectPackage"));
       if (this.Request["timeFilterDateStart$dateDisplayTextBox"] != null && this.filterByTimeCheck.Checked)
       {
         try
@@ -271,101 +271,101 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
       }
       else
         this.bds.FilterDates(this.dummyDate, this.dummyDate);
-      root.DataSource = (BusinessObjects.Components.Explorer.Model.IBranchDataSource) this.bds;
-      root.ContainerDataSource = (BusinessObjects.Components.Explorer.Model.IContainerDataSource) this.bds;
-      ((BaseRootNode) root).AddIncludeKind("ObjectPackage");
-      this.m_rootNodes.Add((object) root);
-      ((BaseRootNode) root).ClearContainerKinds();
-      ((BaseRootNode) root).AddIncludeKind("Excel");
-      ((BaseRootNode) root).AddIncludeKind("Pdf");
-      ((BaseRootNode) root).AddIncludeKind("Word");
-      ((BaseRootNode) root).AddIncludeKind("Rtf");
-      ((BaseRootNode) root).AddIncludeKind("Txt");
-      ((BaseRootNode) root).AddIncludeKind("Agnostic");
-      ((BaseRootNode) root).AddIncludeKind(((BasicPage) this).GetInfoObject().Kind);
-      ((BaseRootNode) root).AddContainerKind(((BasicPage) this).GetInfoObject().Kind);
+      root.DataSource = this.bds;
+      root.ContainerDataSource = this.bds;
+      root.AddIncludeKind("ObjectPackage");
+      this.m_rootNodes.Add(root);
+      root.ClearContainerKinds();
+      root.AddIncludeKind("Excel");
+      root.AddIncludeKind("Pdf");
+      root.AddIncludeKind("Word");
+      root.AddIncludeKind("Rtf");
+      root.AddIncludeKind("Txt");
+      root.AddIncludeKind("Agnostic");
+      root.AddIncludeKind(this.GetInfoObject().Kind);
+      root.AddContainerKind(this.GetInfoObject().Kind);
       root.ShowContainerTypesFirst = false;
-      this.m_columns = ((BaseRootNode) root).ListColumns;
+      this.m_columns = root.ListColumns;
       this.m_columns.Clear();
       Column column1 = new Column(new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo()
       {
         Header = "",
         Width = 30
       }, BusinessObjects.Components.Explorer.Model.Impl.ColumnDefinition.ScheduleStatusIcon);
-      this.m_columns.Add((BusinessObjects.Components.Explorer.Model.IColumn) column1);
+      this.m_columns.Add(column1);
       BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo columnInfo1 = new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo();
       columnInfo1.Header = this.rSet.GetString("history.heading.instanceTime");
       columnInfo1.ClientAction = new ClientActionKind("View", ClientActionKind.ACTIONTYPE_KIND);
       Column column2 = new Column(columnInfo1, BusinessObjects.Components.Explorer.Model.Impl.ColumnDefinition.UpdateTime);
-      this.m_columns.Add((BusinessObjects.Components.Explorer.Model.IColumn) column2);
-      this.m_columns.InitialSortedColumn = (BusinessObjects.Components.Explorer.Model.IColumn) column2;
+      this.m_columns.Add(column2);
+      this.m_columns.InitialSortedColumn = column2;
       this.m_columns.SortDirection = BusinessObjects.Components.Explorer.Model.SortDirection.Descending;
       BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo columnInfo2 = new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo();
       columnInfo2.Header = this.rSet.GetString("history.heading.title");
       Column column3 = new Column(columnInfo2, BusinessObjects.Components.Explorer.Model.Impl.ColumnDefinition.Name);
-      this.m_columns.Add((BusinessObjects.Components.Explorer.Model.IColumn) column3);
+      this.m_columns.Add(column3);
       BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo columnInfo3 = new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo();
       columnInfo3.Header = this.rSet.GetString("history.heading.runby");
       Column column4 = new Column(columnInfo3, BusinessObjects.Components.Explorer.Model.Impl.ColumnDefinition.Owner);
-      this.m_columns.Add((BusinessObjects.Components.Explorer.Model.IColumn) column4);
+      this.m_columns.Add(column4);
       BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo columnInfo4 = new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo();
       columnInfo4.Header = this.rSet.GetString("history.heading.parameters");
-      this.m_columns.Add((BusinessObjects.Components.Explorer.Model.IColumn) new ParameterCustomColumn(columnInfo4, ((BasicPage) this).GetInfoObject().Kind));
+      this.m_columns.Add(new ParameterCustomColumn(columnInfo4, this.GetInfoObject().Kind));
       BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo columnInfo5 = new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo();
       columnInfo5.Header = this.rSet.GetString("history.heading.format");
-      this.m_columns.Add((BusinessObjects.Components.Explorer.Model.IColumn) new FormatCustomColumn(columnInfo5));
+      this.m_columns.Add(new FormatCustomColumn(columnInfo5));
       BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo columnInfo6 = new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo();
       columnInfo6.Header = this.rSet.GetString("history.heading.status");
       columnInfo6.ClientAction = new ClientActionKind("HistoryStatus", ClientActionKind.ACTIONTYPE_KIND);
       Column column5 = new Column(columnInfo6, BusinessObjects.Components.Explorer.Model.Impl.ColumnDefinition.ScheduleStatus);
-      this.m_columns.Add((BusinessObjects.Components.Explorer.Model.IColumn) column5);
-      this.m_toolbar = (IList) new ArrayList();
+      this.m_columns.Add(column5);
+      this.m_toolbar = new ArrayList();
       ArrayList arrayList1 = new ArrayList();
-      arrayList1.Add((object) new ClientActionOverride("HistoryStatus", true, "OBJ.LIST", false, true, LabelType.None, (string) null, TooltipType.Tooltip, (string) null));
-      arrayList1.Add((object) new ToolbarSpacer());
-      arrayList1.Add((object) new ClientActionOverride("Shared_Pause_PlatformServices", false, "OBJ.LIST", false, true, LabelType.None, (string) null, TooltipType.Tooltip, (string) null));
-      arrayList1.Add((object) new ToolbarSpacer());
-      arrayList1.Add((object) new ClientActionOverride("Shared_Resume_PlatformServices", false, "OBJ.LIST", false, true, LabelType.None, (string) null, TooltipType.Tooltip, (string) null));
-      arrayList1.Add((object) new ToolbarRightAligner());
-      arrayList1.Add((object) BusinessObjects.WebControls.Explorer.UI.Toolbar.BuiltInAction.Refresh);
-      this.m_toolbar.Add((object) arrayList1);
-      IList arrayList2 = (IList) new ArrayList();
+      arrayList1.Add(new ClientActionOverride("HistoryStatus", true, "OBJ.LIST", false, true, LabelType.None, null, TooltipType.Tooltip, null));
+      arrayList1.Add(new ToolbarSpacer());
+      arrayList1.Add(new ClientActionOverride("Shared_Pause_PlatformServices", false, "OBJ.LIST", false, true, LabelType.None, null, TooltipType.Tooltip, null));
+      arrayList1.Add(new ToolbarSpacer());
+      arrayList1.Add(new ClientActionOverride("Shared_Resume_PlatformServices", false, "OBJ.LIST", false, true, LabelType.None, null, TooltipType.Tooltip, null));
+      arrayList1.Add(new ToolbarRightAligner());
+      arrayList1.Add(BusinessObjects.WebControls.Explorer.UI.Toolbar.BuiltInAction.Refresh);
+      this.m_toolbar.Add(arrayList1);
+      IList arrayList2 = new ArrayList();
       if (this.isCmc)
       {
-        IList list = (IList) new ArrayList();
-        list.Add((object) BusinessObjects.WebControls.Explorer.UI.Toolbar.BuiltInAction.Refresh);
-        list.Add((object) new ToolbarSeparator());
-        list.Add((object) BusinessObjects.WebControls.Explorer.UI.Toolbar.BuiltInAction.Delete);
+        IList list = new ArrayList();
+        list.Add(BusinessObjects.WebControls.Explorer.UI.Toolbar.BuiltInAction.Refresh);
+        list.Add(new ToolbarSeparator());
+        list.Add(BusinessObjects.WebControls.Explorer.UI.Toolbar.BuiltInAction.Delete);
         BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarMenu toolbarMenu = new BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarMenu(list);
         toolbarMenu.Label = this.rSet.GetString("shared.label.manage");
-        arrayList2.Add((object) toolbarMenu);
+        arrayList2.Add(toolbarMenu);
       }
-      IList arrayList3 = (IList) new ArrayList();
-      arrayList3.Add((object) new ClientActionOverride("Shared_Pause_PlatformServices", false, "OBJ.MISC", false, true, LabelType.DisplayName, (string) null, TooltipType.Tooltip, (string) null));
-      arrayList3.Add((object) new ClientActionOverride("Shared_Resume_PlatformServices", false, "OBJ.MISC", false, true, LabelType.DisplayName, (string) null, TooltipType.Tooltip, (string) null));
-      arrayList3.Add((object) new ClientActionOverride("Shared_Rerun_PlatformServices", false, "OBJ.LIST", false, true, LabelType.DisplayName, "", TooltipType.Tooltip, ""));
-      arrayList3.Add((object) new ClientActionOverride("Shared_Reschedule_PlatformServices", false, "OBJ.CMC_ACTIONS", false, false, LabelType.DisplayName, "", TooltipType.Tooltip, ""));
+      IList arrayList3 = new ArrayList();
+      arrayList3.Add(new ClientActionOverride("Shared_Pause_PlatformServices", false, "OBJ.MISC", false, true, LabelType.DisplayName, null, TooltipType.Tooltip, null));
+      arrayList3.Add(new ClientActionOverride("Shared_Resume_PlatformServices", false, "OBJ.MISC", false, true, LabelType.DisplayName, null, TooltipType.Tooltip, null));
+      arrayList3.Add(new ClientActionOverride("Shared_Rerun_PlatformServices", false, "OBJ.LIST", false, true, LabelType.DisplayName, "", TooltipType.Tooltip, ""));
+      arrayList3.Add(new ClientActionOverride("Shared_Reschedule_PlatformServices", false, "OBJ.CMC_ACTIONS", false, false, LabelType.DisplayName, "", TooltipType.Tooltip, ""));
       BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarMenu toolbarMenu1 = new BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarMenu(arrayList3);
       toolbarMenu1.Label = this.rSet.GetString("shared.label.actions");
-      arrayList2.Add((object) toolbarMenu1);
-      IList list1 = (IList) new ArrayList();
-      list1.Add((object) BusinessObjects.WebControls.Explorer.UI.Toolbar.BuiltInAction.Delete);
+      arrayList2.Add(toolbarMenu1);
+      IList list1 = new ArrayList();
+      list1.Add(BusinessObjects.WebControls.Explorer.UI.Toolbar.BuiltInAction.Delete);
       BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarMenu toolbarMenu2 = new BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarMenu(list1);
       toolbarMenu2.Label = this.rSet.GetString("shared.label.organize");
       if (this.isCmc)
       {
         ClientActionUsageBuilder actionUsageBuilder = new ClientActionUsageBuilder("OBJ.SEND");
         actionUsageBuilder.setShowAsSubMenu(true);
-        list1.Add((object) actionUsageBuilder.Usage);
+        list1.Add(actionUsageBuilder.Usage);
       }
       else
       {
         ClientActionUsageBuilder actionUsageBuilder = new ClientActionUsageBuilder("OBJ.SEND");
         actionUsageBuilder.setShowAsSubMenu(false);
-        list1.Add((object) actionUsageBuilder.Usage);
+        list1.Add(actionUsageBuilder.Usage);
       }
-      arrayList2.Add((object) toolbarMenu2);
-      this.m_toolbar.Add((object) arrayList2);
+      arrayList2.Add(toolbarMenu2);
+      this.m_toolbar.Add(arrayList2);
       UserPreferenceData userPreferences = UserPreference.GetUserPrefParameters(request, ActionHelper.USER_PREF_PARAM);
       this.itemsPerPage = Convert.ToInt32(userPreferences.Max_Page_Objects_Ure);
       this.m_treeThreshold = Convert.ToInt32(userPreferences.Max_Page_Objects_Ure);
@@ -376,7 +376,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
       this.UniversalRepositoryExplorer1.ViewMode = ViewModeEnum.List;
       this.UniversalRepositoryExplorer1.RootNodes = this.m_rootNodes;
       this.UniversalRepositoryExplorer1.Toolbars = this.m_toolbar;
-      this.m_startLocation = ((BasicPage) this).GetInfoObject().ID.ToString();
+      this.m_startLocation = this.GetInfoObject().ID.ToString();
       this.UniversalRepositoryExplorer1.StartLocation = this.m_startLocation;
       this.m_viewMode = ViewModeEnum.List;
     }
