@@ -204,15 +204,15 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
 
     public override int GetHashCode()
     {
-      int num = 31;
+      int prime = 31;
       int hashCode = base.GetHashCode();
-      hashCode = num * hashCode + (this.m_columns.Equals(null) ? 0 : this.m_columns.GetHashCode());
-      hashCode = num * hashCode + (this.m_endDate.Equals(null) ? 0 : this.m_endDate.GetHashCode());
-      hashCode = num * hashCode + (this.m_renderTimeFilter ? 1231 : 1237);
-      hashCode = num * hashCode + (this.m_rootNodes.Equals(null) ? 0 : this.m_rootNodes.GetHashCode());
-      hashCode = num * hashCode + (this.m_startDate.Equals(null) ? 0 : this.m_startDate.GetHashCode());
-      hashCode = num * hashCode + (this.m_startLocation.Equals(null) ? 0 : this.m_startLocation.GetHashCode());
-      hashCode = num * hashCode + (this.m_viewMode.Equals(null) ? 0 : this.m_viewMode.GetHashCode());
+      hashCode = prime * hashCode + (this.m_columns.Equals(null) ? 0 : this.m_columns.GetHashCode());
+      hashCode = prime * hashCode + (this.m_endDate.Equals(null) ? 0 : this.m_endDate.GetHashCode());
+      hashCode = prime * hashCode + (this.m_renderTimeFilter ? 1231 : 1237);
+      hashCode = prime * hashCode + (this.m_rootNodes.Equals(null) ? 0 : this.m_rootNodes.GetHashCode());
+      hashCode = prime * hashCode + (this.m_startDate.Equals(null) ? 0 : this.m_startDate.GetHashCode());
+      hashCode = prime * hashCode + (this.m_startLocation.Equals(null) ? 0 : this.m_startLocation.GetHashCode());
+      hashCode = prime * hashCode + (this.m_viewMode.Equals(null) ? 0 : this.m_viewMode.GetHashCode());
       return hashCode;
     }
 
@@ -287,85 +287,85 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
       root.ShowContainerTypesFirst = false;
       this.m_columns = root.ListColumns;
       this.m_columns.Clear();
-      Column column1 = new Column(new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo()
+      Column statusIconColumn = new Column(new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo()
       {
         Header = "",
         Width = 30
       }, BusinessObjects.Components.Explorer.Model.Impl.ColumnDefinition.ScheduleStatusIcon);
-      this.m_columns.Add(column1);
-      BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo columnInfo1 = new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo();
-      columnInfo1.Header = this.rSet.GetString("history.heading.instanceTime");
-      columnInfo1.ClientAction = new ClientActionKind("View", ClientActionKind.ACTIONTYPE_KIND);
-      Column column2 = new Column(columnInfo1, BusinessObjects.Components.Explorer.Model.Impl.ColumnDefinition.UpdateTime);
-      this.m_columns.Add(column2);
-      this.m_columns.InitialSortedColumn = column2;
+      this.m_columns.Add(statusIconColumn);
+      BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo instanceTimeInfo = new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo();
+      instanceTimeInfo.Header = this.rSet.GetString("history.heading.instanceTime");
+      instanceTimeInfo.ClientAction = new ClientActionKind("View", ClientActionKind.ACTIONTYPE_KIND);
+      Column instanceTimeColumn = new Column(instanceTimeInfo, BusinessObjects.Components.Explorer.Model.Impl.ColumnDefinition.UpdateTime);
+      this.m_columns.Add(instanceTimeColumn);
+      this.m_columns.InitialSortedColumn = instanceTimeColumn;
       this.m_columns.SortDirection = BusinessObjects.Components.Explorer.Model.SortDirection.Descending;
-      BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo columnInfo2 = new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo();
-      columnInfo2.Header = this.rSet.GetString("history.heading.title");
-      Column column3 = new Column(columnInfo2, BusinessObjects.Components.Explorer.Model.Impl.ColumnDefinition.Name);
-      this.m_columns.Add(column3);
-      BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo columnInfo3 = new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo();
-      columnInfo3.Header = this.rSet.GetString("history.heading.runby");
-      Column column4 = new Column(columnInfo3, BusinessObjects.Components.Explorer.Model.Impl.ColumnDefinition.Owner);
-      this.m_columns.Add(column4);
-      BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo columnInfo4 = new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo();
-      columnInfo4.Header = this.rSet.GetString("history.heading.parameters");
-      this.m_columns.Add(new ParameterCustomColumn(columnInfo4, this.GetInfoObject().Kind));
-      BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo columnInfo5 = new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo();
-      columnInfo5.Header = this.rSet.GetString("history.heading.format");
-      this.m_columns.Add(new FormatCustomColumn(columnInfo5));
-      BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo columnInfo6 = new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo();
-      columnInfo6.Header = this.rSet.GetString("history.heading.status");
-      columnInfo6.ClientAction = new ClientActionKind("HistoryStatus", ClientActionKind.ACTIONTYPE_KIND);
-      Column column5 = new Column(columnInfo6, BusinessObjects.Components.Explorer.Model.Impl.ColumnDefinition.ScheduleStatus);
-      this.m_columns.Add(column5);
+      BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo titleInfo = new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo();
+      titleInfo.Header = this.rSet.GetString("history.heading.title");
+      Column titleColumn = new Column(titleInfo, BusinessObjects.Components.Explorer.Model.Impl.ColumnDefinition.Name);
+      this.m_columns.Add(titleColumn);
+      BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo runByInfo = new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo();
+      runByInfo.Header = this.rSet.GetString("history.heading.runby");
+      Column runByColumn = new Column(runByInfo, BusinessObjects.Components.Explorer.Model.Impl.ColumnDefinition.Owner);
+      this.m_columns.Add(runByColumn);
+      BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo parametersInfo = new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo();
+      parametersInfo.Header = this.rSet.GetString("history.heading.parameters");
+      this.m_columns.Add(new ParameterCustomColumn(parametersInfo, this.GetInfoObject().Kind));
+      BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo formatInfo = new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo();
+      formatInfo.Header = this.rSet.GetString("history.heading.format");
+      this.m_columns.Add(new FormatCustomColumn(formatInfo));
+      BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo statusInfo = new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo();
+      statusInfo.Header = this.rSet.GetString("history.heading.status");
+      statusInfo.ClientAction = new ClientActionKind("HistoryStatus", ClientActionKind.ACTIONTYPE_KIND);
+      Column statusColumn = new Column(statusInfo, BusinessObjects.Components.Explorer.Model.Impl.ColumnDefinition.ScheduleStatus);
+      this.m_columns.Add(statusColumn);
       this.m_toolbar = new ArrayList();
-      ArrayList arrayList1 = new ArrayList();
-      arrayList1.Add(new ClientActionOverride("HistoryStatus", true, "OBJ.LIST", false, true, LabelType.None, null, TooltipType.Tooltip, null));
-      arrayList1.Add(new ToolbarSpacer());
-      arrayList1.Add(new ClientActionOverride("Shared_Pause_PlatformServices", false, "OBJ.LIST", false, true, LabelType.None, null, TooltipType.Tooltip, null));
-      arrayList1.Add(new ToolbarSpacer());
-      arrayList1.Add(new ClientActionOverride("Shared_Resume_PlatformServices", false, "OBJ.LIST", false, true, LabelType.None, null, TooltipType.Tooltip, null));
-      arrayList1.Add(new ToolbarRightAligner());
-      arrayList1.Add(BusinessObjects.WebControls.Explorer.UI.Toolbar.BuiltInAction.Refresh);
-      this.m_toolbar.Add(arrayList1);
-      IList arrayList2 = new ArrayList();
+      ArrayList actions = new ArrayList();
+      actions.Add(new ClientActionOverride("HistoryStatus", true, "OBJ.LIST", false, true, LabelType.None, null, TooltipType.Tooltip, null));
+      actions.Add(new ToolbarSpacer());
+      actions.Add(new ClientActionOverride("Shared_Pause_PlatformServices", false, "OBJ.LIST", false, true, LabelType.None, null, TooltipType.Tooltip, null));
+      actions.Add(new ToolbarSpacer());
+      actions.Add(new ClientActionOverride("Shared_Resume_PlatformServices", false, "OBJ.LIST", false, true, LabelType.None, null, TooltipType.Tooltip, null));
+      actions.Add(new ToolbarRightAligner());
+      actions.Add(BusinessObjects.WebControls.Explorer.UI.Toolbar.BuiltInAction.Refresh);
+      this.m_toolbar.Add(actions);
+      IList menus = new ArrayList();
       if (this.isCmc)
       {
-        IList list = new ArrayList();
-        list.Add(BusinessObjects.WebControls.Explorer.UI.Toolbar.BuiltInAction.Refresh);
-        list.Add(new ToolbarSeparator());
-        list.Add(BusinessObjects.WebControls.Explorer.UI.Toolbar.BuiltInAction.Delete);
-        BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarMenu toolbarMenu = new BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarMenu(list);
-        toolbarMenu.Label = this.rSet.GetString("shared.label.manage");
-        arrayList2.Add(toolbarMenu);
+        IList manageItems = new ArrayList();
+        manageItems.Add(BusinessObjects.WebControls.Explorer.UI.Toolbar.BuiltInAction.Refresh);
+        manageItems.Add(new ToolbarSeparator());
+        manageItems.Add(BusinessObjects.WebControls.Explorer.UI.Toolbar.BuiltInAction.Delete);
+        BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarMenu manageMenu = new BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarMenu(manageItems);
+        manageMenu.Label = this.rSet.GetString("shared.label.manage");
+        menus.Add(manageMenu);
       }
-      IList arrayList3 = new ArrayList();
-      arrayList3.Add(new ClientActionOverride("Shared_Pause_PlatformServices", false, "OBJ.MISC", false, true, LabelType.DisplayName, null, TooltipType.Tooltip, null));
-      arrayList3.Add(new ClientActionOverride("Shared_Resume_PlatformServices", false, "OBJ.MISC", false, true, LabelType.DisplayName, null, TooltipType.Tooltip, null));
-      arrayList3.Add(new ClientActionOverride("Shared_Rerun_PlatformServices", false, "OBJ.LIST", false, true, LabelType.DisplayName, "", TooltipType.Tooltip, ""));
-      arrayList3.Add(new ClientActionOverride("Shared_Reschedule_PlatformServices", false, "OBJ.CMC_ACTIONS", false, false, LabelType.DisplayName, "", TooltipType.Tooltip, ""));
-      BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarMenu toolbarMenu1 = new BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarMenu(arrayList3);
-      toolbarMenu1.Label = this.rSet.GetString("shared.label.actions");
-      arrayList2.Add(toolbarMenu1);
-      IList list1 = new ArrayList();
-      list1.Add(BusinessObjects.WebControls.Explorer.UI.Toolbar.BuiltInAction.Delete);
-      BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarMenu toolbarMenu2 = new BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarMenu(list1);
-      toolbarMenu2.Label = this.rSet.GetString("shared.label.organize");
+      IList actionItems = new ArrayList();
+      actionItems.Add(new ClientActionOverride("Shared_Pause_PlatformServices", false, "OBJ.MISC", false, true, LabelType.DisplayName, null, TooltipType.Tooltip, null));
+      actionItems.Add(new ClientActionOverride("Shared_Resume_PlatformServices", false, "OBJ.MISC", false, true, LabelType.DisplayName, null, TooltipType.Tooltip, null));
+      actionItems.Add(new ClientActionOverride("Shared_Rerun_PlatformServices", false, "OBJ.LIST", false, true, LabelType.DisplayName, "", TooltipType.Tooltip, ""));
+      actionItems.Add(new ClientActionOverride("Shared_Reschedule_PlatformServices", false, "OBJ.CMC_ACTIONS", false, false, LabelType.DisplayName, "", TooltipType.Tooltip, ""));
+      BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarMenu actionMenu = new BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarMenu(actionItems);
+      actionMenu.Label = this.rSet.GetString("shared.label.actions");
+      menus.Add(actionMenu);
+      IList organizeItems = new ArrayList();
+      organizeItems.Add(BusinessObjects.WebControls.Explorer.UI.Toolbar.BuiltInAction.Delete);
+      BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarMenu organizeMenu = new BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarMenu(organizeItems);
+      organizeMenu.Label = this.rSet.GetString("shared.label.organize");
       if (this.isCmc)
       {
         ClientActionUsageBuilder actionUsageBuilder = new ClientActionUsageBuilder("OBJ.SEND");
         actionUsageBuilder.setShowAsSubMenu(true);
-        list1.Add(actionUsageBuilder.Usage);
+        organizeItems.Add(actionUsageBuilder.Usage);
       }
       else
       {
         ClientActionUsageBuilder actionUsageBuilder = new ClientActionUsageBuilder("OBJ.SEND");
         actionUsageBuilder.setShowAsSubMenu(false);
-        list1.Add(actionUsageBuilder.Usage);
+        organizeItems.Add(actionUsageBuilder.Usage);
       }
-      arrayList2.Add(toolbarMenu2);
-      this.m_toolbar.Add(arrayList2);
+      menus.Add(organizeMenu);
+      this.m_toolbar.Add(menus);
       UserPreferenceData userPreferences = UserPreference.GetUserPrefParameters(request, ActionHelper.USER_PREF_PARAM);
       this.itemsPerPage = Convert.ToInt32(userPreferences.Max_Page_Objects_Ure);
       this.m_treeThreshold = Convert.ToInt32(userPreferences.Max_Page_Objects_Ure);
