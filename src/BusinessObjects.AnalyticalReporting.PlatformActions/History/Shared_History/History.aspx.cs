@@ -480,9 +480,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
 
     private void UniversalRepositoryExplorer1_CustomAction(object sender, CustomActionEventArgs args)
     {
-      CustomActionEventArgs actionEventArgs = args;
-      IUINode[] selection = actionEventArgs.Selection;
-      if (actionEventArgs.ActionName.Equals(History.PAUSE_ACTION_STRING) || actionEventArgs.ActionName.Equals(History.RESUME_ACTION_STRING))
+      IUINode[] selection = args.Selection;
+      if (args.ActionName.Equals(History.PAUSE_ACTION_STRING) || args.ActionName.Equals(History.RESUME_ACTION_STRING))
       {
         if (selection.Length <= 0)
           return;
@@ -491,9 +490,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
           Ids[index] = selection[index].ID;
         try
         {
-          if (actionEventArgs.ActionName.Equals(History.PAUSE_ACTION_STRING))
+          if (args.ActionName.Equals(History.PAUSE_ACTION_STRING))
             AdministrationLogic.GetInstance().PauseScheduledObjects(ClientUtils.GetInfoStore(this.GetEnterpriseSession()), Ids);
-          else if (actionEventArgs.ActionName.Equals(History.RESUME_ACTION_STRING))
+          else if (args.ActionName.Equals(History.RESUME_ACTION_STRING))
             AdministrationLogic.GetInstance().ResumePausedObjects(ClientUtils.GetInfoStore(this.GetEnterpriseSession()), Ids);
           UIComponentFactory.RefreshNode((UniversalRepositoryExplorer) sender, (UINode) selection[0].Parent, false);
         }
@@ -506,13 +505,13 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
       }
       else
       {
-        if (actionEventArgs.ActionName.IndexOf(History.FILTER_STRING) < 0)
+        if (args.ActionName.IndexOf(History.FILTER_STRING) < 0)
           return;
         UniversalRepositoryExplorer explorer = (UniversalRepositoryExplorer) sender;
         UINode currentNode = explorer.GetListContent().CurrentNode;
-        if (actionEventArgs.ActionName.Equals(History.FILTER_ALL_ACTION_STRING))
+        if (args.ActionName.Equals(History.FILTER_ALL_ACTION_STRING))
           ((HistoryBranchDataSource) currentNode.BranchDataSource).FilterCompleted = false;
-        else if (actionEventArgs.ActionName.Equals(History.FILTER_COMPLETED_ACTION_STRING))
+        else if (args.ActionName.Equals(History.FILTER_COMPLETED_ACTION_STRING))
           ((HistoryBranchDataSource) currentNode.BranchDataSource).FilterCompleted = true;
         try
         {
