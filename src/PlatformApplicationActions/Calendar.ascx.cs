@@ -221,32 +221,32 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Controls
             else
                 ampmDropDownList.SelectedIndex = 0;
 
-            DateTime now1 = DateTime.Now;
+            DateTime now = DateTime.Now;
             if (this.dateToSet.Year != 1)
                 this.dateDisplayTextBox.Text = this.dateToSet.ToString(DateTimeFormatInfo.ShortDatePattern, this.PreferredViewingLocale);
 
             if (!Page.IsPostBack && this.dateToSet.Year == 1)
             {
                 // Set hidden date
-                dateHidden.Value = now1.ToString("yyyy.MM.dd");
+                dateHidden.Value = now.ToString("yyyy.MM.dd");
                                 
                 // set display date               
-                dateDisplayTextBox.Text = now1.ToString( DateTimeFormatInfo.ShortDatePattern, this.PreferredViewingLocale);
+                dateDisplayTextBox.Text = now.ToString( DateTimeFormatInfo.ShortDatePattern, this.PreferredViewingLocale);
 
                 // Set time
-                minutesDropDownList.SelectedIndex = now1.Minute;
+                minutesDropDownList.SelectedIndex = now.Minute;
 
                 if (ampm == null)
-                    hoursDropDownList.SelectedIndex = now1.Hour;
+                    hoursDropDownList.SelectedIndex = now.Hour;
                 else {
-                    if (now1.Hour >= 12)
+                    if (now.Hour >= 12)
                         ampmDropDownList.SelectedIndex = 1;
-                    if (now1.Hour == 0)
+                    if (now.Hour == 0)
                         hoursDropDownList.SelectedIndex = 11;
                     else
                     {
-                        int hours = now1.Hour;
-                        if (now1.Hour > 12)
+                        int hours = now.Hour;
+                        if (now.Hour > 12)
                             hours = hours - 12;
                         hoursDropDownList.SelectedIndex = hours - 1;
                     }
