@@ -611,7 +611,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Controls
                         hour = 0;
 				int minute = Convert.ToInt32(getMinute());
 
-				DateTime dt = new DateTime((int)date[0],(int)date[1],(int)date[2],hour,minute,0);
+				DateTime dt = new DateTime(date[0],date[1],date[2],hour,minute,0);
 				return dt;
             }
 			set{

@@ -132,7 +132,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
 
         private string ConvertDate(DateTime date)
         {
-            return ((DateTime)date).ToString();
+            return date.ToString();
         }
 
         /// <summary>
