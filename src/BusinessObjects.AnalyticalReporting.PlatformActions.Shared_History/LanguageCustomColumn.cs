@@ -14,14 +14,14 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
     [Serializable()]
     public class LanguageCustomColumn : BaseColumn
     {
-        private static string FORMAT_PROPERTY_STRING = "SI_LOC_ORIGINAL_LOCALE";
+        private static string LANGUAGE_PROPERTY_STRING = "SI_LOC_ORIGINAL_LOCALE";
         private CultureInfo m_locale;
 
         public LanguageCustomColumn(ColumnInfo info, CultureInfo locale) : base(info)
         {
             m_locale = locale;
 
-            AddProperty(FORMAT_PROPERTY_STRING);
+            AddProperty(LANGUAGE_PROPERTY_STRING);
             AddAdditionalTable(SqlConstants.CI_INFOOBJECTS);
 
         }

@@ -51,16 +51,16 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
         
         public override CellValue Render(UINode cell)
         {
-            string ia = ((bool)cell.GetProperty("sendable")).ToString();
-            if (ia == "True")
-                ia = "true";
+            string sendable = ((bool)cell.GetProperty("sendable")).ToString();
+            if (sendable == "True")
+                sendable = "true";
             else
-                ia = "false";
+                sendable = "false";
             StringBuilder sb = new StringBuilder();
             sb.Append("<script>sendable[");
             sb.Append(int.Parse(cell.GetProperty("id").ToString()));
             sb.Append("] = ");
-            sb.Append(ia);
+            sb.Append(sendable);
             sb.Append(";</script>");
             CellValue cellValue = new CellValue(CellValue.ValueType.Html, sb.ToString());
             return cellValue;

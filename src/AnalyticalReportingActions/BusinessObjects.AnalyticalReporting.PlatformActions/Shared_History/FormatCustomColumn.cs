@@ -38,9 +38,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
 		{
 			if (infoObject != null && infoObject is InfoObject)
 			{
-				InfoObject root = (InfoObject)infoObject;
+				InfoObject instance = (InfoObject)infoObject;
 
-				string property = Utility.GetFormatStr(root, Localizable.ProductLocale);				
+				string property = Utility.GetFormatStr(instance, Localizable.ProductLocale);				
 				node.AddProperty(Properties[0], property);
 			}
 		}	
