@@ -261,12 +261,12 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_HistoryStat
 			if (events != null && events.Count > 0)
 			{
 				StringBuilder strBuilder = new StringBuilder();
-				IEnumerator solutions = events.GetEnumerator();
-				while (solutions.MoveNext())
+				IEnumerator eventIds = events.GetEnumerator();
+				while (eventIds.MoveNext())
 				{
 					if (strBuilder.Length > 0)
 						strBuilder.Append(",");
-					strBuilder.Append(((int)solutions.Current).ToString());
+					strBuilder.Append(((int)eventIds.Current).ToString());
 				}
 				ITraversalLogic traversal = TraversalLogic.GetInstance();
 				Query q = new Query(
@@ -292,11 +292,11 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_HistoryStat
 				{
 					for (int i = 0; i < iObjs.Count; i++)
 					{
-						InfoObject file = iObjs[i + 1];
+						InfoObject eventObject = iObjs[i + 1];
 						if (strBuilder.Length > 0)
 							strBuilder.Append(", ");
-						strBuilder.Append(file.Title);
-						titled_ids.Add(file.ID);
+						strBuilder.Append(eventObject.Title);
+						titled_ids.Add(eventObject.ID);
 					}
 				}
 
@@ -314,15 +314,15 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_HistoryStat
 
 				// If we didn't get titles for some or all of the Ids, just list the Id.
 				// If an Id is sitll on the list the event is a dos one.
-				string s = rSet.GetString("history.status.eventWithID");
-				solutions = events.GetEnumerator();
-				while (solutions.MoveNext())
+				string eventLabel = rSet.GetString("history.status.eventWithID");
+				eventIds = events.GetEnumerator();
+				while (eventIds.MoveNext())
 				{
-					if (!titled_ids.Contains((int)solutions.Current))
+					if (!titled_ids.Contains((int)eventIds.Current))
 					{
 						if (strBuilder.Length > 0)
 							strBuilder.Append(", ");
-						strBuilder.Append("[").Append(s).Append(" ").Append(((int)solutions.Current).ToString()).Append("]");
+						strBuilder.Append("[").Append(eventLabel).Append(" ").Append(((int)eventIds.Current).ToString()).Append("]");
 					}
 				}
 
@@ -778,18 +778,18 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_HistoryStat
 					type = GetCalScheduleString(sch_info, current_calendarrundays, rSet, request);
 					break;
 				case CeScheduleType.calendar:
-					int n = sch_info.CalendarTemplate;
+					int templateId = sch_info.CalendarTemplate;
 					String template_name = "";
 					ITraversalLogic traversal = TraversalLogic.GetInstance();
 					try
 					{
-						Query x = new Query(
+						Query q = new Query(
 							"SI_NAME, SI_DESCRIPTION, SI_TEMPLATE_DAYS",
 							"CI_SYSTEMOBJECTS",
-							"SI_ID = " + n,
+							"SI_ID = " + templateId,
 							null /* No Order By */
 						);
-						CrystalDecisions.Enterprise.InfoObjects iObjs = traversal.GetInfoObjects(infoStore, x);
+						CrystalDecisions.Enterprise.InfoObjects iObjs = traversal.GetInfoObjects(infoStore, q);
 						if (iObjs.Count > 0)
 						{
 							CrystalDecisions.Enterprise.InfoObject obj = iObjs[1];
