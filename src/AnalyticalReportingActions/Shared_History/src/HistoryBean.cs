@@ -189,11 +189,11 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
                 IList menu = new ArrayList();
                 if (supportSend)
                 {
-                    IList sendMenu = new ArrayList();
-                    sendMenu.Add(BuiltInAction.Refresh);
-                    sendMenu.Add(new ToolbarSeparator());
-                    sendMenu.Add(BuiltInAction.Delete);
-                    ToolbarMenu manageMenu = new ToolbarMenu(sendMenu);
+                    IList manageItems = new ArrayList();
+                    manageItems.Add(BuiltInAction.Refresh);
+                    manageItems.Add(new ToolbarSeparator());
+                    manageItems.Add(BuiltInAction.Delete);
+                    ToolbarMenu manageMenu = new ToolbarMenu(manageItems);
                     manageMenu.Label = rSet.GetString("shared.label.manage");
                     menu.Add(manageMenu);
                 }
@@ -210,9 +210,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
                 organizeToolbarMenu.Label = rSet.GetString("shared.label.organize");
                 if (supportSend)
                 {
-                    ClientActionUsageBuilder uploadFilesMenu = new ClientActionUsageBuilder("OBJ.SEND");
-                    uploadFilesMenu.setShowAsSubMenu(true);
-                    organizeMenu.Add(uploadFilesMenu.Usage);
+                    ClientActionUsageBuilder actionUsageBuilder = new ClientActionUsageBuilder("OBJ.SEND");
+                    actionUsageBuilder.setShowAsSubMenu(true);
+                    organizeMenu.Add(actionUsageBuilder.Usage);
                 }
                 else organizeMenu.Add(BuiltInAction.Delete);
                 menu.Add(organizeToolbarMenu);
@@ -426,19 +426,19 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
                     ((HistoryBranchDataSource)node.BranchDataSource).SetOwnerFilter = "";
                 else if (COMMAND_FILTER_TIME.Equals(BasicPage.GetRequest.Params.Get(COMMAND_NAME)))
                 {
-                    string str1 = BasicPage.GetRequest.Params.Get("timeFilterDateStart$dateDisplayTextBox") + " ";
-                    string str2 = BasicPage.GetRequest.Params.Get("timeFilterDateStart$hoursDropDownList") + ":";
-                    string str3 = BasicPage.GetRequest.Params.Get("timeFilterDateStart$minutesDropDownList") + " ";
-                    string str4 = BasicPage.GetRequest.Params.Get("timeFilterDateStart$ampmDropDownList");
+                    string startDateText = BasicPage.GetRequest.Params.Get("timeFilterDateStart$dateDisplayTextBox") + " ";
+                    string startHourText = BasicPage.GetRequest.Params.Get("timeFilterDateStart$hoursDropDownList") + ":";
+                    string startMinuteText = BasicPage.GetRequest.Params.Get("timeFilterDateStart$minutesDropDownList") + " ";
+                    string startAmPmText = BasicPage.GetRequest.Params.Get("timeFilterDateStart$ampmDropDownList");
                     try
                     {
-                        startDate = System.Convert.ToDateTime(str1 + str2 + str3 + str4, GetPreferredViewingLocale());
+                        startDate = System.Convert.ToDateTime(startDateText + startHourText + startMinuteText + startAmPmText, GetPreferredViewingLocale());
 
-                        string str5 = BasicPage.GetRequest.Params.Get("timeFilterDateEnd$dateDisplayTextBox") + " ";
-                        string str6 = BasicPage.GetRequest.Params.Get("timeFilterDateEnd$hoursDropDownList") + ":";
-                        string str7 = BasicPage.GetRequest.Params.Get("timeFilterDateEnd$minutesDropDownList") + " ";
-                        string str8 = BasicPage.GetRequest.Params.Get("timeFilterDateEnd$ampmDropDownList");
-                        endDate = System.Convert.ToDateTime(str5 + str6 + str7 + str8, GetPreferredViewingLocale());
+                        string endDateText = BasicPage.GetRequest.Params.Get("timeFilterDateEnd$dateDisplayTextBox") + " ";
+                        string endHourText = BasicPage.GetRequest.Params.Get("timeFilterDateEnd$hoursDropDownList") + ":";
+                        string endMinuteText = BasicPage.GetRequest.Params.Get("timeFilterDateEnd$minutesDropDownList") + " ";
+                        string endAmPmText = BasicPage.GetRequest.Params.Get("timeFilterDateEnd$ampmDropDownList");
+                        endDate = System.Convert.ToDateTime(endDateText + endHourText + endMinuteText + endAmPmText, GetPreferredViewingLocale());
 
                         ((HistoryBranchDataSource)node.BranchDataSource).FilterDates(startDate, endDate);
                     }
