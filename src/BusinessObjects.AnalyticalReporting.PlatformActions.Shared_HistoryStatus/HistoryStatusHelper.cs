@@ -213,7 +213,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_HistoryStat
 					long ticks = endDt.Ticks - startDt.Ticks;
 
 					// Convert from 100 ns to seconds.
-					long durMs = ticks / 10000000;
+					long durMs = ticks / TimeSpan.TicksPerSecond;
 
 					String durStr = durMs + " sec";
 					result.Add(new LabelValuePair("history.status.duration", durStr, LabelValuePair.STRING));
