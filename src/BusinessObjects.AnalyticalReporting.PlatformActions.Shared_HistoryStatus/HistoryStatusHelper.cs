@@ -213,9 +213,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_HistoryStat
 					long ticks = endDt.Ticks - startDt.Ticks;
 
 					// Convert from 100 ns to seconds.
-					long durMs = ticks / TimeSpan.TicksPerSecond;
+					long durSec = ticks / TimeSpan.TicksPerSecond;
 
-					String durStr = durMs + " sec";
+					String durStr = durSec + " sec";
 					result.Add(new LabelValuePair("history.status.duration", durStr, LabelValuePair.STRING));
 				}
 			}
