@@ -475,7 +475,6 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
 
     private void UniversalRepositoryExplorer1_Error(object source, ErrorEventArgs e)
     {
-      string str = e.AspNetLifeCycleStage.ToString();
     }
 
     private void UniversalRepositoryExplorer1_CustomAction(object sender, CustomActionEventArgs args)
@@ -525,7 +524,6 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
 
     private void UniversalRepositoryExplorer1_BasicExplorerEvent(object sender, BasicRepositoryExplorerEventArgs args)
     {
-      string str = args.EventType.ToString();
     }
 
     private void UniversalRepositoryExplorer1_Refresh(object sender, BasicRepositoryExplorerEventArgs args)
