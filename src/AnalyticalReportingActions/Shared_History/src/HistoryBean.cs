@@ -421,9 +421,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
                 UniversalRepositoryExplorer reposExplorer = ((UniversalRepositoryExplorer)sender);
                 UINode node = reposExplorer.GetListContent().CurrentNode;
                 if (COMMAND_FILTER_OWNER.Equals(BasicPage.GetRequest.Params.Get(COMMAND_NAME)))
-                    ((HistoryBranchDataSource)node.BranchDataSource).SetOwnerFilter = GetEnterpriseSession().UserInfo.UserName;
+                    ((HistoryBranchDataSource)node.BranchDataSource).OwnerFilter = GetEnterpriseSession().UserInfo.UserName;
                 else if (COMMAND_FILTER_OWNER_OFF.Equals(BasicPage.GetRequest.Params.Get(COMMAND_NAME)))
-                    ((HistoryBranchDataSource)node.BranchDataSource).SetOwnerFilter = "";
+                    ((HistoryBranchDataSource)node.BranchDataSource).OwnerFilter = "";
                 else if (COMMAND_FILTER_TIME.Equals(BasicPage.GetRequest.Params.Get(COMMAND_NAME)))
                 {
                     string startDateText = BasicPage.GetRequest.Params.Get("timeFilterDateStart$dateDisplayTextBox") + " ";

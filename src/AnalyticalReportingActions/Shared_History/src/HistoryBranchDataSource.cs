@@ -43,7 +43,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
         {
             HistoryBranchDataSource hbds = new HistoryBranchDataSource();
             hbds.FilterCompleted = m_filterCompleted;
-            hbds.SetOwnerFilter = m_ownerFilterStr;
+            hbds.OwnerFilter = m_ownerFilterStr;
             hbds.FilterDates(m_startDate, m_endDate);
 
             return hbds;
@@ -138,7 +138,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
         /// <summary>
         /// Before Root node is rendered, must set the owner filter.
         /// </summary>
-        public string SetOwnerFilter
+        public string OwnerFilter
         {
             get { return m_ownerFilterStr; }
             set { m_ownerFilterStr = value; }

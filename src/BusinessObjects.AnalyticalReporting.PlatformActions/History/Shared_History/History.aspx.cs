@@ -161,9 +161,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
       else
         this.bds.FilterCompleted = false;
       if (this.filterByOwnerCheck.Checked)
-        this.bds.SetOwnerFilter = this.GetEnterpriseSession().UserInfo.UserName;
+        this.bds.OwnerFilter = this.GetEnterpriseSession().UserInfo.UserName;
       else
-        this.bds.SetOwnerFilter = "";
+        this.bds.OwnerFilter = "";
       this.PopulateStaticItems();
     }
 
@@ -538,14 +538,14 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
         {
           try
           {
-            ((HistoryBranchDataSource) currentNode.BranchDataSource).SetOwnerFilter = this.GetEnterpriseSession().UserInfo.UserName;
+            ((HistoryBranchDataSource) currentNode.BranchDataSource).OwnerFilter = this.GetEnterpriseSession().UserInfo.UserName;
           }
           catch (BusinessObjects.Enterprise.Exception.SDKException ex)
           {
           }
         }
         else if (History.COMMAND_FILTER_OWNER_OFF.Equals(this.Request[History.COMMAND_NAME]))
-          ((HistoryBranchDataSource) currentNode.BranchDataSource).SetOwnerFilter = "";
+          ((HistoryBranchDataSource) currentNode.BranchDataSource).OwnerFilter = "";
         else if (History.COMMAND_FILTER_TIME.Equals(this.Request[History.COMMAND_NAME]))
           ((HistoryBranchDataSource) currentNode.BranchDataSource).FilterDates(this.m_startDate, this.m_endDate);
         else if (History.COMMAND_FILTER_TIME_OFF.Equals(this.Request[History.COMMAND_NAME]))
