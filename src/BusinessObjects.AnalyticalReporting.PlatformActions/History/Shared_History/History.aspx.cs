@@ -58,7 +58,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
     protected bool isCmc = false;
     protected string tempObjectID = string.Empty;
     protected string lastUpdateTS = string.Empty;
-    public ActionResourceSet rSet = (ActionResourceSet) null;
+    public ActionResourceSet rSet = null;
     protected HtmlGenericControl StyleSheetLink = new HtmlGenericControl();
     public string displayName = string.Empty;
     public string title = string.Empty;
@@ -104,7 +104,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
     private void PopulateUREControl()
     {
       this.UniversalRepositoryExplorer1.CommunicationMode = this.CommunicationMode;
-      this.UniversalRepositoryExplorer1.EnterpriseSession = (object) this.GetEnterpriseSession();
+      this.UniversalRepositoryExplorer1.EnterpriseSession = this.GetEnterpriseSession();
       this.UniversalRepositoryExplorer1.ShowToolbar = true;
       this.UniversalRepositoryExplorer1.ShowSearch = false;
       this.UniversalRepositoryExplorer1.ShowNavigation = false;
@@ -161,36 +161,36 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
       else
         this.bds.FilterCompleted = false;
       if (this.filterByOwnerCheck.Checked)
-        this.bds.SetOwnerFilter = this.GetEnterpriseSession().UserInfo.UserName;
+        this.bds.OwnerFilter = this.GetEnterpriseSession().UserInfo.UserName;
       else
-        this.bds.SetOwnerFilter = "";
+        this.bds.OwnerFilter = "";
       this.PopulateStaticItems();
     }
 
     public override bool Equals(object obj)
     {
-      if (object.ReferenceEquals(obj, (object) this))
+      if (object.ReferenceEquals(obj, this))
         return true;
       if (!base.Equals(obj))
         return false;
       if (!this.GetType().Name.Equals(obj.GetType().Name))
         return false;
       History history = (History) obj;
-      if (this.m_endDate.Equals((object) null))
+      if (this.m_endDate.Equals(null))
       {
-        if (!history.m_endDate.Equals((object) null))
+        if (!history.m_endDate.Equals(null))
           return false;
       }
-      else if (!this.m_endDate.Equals((object) history.m_endDate))
+      else if (!this.m_endDate.Equals(history.m_endDate))
         return false;
       if (this.m_renderTimeFilter != history.m_renderTimeFilter)
         return false;
-      if (this.m_startDate.Equals((object) null))
+      if (this.m_startDate.Equals(null))
       {
-        if (!history.m_startDate.Equals((object) null))
+        if (!history.m_startDate.Equals(null))
           return false;
       }
-      else if (!this.m_startDate.Equals((object) history.m_startDate))
+      else if (!this.m_startDate.Equals(history.m_startDate))
         return false;
       if (this.m_startLocation == null)
       {
@@ -204,15 +204,15 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
 
     public override int GetHashCode()
     {
-      int num = 31;
+      int prime = 31;
       int hashCode = base.GetHashCode();
-      hashCode = num * hashCode + (this.m_columns.Equals((object) null) ? 0 : this.m_columns.GetHashCode());
-      hashCode = num * hashCode + (this.m_endDate.Equals((object) null) ? 0 : this.m_endDate.GetHashCode());
-      hashCode = num * hashCode + (this.m_renderTimeFilter ? 1231 : 1237);
-      hashCode = num * hashCode + (this.m_rootNodes.Equals((object) null) ? 0 : this.m_rootNodes.GetHashCode());
-      hashCode = num * hashCode + (this.m_startDate.Equals((object) null) ? 0 : this.m_startDate.GetHashCode());
-      hashCode = num * hashCode + (this.m_startLocation.Equals((string) null) ? 0 : this.m_startLocation.GetHashCode());
-      hashCode = num * hashCode + (this.m_viewMode.Equals((object) null) ? 0 : this.m_viewMode.GetHashCode());
+      hashCode = prime * hashCode + (this.m_columns.Equals(null) ? 0 : this.m_columns.GetHashCode());
+      hashCode = prime * hashCode + (this.m_endDate.Equals(null) ? 0 : this.m_endDate.GetHashCode());
+      hashCode = prime * hashCode + (this.m_renderTimeFilter ? 1231 : 1237);
+      hashCode = prime * hashCode + (this.m_rootNodes.Equals(null) ? 0 : this.m_rootNodes.GetHashCode());
+      hashCode = prime * hashCode + (this.m_startDate.Equals(null) ? 0 : this.m_startDate.GetHashCode());
+      hashCode = prime * hashCode + (this.m_startLocation.Equals(null) ? 0 : this.m_startLocation.GetHashCode());
+      hashCode = prime * hashCode + (this.m_viewMode.Equals(null) ? 0 : this.m_viewMode.GetHashCode());
       return hashCode;
     }
 
@@ -221,7 +221,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
       this.logonTitleBar.InnerText = this.rSet.GetString("history.title");
       this.onlyUserLabel.Text = this.rSet.GetString("history.filter.onlyUserInstances");
       this.filterByTimeLabel.Text = this.rSet.GetString("history.filter.time");
-      this.StyleSheetLink.Attributes.Add("href", ((BasicPage) this).GetApplicationService() + "?service=skinning&resource=stylesheet");
+      this.StyleSheetLink.Attributes.Add("href", this.GetApplicationService() + "?service=skinning&resource=stylesheet");
       this.lblInstanceTime.Text = this.rSet.GetString("IDS_HISTORY_INST_TIME");
       this.applicationServicePath = this.GetApplicationService();
       this.applicationServicePath += "?service=skinning&amp;resource=stylesheet";
@@ -233,7 +233,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
       this.filterByOwnerCheck.Attributes.Add("OnCheckedChanged", "return doOwnerFilter();");
       this.filterByTimeCheck.Attributes.Add("OnCheckedChanged", "filterByTimeCheck_CheckedChanged");
       this.filterByTimeCheck.Attributes.Add("OnCheckedChanged", "return toggleTimeFilter( this );");
-      this.hiddenInputToRender.Add((object) ActionHelper.CMD_PARAM, (object) "");
+      this.hiddenInputToRender.Add(ActionHelper.CMD_PARAM, "");
       this.renderedString = ActionHelper.RenderParameters(this.Request, this.hiddenInputToRender);
       this.timeFilterDateStart.PreferredViewingLocale = this.prefLocale;
       this.timeFilterDateEnd.PreferredViewingLocale = this.prefLocale;
@@ -241,7 +241,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
 
     protected override void InitBean(HttpRequest request)
     {
-      this.m_rootNodes = (IList) new ArrayList();
+      this.m_rootNodes = new ArrayList();
       base.InitBean(request);
       try
       {
@@ -255,7 +255,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
       catch
       {
       }
-      RootNode root = new RootNode(((BasicPage) this).GetInfoObject().ID, ((BasicPage) this).GetInfoObject().Title, ((BasicPage) this).GetInfoObject().Kind, new RootNodeIcon("ObjectPackage"));
+      RootNode root = new RootNode(this.GetInfoObject().ID, this.GetInfoObject().Title, this.GetInfoObject().Kind, new RootNodeIcon("ObjectPackage"));
       if (this.Request["timeFilterDateStart$dateDisplayTextBox"] != null && this.filterByTimeCheck.Checked)
       {
         try
@@ -271,101 +271,101 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
       }
       else
         this.bds.FilterDates(this.dummyDate, this.dummyDate);
-      root.DataSource = (BusinessObjects.Components.Explorer.Model.IBranchDataSource) this.bds;
-      root.ContainerDataSource = (BusinessObjects.Components.Explorer.Model.IContainerDataSource) this.bds;
-      ((BaseRootNode) root).AddIncludeKind("ObjectPackage");
-      this.m_rootNodes.Add((object) root);
-      ((BaseRootNode) root).ClearContainerKinds();
-      ((BaseRootNode) root).AddIncludeKind("Excel");
-      ((BaseRootNode) root).AddIncludeKind("Pdf");
-      ((BaseRootNode) root).AddIncludeKind("Word");
-      ((BaseRootNode) root).AddIncludeKind("Rtf");
-      ((BaseRootNode) root).AddIncludeKind("Txt");
-      ((BaseRootNode) root).AddIncludeKind("Agnostic");
-      ((BaseRootNode) root).AddIncludeKind(((BasicPage) this).GetInfoObject().Kind);
-      ((BaseRootNode) root).AddContainerKind(((BasicPage) this).GetInfoObject().Kind);
+      root.DataSource = this.bds;
+      root.ContainerDataSource = this.bds;
+      root.AddIncludeKind("ObjectPackage");
+      this.m_rootNodes.Add(root);
+      root.ClearContainerKinds();
+      root.AddIncludeKind("Excel");
+      root.AddIncludeKind("Pdf");
+      root.AddIncludeKind("Word");
+      root.AddIncludeKind("Rtf");
+      root.AddIncludeKind("Txt");
+      root.AddIncludeKind("Agnostic");
+      root.AddIncludeKind(this.GetInfoObject().Kind);
+      root.AddContainerKind(this.GetInfoObject().Kind);
       root.ShowContainerTypesFirst = false;
-      this.m_columns = ((BaseRootNode) root).ListColumns;
+      this.m_columns = root.ListColumns;
       this.m_columns.Clear();
-      Column column1 = new Column(new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo()
+      Column statusIconColumn = new Column(new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo()
       {
         Header = "",
         Width = 30
       }, BusinessObjects.Components.Explorer.Model.Impl.ColumnDefinition.ScheduleStatusIcon);
-      this.m_columns.Add((BusinessObjects.Components.Explorer.Model.IColumn) column1);
-      BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo columnInfo1 = new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo();
-      columnInfo1.Header = this.rSet.GetString("history.heading.instanceTime");
-      columnInfo1.ClientAction = new ClientActionKind("View", ClientActionKind.ACTIONTYPE_KIND);
-      Column column2 = new Column(columnInfo1, BusinessObjects.Components.Explorer.Model.Impl.ColumnDefinition.UpdateTime);
-      this.m_columns.Add((BusinessObjects.Components.Explorer.Model.IColumn) column2);
-      this.m_columns.InitialSortedColumn = (BusinessObjects.Components.Explorer.Model.IColumn) column2;
+      this.m_columns.Add(statusIconColumn);
+      BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo instanceTimeInfo = new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo();
+      instanceTimeInfo.Header = this.rSet.GetString("history.heading.instanceTime");
+      instanceTimeInfo.ClientAction = new ClientActionKind("View", ClientActionKind.ACTIONTYPE_KIND);
+      Column instanceTimeColumn = new Column(instanceTimeInfo, BusinessObjects.Components.Explorer.Model.Impl.ColumnDefinition.UpdateTime);
+      this.m_columns.Add(instanceTimeColumn);
+      this.m_columns.InitialSortedColumn = instanceTimeColumn;
       this.m_columns.SortDirection = BusinessObjects.Components.Explorer.Model.SortDirection.Descending;
-      BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo columnInfo2 = new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo();
-      columnInfo2.Header = this.rSet.GetString("history.heading.title");
-      Column column3 = new Column(columnInfo2, BusinessObjects.Components.Explorer.Model.Impl.ColumnDefinition.Name);
-      this.m_columns.Add((BusinessObjects.Components.Explorer.Model.IColumn) column3);
-      BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo columnInfo3 = new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo();
-      columnInfo3.Header = this.rSet.GetString("history.heading.runby");
-      Column column4 = new Column(columnInfo3, BusinessObjects.Components.Explorer.Model.Impl.ColumnDefinition.Owner);
-      this.m_columns.Add((BusinessObjects.Components.Explorer.Model.IColumn) column4);
-      BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo columnInfo4 = new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo();
-      columnInfo4.Header = this.rSet.GetString("history.heading.parameters");
-      this.m_columns.Add((BusinessObjects.Components.Explorer.Model.IColumn) new ParameterCustomColumn(columnInfo4, ((BasicPage) this).GetInfoObject().Kind));
-      BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo columnInfo5 = new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo();
-      columnInfo5.Header = this.rSet.GetString("history.heading.format");
-      this.m_columns.Add((BusinessObjects.Components.Explorer.Model.IColumn) new FormatCustomColumn(columnInfo5));
-      BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo columnInfo6 = new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo();
-      columnInfo6.Header = this.rSet.GetString("history.heading.status");
-      columnInfo6.ClientAction = new ClientActionKind("HistoryStatus", ClientActionKind.ACTIONTYPE_KIND);
-      Column column5 = new Column(columnInfo6, BusinessObjects.Components.Explorer.Model.Impl.ColumnDefinition.ScheduleStatus);
-      this.m_columns.Add((BusinessObjects.Components.Explorer.Model.IColumn) column5);
-      this.m_toolbar = (IList) new ArrayList();
-      ArrayList arrayList1 = new ArrayList();
-      arrayList1.Add((object) new ClientActionOverride("HistoryStatus", true, "OBJ.LIST", false, true, LabelType.None, (string) null, TooltipType.Tooltip, (string) null));
-      arrayList1.Add((object) new ToolbarSpacer());
-      arrayList1.Add((object) new ClientActionOverride("Shared_Pause_PlatformServices", false, "OBJ.LIST", false, true, LabelType.None, (string) null, TooltipType.Tooltip, (string) null));
-      arrayList1.Add((object) new ToolbarSpacer());
-      arrayList1.Add((object) new ClientActionOverride("Shared_Resume_PlatformServices", false, "OBJ.LIST", false, true, LabelType.None, (string) null, TooltipType.Tooltip, (string) null));
-      arrayList1.Add((object) new ToolbarRightAligner());
-      arrayList1.Add((object) BusinessObjects.WebControls.Explorer.UI.Toolbar.BuiltInAction.Refresh);
-      this.m_toolbar.Add((object) arrayList1);
-      IList arrayList2 = (IList) new ArrayList();
+      BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo titleInfo = new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo();
+      titleInfo.Header = this.rSet.GetString("history.heading.title");
+      Column titleColumn = new Column(titleInfo, BusinessObjects.Components.Explorer.Model.Impl.ColumnDefinition.Name);
+      this.m_columns.Add(titleColumn);
+      BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo runByInfo = new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo();
+      runByInfo.Header = this.rSet.GetString("history.heading.runby");
+      Column runByColumn = new Column(runByInfo, BusinessObjects.Components.Explorer.Model.Impl.ColumnDefinition.Owner);
+      this.m_columns.Add(runByColumn);
+      BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo parametersInfo = new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo();
+      parametersInfo.Header = this.rSet.GetString("history.heading.parameters");
+      this.m_columns.Add(new ParameterCustomColumn(parametersInfo, this.GetInfoObject().Kind));
+      BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo formatInfo = new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo();
+      formatInfo.Header = this.rSet.GetString("history.heading.format");
+      this.m_columns.Add(new FormatCustomColumn(formatInfo));
+      BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo statusInfo = new BusinessObjects.Components.Explorer.Model.Impl.ColumnInfo();
+      statusInfo.Header = this.rSet.GetString("history.heading.status");
+      statusInfo.ClientAction = new ClientActionKind("HistoryStatus", ClientActionKind.ACTIONTYPE_KIND);
+      Column statusColumn = new Column(statusInfo, BusinessObjects.Components.Explorer.Model.Impl.ColumnDefinition.ScheduleStatus);
+      this.m_columns.Add(statusColumn);
+      this.m_toolbar = new ArrayList();
+      ArrayList actions = new ArrayList();
+      actions.Add(new ClientActionOverride("HistoryStatus", true, "OBJ.LIST", false, true, LabelType.None, null, TooltipType.Tooltip, null));
+      actions.Add(new ToolbarSpacer());
+      actions.Add(new ClientActionOverride("Shared_Pause_PlatformServices", false, "OBJ.LIST", false, true, LabelType.None, null, TooltipType.Tooltip, null));
+      actions.Add(new ToolbarSpacer());
+      actions.Add(new ClientActionOverride("Shared_Resume_PlatformServices", false, "OBJ.LIST", false, true, LabelType.None, null, TooltipType.Tooltip, null));
+      actions.Add(new ToolbarRightAligner());
+      actions.Add(BusinessObjects.WebControls.Explorer.UI.Toolbar.BuiltInAction.Refresh);
+      this.m_toolbar.Add(actions);
+      IList menus = new ArrayList();
       if (this.isCmc)
       {
-        IList list = (IList) new ArrayList();
-        list.Add((object) BusinessObjects.WebControls.Explorer.UI.Toolbar.BuiltInAction.Refresh);
-        list.Add((object) new ToolbarSeparator());
-        list.Add((object) BusinessObjects.WebControls.Explorer.UI.Toolbar.BuiltInAction.Delete);
-        BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarMenu toolbarMenu = new BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarMenu(list);
-        toolbarMenu.Label = this.rSet.GetString("shared.label.manage");
-        arrayList2.Add((object) toolbarMenu);
+        IList manageItems = new ArrayList();
+        manageItems.Add(BusinessObjects.WebControls.Explorer.UI.Toolbar.BuiltInAction.Refresh);
+        manageItems.Add(new ToolbarSeparator());
+        manageItems.Add(BusinessObjects.WebControls.Explorer.UI.Toolbar.BuiltInAction.Delete);
+        BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarMenu manageMenu = new BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarMenu(manageItems);
+        manageMenu.Label = this.rSet.GetString("shared.label.manage");
+        menus.Add(manageMenu);
       }
-      IList arrayList3 = (IList) new ArrayList();
-      arrayList3.Add((object) new ClientActionOverride("Shared_Pause_PlatformServices", false, "OBJ.MISC", false, true, LabelType.DisplayName, (string) null, TooltipType.Tooltip, (string) null));
-      arrayList3.Add((object) new ClientActionOverride("Shared_Resume_PlatformServices", false, "OBJ.MISC", false, true, LabelType.DisplayName, (string) null, TooltipType.Tooltip, (string) null));
-      arrayList3.Add((object) new ClientActionOverride("Shared_Rerun_PlatformServices", false, "OBJ.LIST", false, true, LabelType.DisplayName, "", TooltipType.Tooltip, ""));
-      arrayList3.Add((object) new ClientActionOverride("Shared_Reschedule_PlatformServices", false, "OBJ.CMC_ACTIONS", false, false, LabelType.DisplayName, "", TooltipType.Tooltip, ""));
-      BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarMenu toolbarMenu1 = new BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarMenu(arrayList3);
-      toolbarMenu1.Label = this.rSet.GetString("shared.label.actions");
-      arrayList2.Add((object) toolbarMenu1);
-      IList list1 = (IList) new ArrayList();
-      list1.Add((object) BusinessObjects.WebControls.Explorer.UI.Toolbar.BuiltInAction.Delete);
-      BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarMenu toolbarMenu2 = new BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarMenu(list1);
-      toolbarMenu2.Label = this.rSet.GetString("shared.label.organize");
+      IList actionItems = new ArrayList();
+      actionItems.Add(new ClientActionOverride("Shared_Pause_PlatformServices", false, "OBJ.MISC", false, true, LabelType.DisplayName, null, TooltipType.Tooltip, null));
+      actionItems.Add(new ClientActionOverride("Shared_Resume_PlatformServices", false, "OBJ.MISC", false, true, LabelType.DisplayName, null, TooltipType.Tooltip, null));
+      actionItems.Add(new ClientActionOverride("Shared_Rerun_PlatformServices", false, "OBJ.LIST", false, true, LabelType.DisplayName, "", TooltipType.Tooltip, ""));
+      actionItems.Add(new ClientActionOverride("Shared_Reschedule_PlatformServices", false, "OBJ.CMC_ACTIONS", false, false, LabelType.DisplayName, "", TooltipType.Tooltip, ""));
+      BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarMenu actionMenu = new BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarMenu(actionItems);
+      actionMenu.Label = this.rSet.GetString("shared.label.actions");
+      menus.Add(actionMenu);
+      IList organizeItems = new ArrayList();
+      organizeItems.Add(BusinessObjects.WebControls.Explorer.UI.Toolbar.BuiltInAction.Delete);
+      BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarMenu organizeMenu = new BusinessObjects.Components.Explorer.UI.ToolBar.ToolbarMenu(organizeItems);
+      organizeMenu.Label = this.rSet.GetString("shared.label.organize");
       if (this.isCmc)
       {
         ClientActionUsageBuilder actionUsageBuilder = new ClientActionUsageBuilder("OBJ.SEND");
         actionUsageBuilder.setShowAsSubMenu(true);
-        list1.Add((object) actionUsageBuilder.Usage);
+        organizeItems.Add(actionUsageBuilder.Usage);
       }
       else
       {
         ClientActionUsageBuilder actionUsageBuilder = new ClientActionUsageBuilder("OBJ.SEND");
         actionUsageBuilder.setShowAsSubMenu(false);
-        list1.Add((object) actionUsageBuilder.Usage);
+        organizeItems.Add(actionUsageBuilder.Usage);
       }
-      arrayList2.Add((object) toolbarMenu2);
-      this.m_toolbar.Add((object) arrayList2);
+      menus.Add(organizeMenu);
+      this.m_toolbar.Add(menus);
       UserPreferenceData userPreferences = UserPreference.GetUserPrefParameters(request, ActionHelper.USER_PREF_PARAM);
       this.itemsPerPage = Convert.ToInt32(userPreferences.Max_Page_Objects_Ure);
       this.m_treeThreshold = Convert.ToInt32(userPreferences.Max_Page_Objects_Ure);
@@ -376,7 +376,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
       this.UniversalRepositoryExplorer1.ViewMode = ViewModeEnum.List;
       this.UniversalRepositoryExplorer1.RootNodes = this.m_rootNodes;
       this.UniversalRepositoryExplorer1.Toolbars = this.m_toolbar;
-      this.m_startLocation = ((BasicPage) this).GetInfoObject().ID.ToString();
+      this.m_startLocation = this.GetInfoObject().ID.ToString();
       this.UniversalRepositoryExplorer1.StartLocation = this.m_startLocation;
       this.m_viewMode = ViewModeEnum.List;
     }
@@ -475,14 +475,12 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
 
     private void UniversalRepositoryExplorer1_Error(object source, ErrorEventArgs e)
     {
-      string str = e.AspNetLifeCycleStage.ToString();
     }
 
     private void UniversalRepositoryExplorer1_CustomAction(object sender, CustomActionEventArgs args)
     {
-      CustomActionEventArgs actionEventArgs = args;
-      IUINode[] selection = actionEventArgs.Selection;
-      if (actionEventArgs.ActionName.Equals(History.PAUSE_ACTION_STRING) || actionEventArgs.ActionName.Equals(History.RESUME_ACTION_STRING))
+      IUINode[] selection = args.Selection;
+      if (args.ActionName.Equals(History.PAUSE_ACTION_STRING) || args.ActionName.Equals(History.RESUME_ACTION_STRING))
       {
         if (selection.Length <= 0)
           return;
@@ -491,9 +489,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
           Ids[index] = selection[index].ID;
         try
         {
-          if (actionEventArgs.ActionName.Equals(History.PAUSE_ACTION_STRING))
+          if (args.ActionName.Equals(History.PAUSE_ACTION_STRING))
             AdministrationLogic.GetInstance().PauseScheduledObjects(ClientUtils.GetInfoStore(this.GetEnterpriseSession()), Ids);
-          else if (actionEventArgs.ActionName.Equals(History.RESUME_ACTION_STRING))
+          else if (args.ActionName.Equals(History.RESUME_ACTION_STRING))
             AdministrationLogic.GetInstance().ResumePausedObjects(ClientUtils.GetInfoStore(this.GetEnterpriseSession()), Ids);
           UIComponentFactory.RefreshNode((UniversalRepositoryExplorer) sender, (UINode) selection[0].Parent, false);
         }
@@ -506,13 +504,13 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
       }
       else
       {
-        if (actionEventArgs.ActionName.IndexOf(History.FILTER_STRING) < 0)
+        if (args.ActionName.IndexOf(History.FILTER_STRING) < 0)
           return;
         UniversalRepositoryExplorer explorer = (UniversalRepositoryExplorer) sender;
         UINode currentNode = explorer.GetListContent().CurrentNode;
-        if (actionEventArgs.ActionName.Equals(History.FILTER_ALL_ACTION_STRING))
+        if (args.ActionName.Equals(History.FILTER_ALL_ACTION_STRING))
           ((HistoryBranchDataSource) currentNode.BranchDataSource).FilterCompleted = false;
-        else if (actionEventArgs.ActionName.Equals(History.FILTER_COMPLETED_ACTION_STRING))
+        else if (args.ActionName.Equals(History.FILTER_COMPLETED_ACTION_STRING))
           ((HistoryBranchDataSource) currentNode.BranchDataSource).FilterCompleted = true;
         try
         {
@@ -526,7 +524,6 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
 
     private void UniversalRepositoryExplorer1_BasicExplorerEvent(object sender, BasicRepositoryExplorerEventArgs args)
     {
-      string str = args.EventType.ToString();
     }
 
     private void UniversalRepositoryExplorer1_Refresh(object sender, BasicRepositoryExplorerEventArgs args)
@@ -541,14 +538,14 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_History
         {
           try
           {
-            ((HistoryBranchDataSource) currentNode.BranchDataSource).SetOwnerFilter = this.GetEnterpriseSession().UserInfo.UserName;
+            ((HistoryBranchDataSource) currentNode.BranchDataSource).OwnerFilter = this.GetEnterpriseSession().UserInfo.UserName;
           }
           catch (BusinessObjects.Enterprise.Exception.SDKException ex)
           {
           }
         }
         else if (History.COMMAND_FILTER_OWNER_OFF.Equals(this.Request[History.COMMAND_NAME]))
-          ((HistoryBranchDataSource) currentNode.BranchDataSource).SetOwnerFilter = "";
+          ((HistoryBranchDataSource) currentNode.BranchDataSource).OwnerFilter = "";
         else if (History.COMMAND_FILTER_TIME.Equals(this.Request[History.COMMAND_NAME]))
           ((HistoryBranchDataSource) currentNode.BranchDataSource).FilterDates(this.m_startDate, this.m_endDate);
         else if (History.COMMAND_FILTER_TIME_OFF.Equals(this.Request[History.COMMAND_NAME]))
