@@ -158,7 +158,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_DeliveryRule
 				rootNode1.AddIncludeKind(kindFullClient);
 				this.SetColumns(rootNode1);
 
-				RootNode rootNode2= new RootNode(23);
+				RootNode rootNode2= new RootNode(CrystalDecisions.Enterprise.InfoStore.CeSecurityID.Folder.ROOT);
 				this.m_rootNodes.Add(rootNode2);
 				rootNode2.Title = this.rSet.GetString("common.folder.public");
 				rootNode2.SelectionController = new LocalSelectionController();
