@@ -335,7 +335,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_DeliveryRule
 					}
 					if (hasDeliveryRule)
 						delRule = docOptions["SI_DELIVERY_RULE_EXPRESSION"].Value.ToString();
-					DocFormulaWrapper docFormulaWrap = new DocFormulaWrapper((int)reportId, reportName, delRule);
+					DocFormulaWrapper docFormulaWrap = new DocFormulaWrapper(reportId, reportName, delRule);
 					
 					m_scheduledReports.Add(repWrap);
 					m_docFormulas.Add(docFormulaWrap);

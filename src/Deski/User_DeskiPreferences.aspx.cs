@@ -64,7 +64,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 			
 			int tmpObjId = int.Parse(Request[ActionHelper.TEMPOBJID_PARAM]);
 			InfoObjects infoObjs = ti.GetInfoObjects(infoStore, new int[] {tmpObjId}, Utility.TEMPOBJ_PROPS);
-			InfoObject tmpInfoObj = infoObjs.Count > 0 ? (InfoObject)infoObjs[1] : null;
+			InfoObject tmpInfoObj = infoObjs.Count > 0 ? infoObjs[1] : null;
 			
 			int userId = 0;
 			String userIdStr = ActionHelper.GetParameter(Request, tmpInfoObj, ActionHelper.OBJID_PARAM);
@@ -78,7 +78,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 									"SI_ID='" + userId +"'", null);
 									
 			InfoObjects userInfoObjs = ti.GetInfoObjects(infoStore, userQuery);
-			InfoObject userInfoObj = (InfoObject)userInfoObjs[1];
+			InfoObject userInfoObj = userInfoObjs[1];
 			if (userInfoObjs.Count == 0) throw new Exception();
 			
 			ActionSequence actionSequence = null;
