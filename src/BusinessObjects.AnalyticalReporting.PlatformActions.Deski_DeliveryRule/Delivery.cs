@@ -429,8 +429,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_DeliveryRule
 		{
 			get
 			{
-				HttpRequest request = BasicPage.GetRequest;
-				return request.Params.Get( ActionHelper.APP_KIND_PARAM );
+				return BasicPage.GetRequest.Params.Get( ActionHelper.APP_KIND_PARAM );
 			}
 		}
 

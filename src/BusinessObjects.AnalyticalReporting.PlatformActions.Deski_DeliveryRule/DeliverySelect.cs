@@ -179,9 +179,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_DeliveryRule
 				m_treeItemsPerPage = Int32.Parse(userPrefInfo.Max_Page_Objects_Ure_Tree);
 				m_listItemsPerPage = Int32.Parse(userPrefInfo.Max_Page_Objects_Ure);
 			}
-			catch (Exception e)
+			catch (Exception)
 			{
-				string message = e.Message;
 				throw;
 			}
 		}
@@ -200,8 +199,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_DeliveryRule
 		{
 			get
 			{
-				HttpRequest request = Request;
-				return request[ActionHelper.APP_KIND_PARAM];
+				return Request[ActionHelper.APP_KIND_PARAM];
 			}
 		}
 		
@@ -251,7 +249,6 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_DeliveryRule
 		
 		private void UREPubSource_Error(object source, BusinessObjects.WebControls.Explorer.Events.ErrorEventArgs e)
 		{
-			int errorCode = 0;
 		}
 
 		///Decides which nodes can be selected

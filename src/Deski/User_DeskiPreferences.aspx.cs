@@ -130,8 +130,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 
 			String cmd = ActionHelper.GetParameter(Request, dsObj, "cmd");
 			
-			String viewModeParam = null;
-			viewModeParam = ActionHelper.GetParameter(Request, dsObj, "viewmode");
+			String viewModeParam = ActionHelper.GetParameter(Request, dsObj, "viewmode");
 			if (viewModeParam != null && !"".Equals(viewModeParam))
 				M_ViewMode = viewModeParam;				
 
