@@ -35,12 +35,12 @@ public class RenderingUtil {
 	}
 
 	public static String TableAddCell (String contents) {
-		System.Text.StringBuilder out_Renamed = new System.Text.StringBuilder();
-		out_Renamed.Append(CELL_START);
-		out_Renamed.Append(contents);
-		out_Renamed.Append(CELL_END);
+		System.Text.StringBuilder html = new System.Text.StringBuilder();
+		html.Append(CELL_START);
+		html.Append(contents);
+		html.Append(CELL_END);
 
-		return out_Renamed.ToString();
+		return html.ToString();
 	}
 
 	public static String RenderComboBox (IList options, String id, String initialSelection) {
@@ -48,31 +48,31 @@ public class RenderingUtil {
 	}
 
 	public static String RenderComboBox (IList options, String name, String initialSelection, String onChangeScript) {
-	    System.Text.StringBuilder out_Renamed = new System.Text.StringBuilder();
+	    System.Text.StringBuilder html = new System.Text.StringBuilder();
 
 		if ( options == null ) {
 			return "";
 		}
 
-		out_Renamed.Append("<SELECT class=\"UREComboBox\" id=\"" + name + "\" name=\"" + name + "\" onchange=\"" + onChangeScript + "\">\n");
+		html.Append("<SELECT class=\"UREComboBox\" id=\"" + name + "\" name=\"" + name + "\" onchange=\"" + onChangeScript + "\">\n");
 		
 		IEnumerator optIter = options.GetEnumerator();
 		while (optIter.MoveNext()) {
 			Object option = optIter.Current;
 			if ( option.ToString().Equals ( initialSelection ) ) {
-				out_Renamed.Append("<OPTION selected value=\"" + Encoder.EncodeHTML(option.ToString()) + "\">\n"
+				html.Append("<OPTION selected value=\"" + Encoder.EncodeHTML(option.ToString()) + "\">\n"
 							+ Encoder.EncodeHTML(option.ToString()) 
 							+ "\n</OPTION>\n");
 			} else {
-				out_Renamed.Append("<OPTION value=\"" + Encoder.EncodeHTML(option.ToString()) + "\">\n"
+				html.Append("<OPTION value=\"" + Encoder.EncodeHTML(option.ToString()) + "\">\n"
 							+ Encoder.EncodeHTML(option.ToString()) + 
 							"\n</OPTION>\n");
 			}
 		}
 
-		out_Renamed.Append(SELECT_END);
+		html.Append(SELECT_END);
 
-		return out_Renamed.ToString();
+		return html.ToString();
 	}
 
 	public static String RenderNormalText (String contents) {
