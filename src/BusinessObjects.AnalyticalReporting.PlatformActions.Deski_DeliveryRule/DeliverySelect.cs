@@ -147,33 +147,33 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_DeliveryRule
 				this.m_listColumns.Add(colInstances);
                     
 				this.m_rootNodes = new ArrayList();
-				RootNode rootNode1 = new RootNode(this.m_enterpriseSession.UserInfo.GetPersonalObjectId(CrystalDecisions.Enterprise.InfoStore.CeKind.FAVORITESF), CrystalDecisions.Enterprise.InfoStore.CeKind.FAVORITESF, this.rSet.GetString("common.folder.favorites"));
-				this.m_rootNodes.Add(rootNode1);				
-				rootNode1.SelectionController = new LocalSelectionController();            
-				rootNode1.ClearContainerKinds();            
-				rootNode1.AddContainerKind(CrystalDecisions.Enterprise.InfoStore.CeKind.FOLDER);
-				rootNode1.AddIncludeKind(CrystalDecisions.Enterprise.InfoStore.CeKind.FOLDER);
-				rootNode1.AddContainerKind(CrystalDecisions.Enterprise.InfoStore.CeKind.FAVORITESF);
-				rootNode1.AddIncludeKind(CrystalDecisions.Enterprise.InfoStore.CeKind.FAVORITESF);
-				rootNode1.AddIncludeKind(kindFullClient);
-				this.SetColumns(rootNode1);
+				RootNode favoritesNode = new RootNode(this.m_enterpriseSession.UserInfo.GetPersonalObjectId(CrystalDecisions.Enterprise.InfoStore.CeKind.FAVORITESF), CrystalDecisions.Enterprise.InfoStore.CeKind.FAVORITESF, this.rSet.GetString("common.folder.favorites"));
+				this.m_rootNodes.Add(favoritesNode);				
+				favoritesNode.SelectionController = new LocalSelectionController();            
+				favoritesNode.ClearContainerKinds();            
+				favoritesNode.AddContainerKind(CrystalDecisions.Enterprise.InfoStore.CeKind.FOLDER);
+				favoritesNode.AddIncludeKind(CrystalDecisions.Enterprise.InfoStore.CeKind.FOLDER);
+				favoritesNode.AddContainerKind(CrystalDecisions.Enterprise.InfoStore.CeKind.FAVORITESF);
+				favoritesNode.AddIncludeKind(CrystalDecisions.Enterprise.InfoStore.CeKind.FAVORITESF);
+				favoritesNode.AddIncludeKind(kindFullClient);
+				this.SetColumns(favoritesNode);
 
-				RootNode rootNode2= new RootNode(CrystalDecisions.Enterprise.InfoStore.CeSecurityID.Folder.ROOT);
-				this.m_rootNodes.Add(rootNode2);
-				rootNode2.Title = this.rSet.GetString("common.folder.public");
-				rootNode2.SelectionController = new LocalSelectionController();
-				rootNode2.ClearContainerKinds();
-				rootNode2.AddContainerKind(CrystalDecisions.Enterprise.InfoStore.CeKind.FOLDER);
-				rootNode2.AddIncludeKind(CrystalDecisions.Enterprise.InfoStore.CeKind.FOLDER);
-				rootNode2.AddIncludeKind(kindFullClient);
-				this.SetColumns(rootNode2);
+				RootNode publicFoldersNode= new RootNode(CrystalDecisions.Enterprise.InfoStore.CeSecurityID.Folder.ROOT);
+				this.m_rootNodes.Add(publicFoldersNode);
+				publicFoldersNode.Title = this.rSet.GetString("common.folder.public");
+				publicFoldersNode.SelectionController = new LocalSelectionController();
+				publicFoldersNode.ClearContainerKinds();
+				publicFoldersNode.AddContainerKind(CrystalDecisions.Enterprise.InfoStore.CeKind.FOLDER);
+				publicFoldersNode.AddIncludeKind(CrystalDecisions.Enterprise.InfoStore.CeKind.FOLDER);
+				publicFoldersNode.AddIncludeKind(kindFullClient);
+				this.SetColumns(publicFoldersNode);
                         
                      
-				ArrayList stb = new ArrayList();
+				ArrayList searchToolbar = new ArrayList();
 				Control searchCtrl = new SearchControl();
-				stb.Add(searchCtrl);
+				searchToolbar.Add(searchCtrl);
 				this.m_toolbar = new ArrayList();            
-				this.m_toolbar.Add(stb);
+				this.m_toolbar.Add(searchToolbar);
 
 				WebUtil.clientaction.UserPreferenceData userPrefInfo = UserPreference.GetUserPrefParameters(Request, ActionHelper.USER_PREF_PARAM);
 				m_treeItemsPerPage = Int32.Parse(userPrefInfo.Max_Page_Objects_Ure_Tree);
