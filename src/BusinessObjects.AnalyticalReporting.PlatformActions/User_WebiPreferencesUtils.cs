@@ -126,129 +126,129 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 
         public User_WebiPreferencesUtils(HttpRequest request, CrystalDecisions.Enterprise.InfoObject temp)
         {
-            string viewMode = null;
+            string value = null;
             // [WebI] View Mode (HTML | Java | ActiveX)
-            viewMode = ActionHelper.GetParameter(request, temp, "viewMode");
-            if ( viewMode != null && !"".Equals(viewMode))
-                M_ViewMode = viewMode;
+            value = ActionHelper.GetParameter(request, temp, "viewMode");
+            if ( value != null && !"".Equals(value))
+                M_ViewMode = value;
             // [WebI] Report Panel (DHTML | Java | ActiveX)
-            viewMode = ActionHelper.GetParameter(request, temp, "reportPanel");
-            if ( viewMode != null && !"".Equals(viewMode))
-                M_ReportPanel = viewMode;
+            value = ActionHelper.GetParameter(request, temp, "reportPanel");
+            if ( value != null && !"".Equals(value))
+                M_ReportPanel = value;
             // [WebI] Drill Session (New | Existing | Filter)
-            viewMode = ActionHelper.GetParameter(request, temp, "drillSession");
-            if ( viewMode != null && !"".Equals(viewMode))
-                M_DrillSession = viewMode;
+            value = ActionHelper.GetParameter(request, temp, "drillSession");
+            if ( value != null && !"".Equals(value))
+                M_DrillSession = value;
             // [WebI] Drill Session (on | off)
-            viewMode = ActionHelper.GetParameter(request, temp, "drillPrompt");
-            if ( viewMode != null && "on".Equals(viewMode))
+            value = ActionHelper.GetParameter(request, temp, "drillPrompt");
+            if ( value != null && "on".Equals(value))
                 M_DrillPrompt = true;
             else
                 M_DrillPrompt = false;
 
             //  [WebI] Drill Session Synchonization Filter (on | off)
-            viewMode = ActionHelper.GetParameter(request, temp, "drillSync");
-            if (viewMode != null && "on".Equals(viewMode))
+            value = ActionHelper.GetParameter(request, temp, "drillSync");
+            if (value != null && "on".Equals(value))
                 M_DrillSync = true;
             else
                 M_DrillSync = false;
 
             // [WebI] Hide drill bar toolbar
-            viewMode = ActionHelper.GetParameter(request, temp, "hideDrillBar");
-            if ( viewMode != null && "on".Equals(viewMode))
+            value = ActionHelper.GetParameter(request, temp, "hideDrillBar");
+            if ( value != null && "on".Equals(value))
                 M_HideDrillBar = true;
             else
                 M_HideDrillBar = false;
 
             // [WebI] Save as XLS Optimized
-            viewMode = ActionHelper.GetParameter(request, temp, "saveAsXLSOptimized");
-            if ( viewMode != null && !"".Equals(viewMode))
-                M_SaveAsXLSOptimized = viewMode;
+            value = ActionHelper.GetParameter(request, temp, "saveAsXLSOptimized");
+            if ( value != null && !"".Equals(value))
+                M_SaveAsXLSOptimized = value;
 
             // [WebI] Use UCL
-            viewMode = ActionHelper.GetParameter(request, temp, "useUCL");
-            if ( viewMode != null && !"".Equals(viewMode))
-                M_UseUCL = viewMode;
+            value = ActionHelper.GetParameter(request, temp, "useUCL");
+            if ( value != null && !"".Equals(value))
+                M_UseUCL = value;
 
             // [WebI] Content Language
-            viewMode = ActionHelper.GetParameter(request, temp, "contentLanguage");
-            if (viewMode != null)
-                M_ContentLanguage = viewMode;
+            value = ActionHelper.GetParameter(request, temp, "contentLanguage");
+            if (value != null)
+                M_ContentLanguage = value;
 
             // [WebI] Default Universe (Connection)
-            viewMode = ActionHelper.GetParameter(request, temp, "defaultunvConnection");
-            if (viewMode != null)
-                M_DefaultUnvConn = viewMode;
+            value = ActionHelper.GetParameter(request, temp, "defaultunvConnection");
+            if (value != null)
+                M_DefaultUnvConn = value;
 
             // [WebI] Default Universe (Name)
-            viewMode = ActionHelper.GetParameter(request, temp, "defaultunvName");
-            if (viewMode != null)
-                M_DefaultUnvName = viewMode;
+            value = ActionHelper.GetParameter(request, temp, "defaultunvName");
+            if (value != null)
+                M_DefaultUnvName = value;
         }
 
         // Called after pressing main preferences OK button
         public void updateMainContentFromParameters(HttpRequest request)
         {
-            string viewMode = null;
+            string value = null;
             // [WebI] View Mode (HTML | Java | ActiveX)
-            viewMode = request[ "viewMode"];
-            if ( viewMode != null && !"".Equals(viewMode))
-                M_ViewMode = viewMode;
+            value = request[ "viewMode"];
+            if ( value != null && !"".Equals(value))
+                M_ViewMode = value;
             // [WebI] Report Panel (DHTML | Java | ActiveX)
-            viewMode = request["reportPanel"];
-            if ( viewMode != null && !"".Equals(viewMode))
-                M_ReportPanel = viewMode;
+            value = request["reportPanel"];
+            if ( value != null && !"".Equals(value))
+                M_ReportPanel = value;
             // [WebI] Drill Session (New | Existing | Filter)
-            viewMode = request["drillSession"];
-            if ( viewMode != null && !"".Equals(viewMode))
-                M_DrillSession = viewMode;
+            value = request["drillSession"];
+            if ( value != null && !"".Equals(value))
+                M_DrillSession = value;
             // [WebI] Drill Session (on | off)
-            viewMode = request["drillPrompt"];
-            if ( viewMode != null && "on".Equals(viewMode))
+            value = request["drillPrompt"];
+            if ( value != null && "on".Equals(value))
                 M_DrillPrompt = true;
             else
                 M_DrillPrompt = false;
 
             //  [WebI] Drill Session Synchonization Filter (on | off)
-            viewMode = request["drillSync"];
-            if (viewMode != null && "on".Equals(viewMode))
+            value = request["drillSync"];
+            if (value != null && "on".Equals(value))
                 M_DrillSync = true;
             else
                 M_DrillSync = false;
 
             // [WebI] Hide drill bar toolbar
-            viewMode = request["hideDrillBar"];
-            if ( viewMode != null && "on".Equals(viewMode))
+            value = request["hideDrillBar"];
+            if ( value != null && "on".Equals(value))
                 M_HideDrillBar = true;
             else
                 M_HideDrillBar = false;
 
             // [WebI] Save as XLS Optimized
-            viewMode = request["saveAsXLSOptimized"];
-            if ( viewMode != null && !"".Equals(viewMode))
-                M_SaveAsXLSOptimized = viewMode;
+            value = request["saveAsXLSOptimized"];
+            if ( value != null && !"".Equals(value))
+                M_SaveAsXLSOptimized = value;
 
             // [WebI] Use UCL
-            viewMode = request["useUCL"];
-            if ( viewMode != null && !"".Equals(viewMode))
-                M_UseUCL = viewMode;
+            value = request["useUCL"];
+            if ( value != null && !"".Equals(value))
+                M_UseUCL = value;
 
             // [WebI] Content Language
-            viewMode = request["contentLanguage"];
-            if (viewMode != null)
-                M_ContentLanguage = viewMode;
+            value = request["contentLanguage"];
+            if (value != null)
+                M_ContentLanguage = value;
 
             // [WebI] Default Universe (Connection)
-            viewMode = request["defaultunvConnection"];
-            if (viewMode != null)
-                M_DefaultUnvConn = viewMode;
+            value = request["defaultunvConnection"];
+            if (value != null)
+                M_DefaultUnvConn = value;
             else
                 M_DefaultUnvConn = "";
 
             // [WebI] Default Universe (Name)
-            viewMode = request["defaultunvName"];
-            if (viewMode != null)
-                M_DefaultUnvName = viewMode;
+            value = request["defaultunvName"];
+            if (value != null)
+                M_DefaultUnvName = value;
             else
                 M_DefaultUnvName = "";
         }
@@ -256,17 +256,17 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
         // Called after pressing preferences in default universe popup window OK button
         public void updateDefaultUnvFromParameters(HttpRequest request)
         {
-            string viewMode;
+            string value;
 
             // [WebI] Default Universe (Connection)
-            viewMode = request["defaultunvConnection"];
-            if (viewMode != null)
-                M_DefaultUnvConn = viewMode;
+            value = request["defaultunvConnection"];
+            if (value != null)
+                M_DefaultUnvConn = value;
 
             // [WebI] Default Universe (Name)
-            viewMode = request["defaultunvName"];
-            if (viewMode != null)
-                M_DefaultUnvName = viewMode;
+            value = request["defaultunvName"];
+            if (value != null)
+                M_DefaultUnvName = value;
         }
         #endregion
     }
