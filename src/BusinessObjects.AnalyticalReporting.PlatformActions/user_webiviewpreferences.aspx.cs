@@ -330,14 +330,14 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 				prefForm.M_UseUCL = val;
 
 
-			string val2 = (string) map[PreferenceConstants.WEBI_DEFAULT_UNIVERSE];
+			string defaultUniverse = (string) map[PreferenceConstants.WEBI_DEFAULT_UNIVERSE];
 			string unvTitle = rSet.GetString("preferences.default.universe.none");
 
-			if ( val2!=null && !PreferenceConstants.WEBI_DEFAULT_UNIVERSE_DEFAULT.Equals(val2)  )
+			if ( defaultUniverse!=null && !PreferenceConstants.WEBI_DEFAULT_UNIVERSE_DEFAULT.Equals(defaultUniverse)  )
 			{
-				val2 = val2.Replace(':','=');
-                Tokenizer tokens = new Tokenizer(val2, ";");
-				string unvCuid = tokens.NextToken().Substring(val2.IndexOf( '=' ) + 1);
+				defaultUniverse = defaultUniverse.Replace(':','=');
+                Tokenizer tokens = new Tokenizer(defaultUniverse, ";");
+				string unvCuid = tokens.NextToken().Substring(defaultUniverse.IndexOf( '=' ) + 1);
 				ITraversalLogic traversal = TraversalLogic.GetInstance();
 				if (unvCuid.IndexOf('\'') < 0)
 				{
@@ -349,7 +349,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 					}
 				}
 			}
-			prefForm.M_DefaultUnvConn = val2;
+			prefForm.M_DefaultUnvConn = defaultUniverse;
 			prefForm.M_DefaultUnvName = unvTitle;
 		}
 		
