@@ -59,11 +59,11 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 				
 			DeltaStore dsObj = null;
 			
-			ITraversalLogic ti = TraversalLogic.GetInstance();
+			ITraversalLogic traversal = TraversalLogic.GetInstance();
 			InfoStore infoStore = getInfoStore(Request);
 			
 			int tmpObjId = int.Parse(Request[ActionHelper.TEMPOBJID_PARAM]);
-			InfoObjects infoObjs = ti.GetInfoObjects(infoStore, new int[] {tmpObjId}, Utility.TEMPOBJ_PROPS);
+			InfoObjects infoObjs = traversal.GetInfoObjects(infoStore, new int[] {tmpObjId}, Utility.TEMPOBJ_PROPS);
 			InfoObject tmpInfoObj = infoObjs.Count > 0 ? infoObjs[1] : null;
 			
 			int userId = 0;
@@ -77,7 +77,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 									"CI_APPOBJECTS, CI_SYSTEMOBJECTS, CI_INFOOBJECTS",
 									"SI_ID='" + userId +"'", null);
 									
-			InfoObjects userInfoObjs = ti.GetInfoObjects(infoStore, userQuery);
+			InfoObjects userInfoObjs = traversal.GetInfoObjects(infoStore, userQuery);
 			InfoObject userInfoObj = userInfoObjs[1];
 			if (userInfoObjs.Count == 0) throw new Exception();
 			
