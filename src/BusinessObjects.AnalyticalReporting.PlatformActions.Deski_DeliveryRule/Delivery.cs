@@ -286,7 +286,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_DeliveryRule
 				}
 				else
 				{
-                    docId = System.Convert.ToInt32(pub.GlobalDeliveryRuleDocID);
+                    docId = pub.GlobalDeliveryRuleDocID;
 				}
 				
 				//Populate the global report id and name and the global delivery rule expression.
