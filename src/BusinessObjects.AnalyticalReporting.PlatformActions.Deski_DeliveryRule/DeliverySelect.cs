@@ -26,7 +26,6 @@ using Ajax = BusinessObjects.Ajax;
 
 using System.Resources;
 using System.Globalization;
-using BusinessObjects.AnalyticalReporting.Shared;
 using BusinessObjects.Components.Explorer.Model;
 using BusinessObjects.Components.Explorer.Model.Impl.KindConfigMap;
 using BusinessObjects.Components.Explorer.Model.Impl;
@@ -34,7 +33,6 @@ using BusinessObjects.Components.Explorer.Util;
 using BusinessObjects.Components.Explorer.UI.ToolBar;
 using BusinessObjects.Components.Explorer.UI;
 using BusinessObjects.Components.Explorer.UI.Impl;
-using BusinessObjects.Enterprise.Desktop;
 
 namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_DeliveryRule
 {
