@@ -59,12 +59,12 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 				
 			DeltaStore dsObj = null;
 			
-			ITraversalLogic ti = TraversalLogic.GetInstance();
+			ITraversalLogic traversal = TraversalLogic.GetInstance();
 			InfoStore infoStore = getInfoStore(Request);
 			
 			int tmpObjId = int.Parse(Request[ActionHelper.TEMPOBJID_PARAM]);
-			InfoObjects infoObjs = ti.GetInfoObjects(infoStore, new int[] {tmpObjId}, Utility.TEMPOBJ_PROPS);
-			InfoObject tmpInfoObj = infoObjs.Count > 0 ? (InfoObject)infoObjs[1] : null;
+			InfoObjects infoObjs = traversal.GetInfoObjects(infoStore, new int[] {tmpObjId}, Utility.TEMPOBJ_PROPS);
+			InfoObject tmpInfoObj = infoObjs.Count > 0 ? infoObjs[1] : null;
 			
 			int userId = 0;
 			String userIdStr = ActionHelper.GetParameter(Request, tmpInfoObj, ActionHelper.OBJID_PARAM);
@@ -77,8 +77,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 									"CI_APPOBJECTS, CI_SYSTEMOBJECTS, CI_INFOOBJECTS",
 									"SI_ID='" + userId +"'", null);
 									
-			InfoObjects userInfoObjs = ti.GetInfoObjects(infoStore, userQuery);
-			InfoObject userInfoObj = (InfoObject)userInfoObjs[1];
+			InfoObjects userInfoObjs = traversal.GetInfoObjects(infoStore, userQuery);
+			InfoObject userInfoObj = userInfoObjs[1];
 			if (userInfoObjs.Count == 0) throw new Exception();
 			
 			ActionSequence actionSequence = null;
@@ -130,8 +130,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions
 
 			String cmd = ActionHelper.GetParameter(Request, dsObj, "cmd");
 			
-			String viewModeParam = null;
-			viewModeParam = ActionHelper.GetParameter(Request, dsObj, "viewmode");
+			String viewModeParam = ActionHelper.GetParameter(Request, dsObj, "viewmode");
 			if (viewModeParam != null && !"".Equals(viewModeParam))
 				M_ViewMode = viewModeParam;				
 

@@ -286,7 +286,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_DeliveryRule
 				}
 				else
 				{
-                    docId = System.Convert.ToInt32(pub.GlobalDeliveryRuleDocID);
+                    docId = pub.GlobalDeliveryRuleDocID;
 				}
 				
 				//Populate the global report id and name and the global delivery rule expression.
@@ -335,7 +335,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_DeliveryRule
 					}
 					if (hasDeliveryRule)
 						delRule = docOptions["SI_DELIVERY_RULE_EXPRESSION"].Value.ToString();
-					DocFormulaWrapper docFormulaWrap = new DocFormulaWrapper((int)reportId, reportName, delRule);
+					DocFormulaWrapper docFormulaWrap = new DocFormulaWrapper(reportId, reportName, delRule);
 					
 					m_scheduledReports.Add(repWrap);
 					m_docFormulas.Add(docFormulaWrap);
@@ -429,8 +429,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Deski_DeliveryRule
 		{
 			get
 			{
-				HttpRequest request = BasicPage.GetRequest;
-				return request.Params.Get( ActionHelper.APP_KIND_PARAM );
+				return BasicPage.GetRequest.Params.Get( ActionHelper.APP_KIND_PARAM );
 			}
 		}
 
