@@ -181,18 +181,18 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 				else
 				{
 					sb.Append('%');
-					int num2 = 1;
+					int width = 1;
 					if (c > 255)
 					{
-						num2 = 3;
+						width = 3;
 						sb.Append('u');
 					}
-					for (int shift = num2; shift >= 0; shift--)
+					for (int shift = width; shift >= 0; shift--)
 					{
-						int num3 = ((c & (15 << (shift * 4))) >> (shift * 4)) + 0x30;
-						if (num3 > 57)
-							num3 += 7;
-						sb.Append((char)num3);
+						int digit = ((c & (15 << (shift * 4))) >> (shift * 4)) + 0x30;
+						if (digit > 57)
+							digit += 7;
+						sb.Append((char)digit);
 					}
 				}
 			}
@@ -236,18 +236,18 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 				else
 				{
 					sb.Append('%');
-					int num2 = 1;
+					int width = 1;
 					if (c > 255)
 					{
-						num2 = 3;
+						width = 3;
 						sb.Append('u');
 					}
-					for (int shift = num2; shift >= 0; shift--)
+					for (int shift = width; shift >= 0; shift--)
 					{
-						int num3 = ((c & (15 << (shift * 4))) >> (shift * 4)) + 0x30;
-						if (num3 > 57)
-							num3 += 7;
-						sb.Append((char)num3);
+						int digit = ((c & (15 << (shift * 4))) >> (shift * 4)) + 0x30;
+						if (digit > 57)
+							digit += 7;
+						sb.Append((char)digit);
 					}
 				}
 			}
