@@ -17,20 +17,20 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 		{
 			dontNeedEncoding = new BitArray(256);
 			// a-z
-			for (int i = (int) 'a'; i <= (int) 'z'; i++)
+			for (int i = 'a'; i <= 'z'; i++)
 				dontNeedEncoding.Set(i, true);
 			// A-Z
-			for (int i = (int) 'A'; i <= (int) 'Z'; i++)
+			for (int i = 'A'; i <= 'Z'; i++)
 				dontNeedEncoding.Set(i, true);
 			// 0-9
-			for (int i = (int) '0'; i <= (int) '9'; i++)
+			for (int i = '0'; i <= '9'; i++)
 				dontNeedEncoding.Set(i, true);
-			dontNeedEncoding.Set((int) ' ', true); /* encoding a space to a + is done
+			dontNeedEncoding.Set(' ', true); /* encoding a space to a + is done
 					 * in the encode() method */
-			dontNeedEncoding.Set((int) '-', true);
-			dontNeedEncoding.Set((int) '_', true);
-			dontNeedEncoding.Set((int) '.', true);
-			dontNeedEncoding.Set((int) '*', true);
+			dontNeedEncoding.Set('-', true);
+			dontNeedEncoding.Set('_', true);
+			dontNeedEncoding.Set('.', true);
+			dontNeedEncoding.Set('*', true);
 		}
 
 		/// <summary>
@@ -212,7 +212,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 					}
 					for (int j = width; j >= 0; j--) 
 					{
-						int val =( 0xF & (int) (c >> (j * 4)) );
+						int val =( 0xF & (c >> (j * 4)) );
 						if (val > 9)
 							val += 0x07; // to support 'A' to 'Z'
 							val += 0x30; // to support '0'

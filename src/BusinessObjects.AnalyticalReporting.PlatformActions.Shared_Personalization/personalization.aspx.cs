@@ -646,8 +646,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 		
 		private void HandleAddField(HttpRequest request)
 		{
-			string docIdString = (string) request.Params.Get("addFilterFieldDocId");
-			string newFieldName = (string) request.Params.Get("addFilterFieldNewFieldName");
+			string docIdString = request.Params.Get("addFilterFieldDocId");
+			string newFieldName = request.Params.Get("addFilterFieldNewFieldName");
 			
 			if (docIdString != null && newFieldName != null)
 			{
@@ -665,8 +665,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 		
 		private void HandleAddGlobalProfile(HttpRequest request)
 		{
-			string docIdString = (string) request.Params.Get("addGlobalTargetDocId");
-			string newProfileName = (string) request.Params.Get("addGlobalTargetNewName");
+			string docIdString = request.Params.Get("addGlobalTargetDocId");
+			string newProfileName = request.Params.Get("addGlobalTargetNewName");
 			
 			if (docIdString == null || newProfileName == null) {
 				return;
@@ -682,9 +682,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 		
 		private void HandleChangeGlobalProfile(HttpRequest request)
 		{
-			string docIdString = (string) request.Params.Get("changeGlobalTargetDocId");
-			string oldProfileName = (string) request.Params.Get("changeGlobalTargetOldName");
-			string newProfileName = (string) request.Params.Get("changeGlobalTargetNewName");
+			string docIdString = request.Params.Get("changeGlobalTargetDocId");
+			string oldProfileName = request.Params.Get("changeGlobalTargetOldName");
+			string newProfileName = request.Params.Get("changeGlobalTargetNewName");
 			if (docIdString == null || newProfileName == null || oldProfileName == null) {
 				return;
 			}
@@ -700,9 +700,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 		
 		private void HandleChangeField(HttpRequest request)
 		{
-			string docIdString = (string) request.Params.Get("changeFilterFieldDocId");
-			string oldFieldName = (string) request.Params.Get("changeFilterFieldOldFieldName");
-			string newFieldName = (string) request.Params.Get("changeFilterFieldNewFieldName");
+			string docIdString = request.Params.Get("changeFilterFieldDocId");
+			string oldFieldName = request.Params.Get("changeFilterFieldOldFieldName");
+			string newFieldName = request.Params.Get("changeFilterFieldNewFieldName");
 			
 			if (docIdString == null || newFieldName == null || oldFieldName == null) {
 				return;
@@ -794,13 +794,13 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 			string entComboId = EnterpriseRecipientMappingColumn.GetComboId(tableKind, reportId, fieldOrder);
 			string dynComboId = DynamicRecipientMappingColumn.GetComboId(tableKind, reportId, fieldOrder);
 			
-			string dynMapping = (string) request.Params.Get(dynComboId);
+			string dynMapping = request.Params.Get(dynComboId);
 			if (dynMapping != null) 
 			{
 				field.SetCurrentDynamicRecipientMapping(dynMapping);
 			}
 			
-			string entMapping = (string) request.Params.Get(entComboId);
+			string entMapping = request.Params.Get(entComboId);
 			if (entMapping != null) 
 			{
 			    field.SetCurrentEnterpriseRecipientMapping(entMapping);

@@ -344,7 +344,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 
 		        for(int i=1;i<=enterpriseProfiles.Count;i++)
 				{
-					CrystalDecisions.Enterprise.InfoObject enterpriseProfile = (CrystalDecisions.Enterprise.InfoObject)enterpriseProfiles[i];
+					CrystalDecisions.Enterprise.InfoObject enterpriseProfile = enterpriseProfiles[i];
 
 					int iNum = enterpriseProfile.ID;
 
@@ -1124,7 +1124,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 					if ( enterpriseProfileIndex > 0 )
 					{
 						if(availMappingForVar == null)
-							availMappingForVar = (PubDocumentVariableMapping) enterpriseProfileMappings.Add();
+							availMappingForVar = enterpriseProfileMappings.Add();
 
 						availMappingForVar.ProfileID = enterpriseProfileIndex;
 				
@@ -1278,7 +1278,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 
 			if ( profileMapping == null )
 			{
-				profileMapping = (DynamicRecipientPerDocProfileMapping)dynamicMappings.Add();
+				profileMapping = dynamicMappings.Add();
 
 				profileMapping.SourceDocumentID = reportID;
 			}
