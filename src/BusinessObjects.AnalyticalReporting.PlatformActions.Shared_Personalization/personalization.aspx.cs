@@ -632,8 +632,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 		{
 			try
 			{
-				HttpRequest r = GetRequest;
-				UpdateInfoObject(r);
+				UpdateInfoObject(GetRequest);
 			}
 			catch (Exception e)
 			{
@@ -1110,8 +1109,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 			    return nextIndex;
             else
             {
-			    int available = varMappings.Count;
-			    return available + 1;
+			    return varMappings.Count + 1;
             }
         }
 

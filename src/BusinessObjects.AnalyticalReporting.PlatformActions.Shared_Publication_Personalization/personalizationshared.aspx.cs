@@ -453,8 +453,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 				
 				report.CloseDocument();
 				
-				PublicationReport pubReport = new PublicationReport(infoObjectId, globalTargets, reportFields);
-				return pubReport;
+				return new PublicationReport(infoObjectId, globalTargets, reportFields);
 			}
 			catch (ClientActionException e)
 			{
@@ -559,9 +558,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 
 				string dynMapping = GetCurrentDynamicRecipientMapping( reportID, dpObjectID );
 			
-				ReportField field = new ReportField( displayName, unvCuid, dsObjectID, dpObjectID, entMappingChoices, entMapping, dynMappingChoices, dynMapping );
-			
-				return field;
+				return new ReportField( displayName, unvCuid, dsObjectID, dpObjectID, entMappingChoices, entMapping, dynMappingChoices, dynMapping );
 			}
 			catch(clientaction.ClientActionException e)
 			{
@@ -790,9 +787,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 		{
 			try
 			{
-				HttpRequest request = GetRequest;
-				
-				UpdateInfoObject( request );
+				UpdateInfoObject( GetRequest );
 			}
 			catch (Exception e)
 			{
@@ -1253,11 +1248,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 			
 			if ( profileTarget == null )
 			{
-				PublicationDocumentProfileTarget pdProfileTarget = targets.Add(reportID);
+				profileTarget = targets.Add(reportID);
 
-				pdProfileTarget.DocumentID = reportID;
-
-				profileTarget = pdProfileTarget;
+				profileTarget.DocumentID = reportID;
 			}
 
 			return profileTarget;
@@ -1311,9 +1304,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 			else
 			{
 				// Create a new one
-				int defaultCount = varMappings.Count;
-
-				return defaultCount + 1;
+				return varMappings.Count + 1;
 			}	
 		}
 

@@ -25,10 +25,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 		/// <returns>a IList, containing the String field names.</returns>
 		public IList GetVisibleFields ( int docId )
 		{
-			string strDocId = docId.ToString();
-
-			if ( filterTableState.ContainsKey ( int.Parse( strDocId ) ) )
-				return ( IList ) filterTableState[int.Parse (strDocId) ];
+			if ( filterTableState.ContainsKey ( docId ) )
+				return ( IList ) filterTableState[docId];
 
 			return SupportClassCELIB.CollectionsManager.EMPTY_LIST;
 		}
