@@ -507,9 +507,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 			{
 				targets.Add(defaultString);
 
-				foreach (String payload in  globalProfiles.Values)
+				foreach (String profileName in  globalProfiles.Values)
 				{
-						targets.Add(payload);
+						targets.Add(profileName);
 				}
 			}
 			catch (Exception e)
@@ -829,9 +829,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 					string profileName = GetProfileName(pubObj, profileID);
  					string currentEntFieldMapping = GetCurrentEnterpriseRecipientMapping(reportID, varName);
 					string currentDynFieldMapping = GetCurrentDynamicRecipientMapping(reportID, varName);
-					ReportField fe =   new ReportField(varName, null, null, null, entMappingChoicesForFilter, currentEntFieldMapping, dynMappingChoices, currentDynFieldMapping);
-					fe.SetCurrentEnterpriseRecipientMapping(profileName);
-					fields.Add(fe);
+					ReportField reportField =   new ReportField(varName, null, null, null, entMappingChoicesForFilter, currentEntFieldMapping, dynMappingChoices, currentDynFieldMapping);
+					reportField.SetCurrentEnterpriseRecipientMapping(profileName);
+					fields.Add(reportField);
 				}
 			}
 			
@@ -854,8 +854,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 				if (!exists && varName != null && !varName.Equals(""))
 				{
 					string currentDynFieldMapping = GetCurrentDynamicRecipientMapping(reportID, varName);
-					ReportField fe =   new ReportField(varName, null, null, null, entMappingChoicesForFilter, "", dynMappingChoices, currentDynFieldMapping);
-					fields.Add(fe);
+					ReportField reportField =   new ReportField(varName, null, null, null, entMappingChoicesForFilter, "", dynMappingChoices, currentDynFieldMapping);
+					fields.Add(reportField);
 				}
 			}
 		}
@@ -904,10 +904,10 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 
                 // Static profile targets
                 //////// Add new profiles targets
-				IEnumerator iter2 = rpt.DocGlobalTargets.GetSelected().GetEnumerator();
-				while (iter2.MoveNext())
+				IEnumerator targetIter = rpt.DocGlobalTargets.GetSelected().GetEnumerator();
+				while (targetIter.MoveNext())
 				{
-					string selected = (string) iter2.Current;
+					string selected = (string) targetIter.Current;
 
 					int profileID = GetProfileID(pubObj, selected);
 					if ( profileID != 0 ) {
@@ -917,10 +917,10 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 				}
 				
                 //////// Add (or remove) per job field maps.
-				IEnumerator iter3 = rpt.ReportFields.GetEnumerator();
-				while (iter3.MoveNext())
+				IEnumerator fieldIter = rpt.ReportFields.GetEnumerator();
+				while (fieldIter.MoveNext())
 				{
-					ReportField field = (ReportField) iter3.Current;
+					ReportField field = (ReportField) fieldIter.Current;
 					
 					string varName = field.Name;
 					string parentID = field.DpObjectID;
@@ -1183,11 +1183,11 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 			if (!(req is HttpRequest))
 				return resourceId;
 			
-			object b = System.Web.HttpContext.Current.Session["personBean"];
-			if (!(b is PersonalizationBean))
+			object bean = System.Web.HttpContext.Current.Session["personBean"];
+			if (!(bean is PersonalizationBean))
 				return resourceId;
 			
-			return ((PersonalizationBean) b).GetResourceString(resourceId);
+			return ((PersonalizationBean) bean).GetResourceString(resourceId);
 		}
 		
 		public static new string GetString(string resourceId, CultureInfo locale)
@@ -1198,11 +1198,11 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 			object req = System.Web.HttpContext.Current.Request;
 			if (!(req is HttpRequest))
 				return resourceId;
-			object b = System.Web.HttpContext.Current.Session["personBean"];
-			if (!(b is PersonalizationBean))
+			object bean = System.Web.HttpContext.Current.Session["personBean"];
+			if (!(bean is PersonalizationBean))
 				return resourceId;
 			
-			return ((PersonalizationBean) b).GetResourceString(resourceId);
+			return ((PersonalizationBean) bean).GetResourceString(resourceId);
 		}
 		
 		public string HelpUrl
