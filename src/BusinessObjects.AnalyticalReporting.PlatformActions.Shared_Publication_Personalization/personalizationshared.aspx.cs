@@ -346,10 +346,10 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 				{
 					CrystalDecisions.Enterprise.InfoObject enterpriseProfile = enterpriseProfiles[i];
 
-					int iNum = enterpriseProfile.ID;
+					int profileId = enterpriseProfile.ID;
 
 					string enterpriseProfileName = enterpriseProfile.Title;
-					globalProfiles.Add(iNum, enterpriseProfileName);
+					globalProfiles.Add(profileId, enterpriseProfileName);
 				}			
 			}
 			catch(BusinessObjects.Enterprise.Exception.SDKException e)
@@ -577,7 +577,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 		
 		private DocumentGlobalTargets CreateDocumentGlobalTargets( Publication pubObj, int documentID )
 		{
-			DocumentGlobalTargets doTargets = new DocumentGlobalTargets(globalProfiles);
+			DocumentGlobalTargets docGlobalTargets = new DocumentGlobalTargets(globalProfiles);
 
 			try
 			{
@@ -631,7 +631,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 							break;
 						}
 
-						doTargets.Select(profileName);
+						docGlobalTargets.Select(profileName);
 					}				
 				}
 			}
@@ -640,7 +640,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 				BasicPage.CreateErrorMessage(sdke.Message);
 			}
 
-			return doTargets;
+			return docGlobalTargets;
 		}
 
 		protected IList CreateEnterpriseRecipientMapping( Publication pubObj, string defaultString )
@@ -725,7 +725,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 
 		protected int GetDynamicRecipientProviderColumnIndex( Publication pubObj, string columnName )
 		{
-			int stringIndex = -1;
+			int columnIndex = -1;
 
 			try
 			{
@@ -737,7 +737,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 				{
 					if ( columnName.ToLower().Equals( dpc.ProviderColumnName ) || columnName.Equals( dpc.ProviderColumnName ) )
 					{	
-						stringIndex = dpc.Index;
+						columnIndex = dpc.Index;
 						break;
 					}
 				}
@@ -750,7 +750,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 					BasicPage.CreateErrorMessage(e.Message);
 			}
 
-			return stringIndex;
+			return columnIndex;
 		}
 		
 		protected string GetDynamicRecipientProviderColumnName( Publication pubObj, int columnIndex )
