@@ -34,7 +34,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 
 			// create the necessary columns
 			IList rootNodes = RootNodes;
-			ColumnList m_listColumns = ListColumns;
+			ColumnList listColumns = ListColumns;
 
 
 			ColumnInfo fieldNameColInfo = new ColumnInfo ();
@@ -65,9 +65,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 				rn.ListColumns.Add ( dynamicRecipientMappingColumn );
 			}
 
-			m_listColumns.Add ( fieldNameColumn );
-			m_listColumns.Add ( enterpriseRecipientMappingColumn );
-			m_listColumns.Add ( dynamicRecipientMappingColumn );
+			listColumns.Add ( fieldNameColumn );
+			listColumns.Add ( enterpriseRecipientMappingColumn );
+			listColumns.Add ( dynamicRecipientMappingColumn );
 		}
 	}
 }

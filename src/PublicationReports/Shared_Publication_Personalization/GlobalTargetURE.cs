@@ -33,7 +33,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 
 			// create the necessary columns
 			IList rootNodes = RootNodes;
-			ColumnList m_listColumns = ListColumns;
+			ColumnList listColumns = ListColumns;
 
 			GlobalTargetColumn globalTargetColumn = GlobalTargetColumn.CreateGlobalTargetColumn ( publicationReports, prLocale );
 
@@ -43,7 +43,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 				rn.ListColumns.Add ( globalTargetColumn );
 			}
 
-			m_listColumns.Add ( globalTargetColumn );
+			listColumns.Add ( globalTargetColumn );
 		}
 	}
 }
