@@ -77,9 +77,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
             String promptText = personalization.GetString ("personalization.add", locale);
             toRender.Insert(0, promptText);
             String id    = "addGlobalTargetComboBoxR" + docId;
-            String op     = "addGlobalTarget (" + docId + ", document.getElementById ('" + id + "').value)";
+            String onChangeAction = "addGlobalTarget (" + docId + ", document.getElementById ('" + id + "').value)";
             
-            return RenderingUtil.RenderComboBox(toRender, id, promptText, op);
+            return RenderingUtil.RenderComboBox(toRender, id, promptText, onChangeAction);
         }
 
         private string RenderExistingFilterCombo(String fieldName, IList availableFields,  int docId)
@@ -89,9 +89,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
             toRender.Add(personalization.GetString ("personalization.remove", locale));
 
             String id    = "changeGlobalTargetComboBoxR" + docId + "F" + Encoder.EncodeHTML(fieldName);
-            String op     =  "changeGlobalTarget ("  + docId + ", '" + Encoder.EncodeJS(fieldName) + "', document.getElementById ('" +  Encoder.EncodeJS(id) + "').value)";
+            String onChangeAction =  "changeGlobalTarget ("  + docId + ", '" + Encoder.EncodeJS(fieldName) + "', document.getElementById ('" +  Encoder.EncodeJS(id) + "').value)";
             
-            return RenderingUtil.RenderComboBox(toRender, id, fieldName, op);
+            return RenderingUtil.RenderComboBox(toRender, id, fieldName, onChangeAction);
         }
 	}
 }
