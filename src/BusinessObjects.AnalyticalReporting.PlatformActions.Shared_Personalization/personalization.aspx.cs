@@ -1170,7 +1170,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 			return globalTargetURE;
 		}
 
-        public FilterRecipientMappingURE getFilterRecipientMappingURE()
+        public FilterRecipientMappingURE GetFilterRecipientMappingURE()
 		{
 			return filterRecipientMappingURE;
 		}

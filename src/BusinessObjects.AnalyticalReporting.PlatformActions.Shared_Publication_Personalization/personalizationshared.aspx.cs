@@ -1375,7 +1375,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 			return globalTargetURE;
 		}
 		
-		public FilterRecipientMappingURE getFilterRecipientMappingURE()
+		public FilterRecipientMappingURE GetFilterRecipientMappingURE()
 		{
 			return filterRecipientMappingURE;
 		}
