@@ -16,7 +16,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 	{
 	    private bool IsFormSubmit(HttpRequest request)
 	    {
-            return "true".ToLower().Equals(request.Params.Get("isFormSubmit"));
+            return "true".Equals(request.Params.Get("isFormSubmit"));
 	    }
 	}
 }

@@ -5,7 +5,7 @@ using BusinessObjects.Enterprise.WebUtil.components.clientaction;
 namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personalization {
 	public class PersonalizationBean : ClientActionPage	{
 		private bool IsFormSubmit(HttpRequest request) {
-			return "true".ToLower().Equals(request.Params.Get("isFormSubmit"));
+			return "true".Equals(request.Params.Get("isFormSubmit"));
 		}
 	}
 }
