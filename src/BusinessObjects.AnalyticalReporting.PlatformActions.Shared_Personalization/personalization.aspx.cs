@@ -507,9 +507,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 			{
 				targets.Add(defaultString);
 
-				foreach (String payload in  globalProfiles.Values)
+				foreach (String profileName in  globalProfiles.Values)
 				{
-						targets.Add(payload);
+						targets.Add(profileName);
 				}
 			}
 			catch (Exception e)
@@ -632,8 +632,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 		{
 			try
 			{
-				HttpRequest r = GetRequest;
-				UpdateInfoObject(r);
+				UpdateInfoObject(GetRequest);
 			}
 			catch (Exception e)
 			{
@@ -646,8 +645,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 		
 		private void HandleAddField(HttpRequest request)
 		{
-			string docIdString = (string) request.Params.Get("addFilterFieldDocId");
-			string newFieldName = (string) request.Params.Get("addFilterFieldNewFieldName");
+			string docIdString = request.Params.Get("addFilterFieldDocId");
+			string newFieldName = request.Params.Get("addFilterFieldNewFieldName");
 			
 			if (docIdString != null && newFieldName != null)
 			{
@@ -665,8 +664,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 		
 		private void HandleAddGlobalProfile(HttpRequest request)
 		{
-			string docIdString = (string) request.Params.Get("addGlobalTargetDocId");
-			string newProfileName = (string) request.Params.Get("addGlobalTargetNewName");
+			string docIdString = request.Params.Get("addGlobalTargetDocId");
+			string newProfileName = request.Params.Get("addGlobalTargetNewName");
 			
 			if (docIdString == null || newProfileName == null) {
 				return;
@@ -682,9 +681,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 		
 		private void HandleChangeGlobalProfile(HttpRequest request)
 		{
-			string docIdString = (string) request.Params.Get("changeGlobalTargetDocId");
-			string oldProfileName = (string) request.Params.Get("changeGlobalTargetOldName");
-			string newProfileName = (string) request.Params.Get("changeGlobalTargetNewName");
+			string docIdString = request.Params.Get("changeGlobalTargetDocId");
+			string oldProfileName = request.Params.Get("changeGlobalTargetOldName");
+			string newProfileName = request.Params.Get("changeGlobalTargetNewName");
 			if (docIdString == null || newProfileName == null || oldProfileName == null) {
 				return;
 			}
@@ -700,9 +699,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 		
 		private void HandleChangeField(HttpRequest request)
 		{
-			string docIdString = (string) request.Params.Get("changeFilterFieldDocId");
-			string oldFieldName = (string) request.Params.Get("changeFilterFieldOldFieldName");
-			string newFieldName = (string) request.Params.Get("changeFilterFieldNewFieldName");
+			string docIdString = request.Params.Get("changeFilterFieldDocId");
+			string oldFieldName = request.Params.Get("changeFilterFieldOldFieldName");
+			string newFieldName = request.Params.Get("changeFilterFieldNewFieldName");
 			
 			if (docIdString == null || newFieldName == null || oldFieldName == null) {
 				return;
@@ -794,13 +793,13 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 			string entComboId = EnterpriseRecipientMappingColumn.GetComboId(tableKind, reportId, fieldOrder);
 			string dynComboId = DynamicRecipientMappingColumn.GetComboId(tableKind, reportId, fieldOrder);
 			
-			string dynMapping = (string) request.Params.Get(dynComboId);
+			string dynMapping = request.Params.Get(dynComboId);
 			if (dynMapping != null) 
 			{
 				field.SetCurrentDynamicRecipientMapping(dynMapping);
 			}
 			
-			string entMapping = (string) request.Params.Get(entComboId);
+			string entMapping = request.Params.Get(entComboId);
 			if (entMapping != null) 
 			{
 			    field.SetCurrentEnterpriseRecipientMapping(entMapping);
@@ -830,9 +829,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 					string profileName = GetProfileName(pubObj, profileID);
  					string currentEntFieldMapping = GetCurrentEnterpriseRecipientMapping(reportID, varName);
 					string currentDynFieldMapping = GetCurrentDynamicRecipientMapping(reportID, varName);
-					ReportField fe =   new ReportField(varName, null, null, null, entMappingChoicesForFilter, currentEntFieldMapping, dynMappingChoices, currentDynFieldMapping);
-					fe.SetCurrentEnterpriseRecipientMapping(profileName);
-					fields.Add(fe);
+					ReportField reportField =   new ReportField(varName, null, null, null, entMappingChoicesForFilter, currentEntFieldMapping, dynMappingChoices, currentDynFieldMapping);
+					reportField.SetCurrentEnterpriseRecipientMapping(profileName);
+					fields.Add(reportField);
 				}
 			}
 			
@@ -855,8 +854,8 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 				if (!exists && varName != null && !varName.Equals(""))
 				{
 					string currentDynFieldMapping = GetCurrentDynamicRecipientMapping(reportID, varName);
-					ReportField fe =   new ReportField(varName, null, null, null, entMappingChoicesForFilter, "", dynMappingChoices, currentDynFieldMapping);
-					fields.Add(fe);
+					ReportField reportField =   new ReportField(varName, null, null, null, entMappingChoicesForFilter, "", dynMappingChoices, currentDynFieldMapping);
+					fields.Add(reportField);
 				}
 			}
 		}
@@ -905,10 +904,10 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 
                 // Static profile targets
                 //////// Add new profiles targets
-				IEnumerator iter2 = rpt.DocGlobalTargets.GetSelected().GetEnumerator();
-				while (iter2.MoveNext())
+				IEnumerator targetIter = rpt.DocGlobalTargets.GetSelected().GetEnumerator();
+				while (targetIter.MoveNext())
 				{
-					string selected = (string) iter2.Current;
+					string selected = (string) targetIter.Current;
 
 					int profileID = GetProfileID(pubObj, selected);
 					if ( profileID != 0 ) {
@@ -918,10 +917,10 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 				}
 				
                 //////// Add (or remove) per job field maps.
-				IEnumerator iter3 = rpt.ReportFields.GetEnumerator();
-				while (iter3.MoveNext())
+				IEnumerator fieldIter = rpt.ReportFields.GetEnumerator();
+				while (fieldIter.MoveNext())
 				{
-					ReportField field = (ReportField) iter3.Current;
+					ReportField field = (ReportField) fieldIter.Current;
 					
 					string varName = field.Name;
 					string parentID = field.DpObjectID;
@@ -1110,8 +1109,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 			    return nextIndex;
             else
             {
-			    int available = varMappings.Count;
-			    return available + 1;
+			    return varMappings.Count + 1;
             }
         }
 
@@ -1172,7 +1170,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 			return globalTargetURE;
 		}
 
-        public FilterRecipientMappingURE getFilterRecipientMappingURE()
+        public FilterRecipientMappingURE GetFilterRecipientMappingURE()
 		{
 			return filterRecipientMappingURE;
 		}
@@ -1185,11 +1183,11 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 			if (!(req is HttpRequest))
 				return resourceId;
 			
-			object b = System.Web.HttpContext.Current.Session["personBean"];
-			if (!(b is PersonalizationBean))
+			object bean = System.Web.HttpContext.Current.Session["personBean"];
+			if (!(bean is PersonalizationBean))
 				return resourceId;
 			
-			return ((PersonalizationBean) b).GetResourceString(resourceId);
+			return ((PersonalizationBean) bean).GetResourceString(resourceId);
 		}
 		
 		public static new string GetString(string resourceId, CultureInfo locale)
@@ -1200,11 +1198,11 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Personaliza
 			object req = System.Web.HttpContext.Current.Request;
 			if (!(req is HttpRequest))
 				return resourceId;
-			object b = System.Web.HttpContext.Current.Session["personBean"];
-			if (!(b is PersonalizationBean))
+			object bean = System.Web.HttpContext.Current.Session["personBean"];
+			if (!(bean is PersonalizationBean))
 				return resourceId;
 			
-			return ((PersonalizationBean) b).GetResourceString(resourceId);
+			return ((PersonalizationBean) bean).GetResourceString(resourceId);
 		}
 		
 		public string HelpUrl

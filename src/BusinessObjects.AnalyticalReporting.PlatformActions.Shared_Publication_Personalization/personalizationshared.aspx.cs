@@ -344,12 +344,12 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 
 		        for(int i=1;i<=enterpriseProfiles.Count;i++)
 				{
-					CrystalDecisions.Enterprise.InfoObject enterpriseProfile = (CrystalDecisions.Enterprise.InfoObject)enterpriseProfiles[i];
+					CrystalDecisions.Enterprise.InfoObject enterpriseProfile = enterpriseProfiles[i];
 
-					int iNum = enterpriseProfile.ID;
+					int profileId = enterpriseProfile.ID;
 
 					string enterpriseProfileName = enterpriseProfile.Title;
-					globalProfiles.Add(iNum, enterpriseProfileName);
+					globalProfiles.Add(profileId, enterpriseProfileName);
 				}			
 			}
 			catch(BusinessObjects.Enterprise.Exception.SDKException e)
@@ -453,8 +453,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 				
 				report.CloseDocument();
 				
-				PublicationReport pubReport = new PublicationReport(infoObjectId, globalTargets, reportFields);
-				return pubReport;
+				return new PublicationReport(infoObjectId, globalTargets, reportFields);
 			}
 			catch (ClientActionException e)
 			{
@@ -559,9 +558,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 
 				string dynMapping = GetCurrentDynamicRecipientMapping( reportID, dpObjectID );
 			
-				ReportField field = new ReportField( displayName, unvCuid, dsObjectID, dpObjectID, entMappingChoices, entMapping, dynMappingChoices, dynMapping );
-			
-				return field;
+				return new ReportField( displayName, unvCuid, dsObjectID, dpObjectID, entMappingChoices, entMapping, dynMappingChoices, dynMapping );
 			}
 			catch(clientaction.ClientActionException e)
 			{
@@ -580,7 +577,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 		
 		private DocumentGlobalTargets CreateDocumentGlobalTargets( Publication pubObj, int documentID )
 		{
-			DocumentGlobalTargets doTargets = new DocumentGlobalTargets(globalProfiles);
+			DocumentGlobalTargets docGlobalTargets = new DocumentGlobalTargets(globalProfiles);
 
 			try
 			{
@@ -634,7 +631,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 							break;
 						}
 
-						doTargets.Select(profileName);
+						docGlobalTargets.Select(profileName);
 					}				
 				}
 			}
@@ -643,7 +640,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 				BasicPage.CreateErrorMessage(sdke.Message);
 			}
 
-			return doTargets;
+			return docGlobalTargets;
 		}
 
 		protected IList CreateEnterpriseRecipientMapping( Publication pubObj, string defaultString )
@@ -728,7 +725,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 
 		protected int GetDynamicRecipientProviderColumnIndex( Publication pubObj, string columnName )
 		{
-			int stringIndex = -1;
+			int columnIndex = -1;
 
 			try
 			{
@@ -740,7 +737,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 				{
 					if ( columnName.ToLower().Equals( dpc.ProviderColumnName ) || columnName.Equals( dpc.ProviderColumnName ) )
 					{	
-						stringIndex = dpc.Index;
+						columnIndex = dpc.Index;
 						break;
 					}
 				}
@@ -753,7 +750,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 					BasicPage.CreateErrorMessage(e.Message);
 			}
 
-			return stringIndex;
+			return columnIndex;
 		}
 		
 		protected string GetDynamicRecipientProviderColumnName( Publication pubObj, int columnIndex )
@@ -790,9 +787,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 		{
 			try
 			{
-				HttpRequest request = GetRequest;
-				
-				UpdateInfoObject( request );
+				UpdateInfoObject( GetRequest );
 			}
 			catch (Exception e)
 			{
@@ -1124,7 +1119,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 					if ( enterpriseProfileIndex > 0 )
 					{
 						if(availMappingForVar == null)
-							availMappingForVar = (PubDocumentVariableMapping) enterpriseProfileMappings.Add();
+							availMappingForVar = enterpriseProfileMappings.Add();
 
 						availMappingForVar.ProfileID = enterpriseProfileIndex;
 				
@@ -1253,11 +1248,9 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 			
 			if ( profileTarget == null )
 			{
-				PublicationDocumentProfileTarget pdProfileTarget = targets.Add(reportID);
+				profileTarget = targets.Add(reportID);
 
-				pdProfileTarget.DocumentID = reportID;
-
-				profileTarget = pdProfileTarget;
+				profileTarget.DocumentID = reportID;
 			}
 
 			return profileTarget;
@@ -1278,7 +1271,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 
 			if ( profileMapping == null )
 			{
-				profileMapping = (DynamicRecipientPerDocProfileMapping)dynamicMappings.Add();
+				profileMapping = dynamicMappings.Add();
 
 				profileMapping.SourceDocumentID = reportID;
 			}
@@ -1311,9 +1304,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 			else
 			{
 				// Create a new one
-				int defaultCount = varMappings.Count;
-
-				return defaultCount + 1;
+				return varMappings.Count + 1;
 			}	
 		}
 
@@ -1384,7 +1375,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_Publication
 			return globalTargetURE;
 		}
 		
-		public FilterRecipientMappingURE getFilterRecipientMappingURE()
+		public FilterRecipientMappingURE GetFilterRecipientMappingURE()
 		{
 			return filterRecipientMappingURE;
 		}
