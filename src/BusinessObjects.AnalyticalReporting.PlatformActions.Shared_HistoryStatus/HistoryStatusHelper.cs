@@ -523,7 +523,7 @@ namespace BusinessObjects.AnalyticalReporting.PlatformActions.Shared_HistoryStat
 					path.Append(ret[0][i]).Append("/");
 				}
 			}
-			catch (Exception e) { }
+			catch (Exception) { }
 
 			result.Add(new LabelValuePair("history.status.parentobjectpath", path));
 
