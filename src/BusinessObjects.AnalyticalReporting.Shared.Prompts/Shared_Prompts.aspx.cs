@@ -101,10 +101,6 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 				InfoObjects newInfoObjs = GetInfoStore(request, Response).NewInfoObjectCollection();
 				Webi root = null;
 				FullClient fullclient = null;
-				if(InfoStore.CeKind.WEBI.Equals(objKind))
-					root = (Webi)newInfoObjs.Add(InfoStore.CeKind.WEBI);
-				else
-					fullclient = (FullClient)newInfoObjs.Add(InfoStore.CeKind.FullClient);
 				
 				System.Collections.IEnumerator enu1 = publication.Documents.GetEnumerator();
 				IList list = new System.Collections.ArrayList();
@@ -611,13 +607,6 @@ namespace BusinessObjects.AnalyticalReporting.Shared.Prompts
 
 
 
-						InfoObjects newInfoObjs = GetInfoStore(request, Response).NewInfoObjectCollection();
-						if (InfoStore.CeKind.WEBI.Equals(docKind))
-							root = (Webi)newInfoObjs.Add(InfoStore.CeKind.WEBI);
-						else
-							fullclient = (FullClient)newInfoObjs.Add(InfoStore.CeKind.FullClient);
-							
-							
 						reportEngine = Utility.getReportEngine(request, reportEngines,
 							InfoStore.CeKind.WEBI.Equals(docKind)?BusinessObjects.Enterprise.WebUtil.CeProgID.WEBI:BusinessObjects.Enterprise.WebUtil.CeProgID.FullClient);
 					}
